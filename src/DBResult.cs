@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 
 using MiniJSON;
 using MiniMessagePack;
+using UnityEngine;
 
 public class DBResult : IEnumerable
 {

@@ -73,50 +73,50 @@ public class MasterData {
 	/// </summary>
 	private int maxStage = 120;
 	public int MaxStage { get { return maxStage; } }
-	public IList<DataStage>					StageList						{ get; private set; } // ステージ一覧取得のキャッシュ
-	public IList<DataStageStar> 			StageStarList					{ get; private set; } // ステージの星数獲得条件一覧取得のキャッシュ
-	public IList<DataArea>  				AreaList 						{ get; private set; } // エリア一覧取得のキャッシュ
-	public IList<DataBpSet>  				BpSetList 						{ get; private set; } // BP構成一覧取得のキャッシュ
-	public IList<DataBp>					BpList							{ get; private set; } // Bp一覧取得のキャッシュ
-	public IList<DataBpSkill>				BpSkillList						{ get; private set; } // BpSkill一覧取得のキャッシュ
-	public IList<DataBpSkillStatus>			BpSkillStatusList				{ get; private set; } // BpSkillStatus一覧取得のキャッシュ
-	public IList<DataBpExp>					BpExpList						{ get; private set; } // BP経験値一覧取得のキャッシュ
-	public IList<DataEnemy>  				EnemyList 						{ get; private set; } // 敵ユニット一覧取得のキャッシュ
-	public IList<DataItem>					ItemList						{ get; private set; } // アイテム一覧取得のキャッシュ
-	public IList<DataShop>					ShopList						{ get; private set; } // お店一覧取得のキャッシュ
-	public IList<DataShopCrystal>			ShopCrystalList					{ get; private set; } // クリスタル購入店一覧取得のキャッシュ
-	public IList<DataShopGold>				ShopGoldList					{ get; private set; } // GOLD購入店一覧取得のキャッシュ
-	public IList<DataStageDropBp>			StageDropBpList					{ get; private set; } // ステージのドロップBP一覧取得のキャッシュ
-	public IList<DataGachaMain>				GachaMainList					{ get; private set; } // ガチャ一覧取得のキャッシュ
-	public IList<DataGachaPurchase>			GachaPurchaseList				{ get; private set; } // 購入可能なガチャ一覧取得のキャッシュ
-	public IList<DataGate>					GateList						{ get; private set; } // ゲート一覧取得のキャッシュ
-	public IList<DataUserBase>				UserBaseList					{ get; private set; } // ユーザーBP一覧取得のキャッシュ
-	public IList<DataSpBase>				SpBaseList						{ get; private set; } // サポートBP一覧取得のキャッシュ
-	public IList<DataReceiveBoxNotice>		ReceiveBoxNoticeList			{ get; private set; } // 受け取りに関する通知情報一覧取得のキャッシュ
-	public IList<DataLocalGoods>			LocalGoodsList					{ get; private set; }
-	public IList<DataAreaCompleteBonus>		AreaCompleteBonusList			{ get; private set; } // エリアクリアボーナス一覧取得のキャッシュ
-	public IList<DataUserLevel>				UserLevelList					{ get; private set; } // ユーザーレベル一覧取得のキャッシュ
-	public IList<DataDailyMission>			DailyMissionList				{ get; private set; } // デイリーミッション一覧取得のキャッシュ
-	public IList<DataDailyMissionBonus>		DailyMissionBonusList			{ get; private set; } // デイリーミッション報酬一覧取得のキャッシュ
-	public IList<DataItemCode>				ItemCodeList					{ get; private set; }
-	public IList<DataItemCodeBonus>			ItemCodeBonusList				{ get; private set; }
-	public IList<DataAdvertise>				AdvertiseList					{ get; private set; }
-	public IList<DataBingoMission>			BingoMissionList				{ get; private set; }
-	public IList<DataBingoBonus>			BingoBonusList					{ get; private set; }
-	public IList<DataBingoSheet>			BingoSheetList					{ get; private set; }
-	public IList<DataEvent>					EventList 						{ get; private set; } // イベント一覧取得のキャッシュ
-	public IList<DataArea>  				EventAreaList 					{ get; private set; } // エリア一覧取得のキャッシュ
-	public IList<DataAreaCompleteBonus>		EventAreaCompleteBonusList		{ get; private set; } // エリアクリアボーナス一覧取得のキャッシュ
-	public IList<DataStage>					EventStageList					{ get; private set; } // ステージ一覧取得のキャッシュ
-	public IList<DataStageStar>				EventStageStarList				{ get; private set; } // ステージの星数獲得条件一覧取得のキャッシュ
-	public IList<DataStageDropBp>			EventStageDropBpList			{ get; private set; } // ステージのドロップBP一覧取得のキャッシュ
-	public IList<DataCampaignBonus>			CampaignBonusList 				{ get; private set; } // キャンペーン報酬一覧取得のキャッシュ
-	public IList<DataRegion>				RegionList						{ get; private set; } // 地域一覧取得のキャッシュ
-	public IList<DataArea>  				HardAreaList 					{ get; private set; } // エリア一覧取得のキャッシュ
-	public IList<DataAreaCompleteBonus>		HardAreaCompleteBonusList		{ get; private set; } // エリアクリアボーナス一覧取得のキャッシュ
-	public IList<DataStage>					HardStageList					{ get; private set; } // ステージ一覧取得のキャッシュ
-	public IList<DataStageStar>				HardStageStarList				{ get; private set; } // ステージの星数獲得条件一覧取得のキャッシュ
-	public IList<DataStageDropBp>			HardStageDropBpList				{ get; private set; } // ステージのドロップBP一覧取得のキャッシュ
+	public List<DataStage>					StageList						{ get; private set; } // ステージ一覧取得のキャッシュ
+	public List<DataStageStar> 			StageStarList					{ get; private set; } // ステージの星数獲得条件一覧取得のキャッシュ
+	public List<DataArea>  				AreaList 						{ get; private set; } // エリア一覧取得のキャッシュ
+	public List<DataBpSet>  				BpSetList 						{ get; private set; } // BP構成一覧取得のキャッシュ
+	public List<DataBp>					BpList							{ get; private set; } // Bp一覧取得のキャッシュ
+	public List<DataBpSkill>				BpSkillList						{ get; private set; } // BpSkill一覧取得のキャッシュ
+	public List<DataBpSkillStatus>			BpSkillStatusList				{ get; private set; } // BpSkillStatus一覧取得のキャッシュ
+	public List<DataBpExp>					BpExpList						{ get; private set; } // BP経験値一覧取得のキャッシュ
+	public List<DataEnemy>  				EnemyList 						{ get; private set; } // 敵ユニット一覧取得のキャッシュ
+	public List<DataItem>					ItemList						{ get; private set; } // アイテム一覧取得のキャッシュ
+	public List<DataShop>					ShopList						{ get; private set; } // お店一覧取得のキャッシュ
+	public List<DataShopCrystal>			ShopCrystalList					{ get; private set; } // クリスタル購入店一覧取得のキャッシュ
+	public List<DataShopGold>				ShopGoldList					{ get; private set; } // GOLD購入店一覧取得のキャッシュ
+	public List<DataStageDropBp>			StageDropBpList					{ get; private set; } // ステージのドロップBP一覧取得のキャッシュ
+	public List<DataGachaMain>				GachaMainList					{ get; private set; } // ガチャ一覧取得のキャッシュ
+	public List<DataGachaPurchase>			GachaPurchaseList				{ get; private set; } // 購入可能なガチャ一覧取得のキャッシュ
+	public List<DataGate>					GateList						{ get; private set; } // ゲート一覧取得のキャッシュ
+	public List<DataUserBase>				UserBaseList					{ get; private set; } // ユーザーBP一覧取得のキャッシュ
+	public List<DataSpBase>				SpBaseList						{ get; private set; } // サポートBP一覧取得のキャッシュ
+	public List<DataReceiveBoxNotice>		ReceiveBoxNoticeList			{ get; private set; } // 受け取りに関する通知情報一覧取得のキャッシュ
+	public List<DataLocalGoods>			LocalGoodsList					{ get; private set; }
+	public List<DataAreaCompleteBonus>		AreaCompleteBonusList			{ get; private set; } // エリアクリアボーナス一覧取得のキャッシュ
+	public List<DataUserLevel>				UserLevelList					{ get; private set; } // ユーザーレベル一覧取得のキャッシュ
+	public List<DataDailyMission>			DailyMissionList				{ get; private set; } // デイリーミッション一覧取得のキャッシュ
+	public List<DataDailyMissionBonus>		DailyMissionBonusList			{ get; private set; } // デイリーミッション報酬一覧取得のキャッシュ
+	public List<DataItemCode>				ItemCodeList					{ get; private set; }
+	public List<DataItemCodeBonus>			ItemCodeBonusList				{ get; private set; }
+	public List<DataAdvertise>				AdvertiseList					{ get; private set; }
+	public List<DataBingoMission>			BingoMissionList				{ get; private set; }
+	public List<DataBingoBonus>			BingoBonusList					{ get; private set; }
+	public List<DataBingoSheet>			BingoSheetList					{ get; private set; }
+	public List<DataEvent>					EventList 						{ get; private set; } // イベント一覧取得のキャッシュ
+	public List<DataArea>  				EventAreaList 					{ get; private set; } // エリア一覧取得のキャッシュ
+	public List<DataAreaCompleteBonus>		EventAreaCompleteBonusList		{ get; private set; } // エリアクリアボーナス一覧取得のキャッシュ
+	public List<DataStage>					EventStageList					{ get; private set; } // ステージ一覧取得のキャッシュ
+	public List<DataStageStar>				EventStageStarList				{ get; private set; } // ステージの星数獲得条件一覧取得のキャッシュ
+	public List<DataStageDropBp>			EventStageDropBpList			{ get; private set; } // ステージのドロップBP一覧取得のキャッシュ
+	public List<DataCampaignBonus>			CampaignBonusList 				{ get; private set; } // キャンペーン報酬一覧取得のキャッシュ
+	public List<DataRegion>				RegionList						{ get; private set; } // 地域一覧取得のキャッシュ
+	public List<DataArea>  				HardAreaList 					{ get; private set; } // エリア一覧取得のキャッシュ
+	public List<DataAreaCompleteBonus>		HardAreaCompleteBonusList		{ get; private set; } // エリアクリアボーナス一覧取得のキャッシュ
+	public List<DataStage>					HardStageList					{ get; private set; } // ステージ一覧取得のキャッシュ
+	public List<DataStageStar>				HardStageStarList				{ get; private set; } // ステージの星数獲得条件一覧取得のキャッシュ
+	public List<DataStageDropBp>			HardStageDropBpList				{ get; private set; } // ステージのドロップBP一覧取得のキャッシュ
 
 	/// <summary>
 	/// Keyed by stage number; the setter lets callers replace the whole dictionary, which also

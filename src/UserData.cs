@@ -503,3 +503,126 @@ public class UserInvite
 		inviteSuccessFlag = 0;
 	}
 }
+
+/// <summary>
+/// The player's state (Common.userData). GameAPI fills it from the server's answers; the lists
+/// are created empty by Initialize, before the first fetch.
+/// </summary>
+public class UserData
+{
+	// Common sets IsInitialized once GetServerUserData has succeeded.
+	public bool IsInitialized;
+	public bool IsInitialLaunch;
+	public bool HasShownNotification;
+
+	public string UserID;
+	public string Name;
+	public int Level;
+	public int CurrentExp;
+	public int Gold;
+	public int Crystal;
+	public int FriendPoint;
+
+	// Hearts: LifeRecoverAt is the server time when the last missing heart is back.
+	public int Life;
+	public int LifeMax;
+	public int ExtraLife;
+	public string LifeRecoverAt;
+	public bool IsLifeAllRecover;
+	public bool RecoverLifePushFlag;
+
+	public int BaseLevel;
+	public int AgeType;
+	public int TutorialId;
+	public int TutorialFlag;
+	public Tutorial tutorial;
+	public int ContinueCount;
+	public int PlayTurn;
+	public int LatestStage;
+	public int LatestEventStage;
+
+	// The leader's set (UserBp.TakePosition) and the support base for the count of max-level BPs
+	// (UserBp.LevelMaxCount).
+	public int currentBpSetId;
+	public DataSpBase CurrentSpBase;
+
+	public List<UserBp> UserBpList;
+	public List<UserStage> UserStageList;
+	public List<UserStage> UserEventStageList;
+	public List<UserStage> UserHardStageList;
+	// Friend ranking of the current stage, best score first.
+	public List<UserStage> FriendStageList;
+	public List<UserArea> UserAreaList;
+	public List<UserArea> UserEventAreaList;
+	public List<UserArea> UserHardAreaList;
+	public List<UserGate> UserGateList;
+	public List<UserItem> UserItemList;
+	public List<UserFriend> UserFriendList;
+	public UserHelp UserHelp;
+	public List<UserReceiveBox> UserReceiveBoxList;
+	public List<UserGachaResult> UserGachaResultList;
+	public List<UserStageDropBp> UserStageDropBpList;
+	public UserDailyMission UserDailyMission;
+	public List<UserCampaign> UserCampaignList;
+	public List<UserCampaignBonus> UserCampaignBonusList;
+	public UserRoulette UserRoulette;
+	public List<UserBonus> UserRouletteBonusList;
+	public UserHeavenRoulette UserHeavenRoulette;
+	public List<UserBonus> UserHeavenRouletteBonusList;
+	public List<UserBingoMission> UserBingoMissionList;
+	public List<UserBingoBonus> UserBingoBonusList;
+	// null while there is no bingo sheet (Bingo.isSheetEnd).
+	public UserBingoSheet userBingoSheet;
+
+	public string DeviceChangeCode;
+	public string DeviceChangeCodeLimitAt;
+	public string InviteCode;
+	public string InviteCodeGeneratedAt;
+	public int InviteSuccessCount;
+	public int InviteSuccessFlag;
+	public bool ContactsWarning;
+
+	// Users found by friend requests (search, approve, invite code, takeover), oldest first.
+	private Queue<UserFriend> userFriendQueue = new Queue<UserFriend>();
+
+	public void Initialize()
+	{
+		UserBpList = new List<UserBp>();
+		UserStageList = new List<UserStage>();
+		UserEventStageList = new List<UserStage>();
+		UserHardStageList = new List<UserStage>();
+		FriendStageList = new List<UserStage>();
+		UserAreaList = new List<UserArea>();
+		UserEventAreaList = new List<UserArea>();
+		UserHardAreaList = new List<UserArea>();
+		UserGateList = new List<UserGate>();
+		UserItemList = new List<UserItem>();
+		UserFriendList = new List<UserFriend>();
+		UserReceiveBoxList = new List<UserReceiveBox>();
+		UserGachaResultList = new List<UserGachaResult>();
+		UserStageDropBpList = new List<UserStageDropBp>();
+		UserCampaignList = new List<UserCampaign>();
+		UserCampaignBonusList = new List<UserCampaignBonus>();
+		UserRouletteBonusList = new List<UserBonus>();
+		UserHeavenRouletteBonusList = new List<UserBonus>();
+		UserBingoMissionList = new List<UserBingoMission>();
+		UserBingoBonusList = new List<UserBingoBonus>();
+		userFriendQueue.Clear();
+
+		tutorial = new Tutorial();
+		tutorial.Initialize();
+	}
+
+	public void PushUserFriend(UserFriend userFriend)
+	{
+		userFriendQueue.Enqueue(userFriend);
+	}
+
+	/// <summary>
+	/// Takes the oldest queued user; null when none is queued.
+	/// </summary>
+	public UserFriend PopUserFriend()
+	{
+		return userFriendQueue.Count > 0 ? userFriendQueue.Dequeue() : null;
+	}
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Plays Unity's part: starts the server stand-in (unless GAME_SERVER is set), registers the
+/// scenes, loads Title and runs frames at 60 per second of game time; taps and the screen dump
+/// go through here. Used by Program (stdin) and by the tests.
+/// </summary>
+public class GameHost : IDisposable
+{
+	public GameServer.Server Server { get; private set; }
+
+	/// <summary>
+	/// keepServerState: the server stand-in keeps its users in a file beside the PlayerPrefs file,
+	/// so that the account saved on this "phone" is still known at the next start.
+	/// </summary>
+	public GameHost(string playerPrefsFile = null, bool keepServerState = false)
+	{
+		EngineHost.Reset();
+		if (playerPrefsFile != null) EngineHost.PlayerPrefsFile = playerPrefsFile;
+		EngineHost.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+		if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("GAME_SERVER")))
+		{
+			string stateFile = keepServerState ? Path.Combine(Path.GetDirectoryName(Path.GetFullPath(EngineHost.PlayerPrefsFile)), "server-state.json") : null;
+			Server = GameServer.Server.Start(null, 0, stateFile);
+			EngineHost.GameServer = Server.Url;
+		}
+		Scenes.Register();
+		EngineHost.LoadFirstScene("Title");
+	}
+
+	public void Wait(float seconds)
+	{
+		EngineHost.Run(seconds);
+	}
+
+	/// <summary>
+	/// Taps the active object with that name or path. NGUI objects get OnPress and OnClick from
+	/// the UI camera; objects with only a collider are tapped through the camera ray.
+	/// </summary>
+	public void Tap(string nameOrPath)
+	{
+		GameObject go = GameObject.Find(nameOrPath);
+		if (go == null) throw new ArgumentException("no active object " + nameOrPath);
+		bool ngui = go.GetComponent<UIWidget>() != null || go.GetComponent<UIButton>() != null || go.GetComponent<UIEventListener>() != null;
+		if (!ngui && (go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null))
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
+			EngineHost.Tap(new Vector2(p.x, p.y));
+			return;
+		}
+		if (!GuiCameraLayerMaskManager.Accepts(go))
+		{
+			Debug.Log("tap ignored: input is held by " + GuiCameraLayerMaskManager.Next);
+			return;
+		}
+		Camera cam = NGUITools.FindCameraForLayer(go.layer);
+		Vector3 at = cam != null ? cam.WorldToScreenPoint(go.transform.position) : Vector3.zero;
+		UICamera.Tap(go, new Vector2(at.x, at.y));
+		EngineHost.Frame();
+	}
+
+	public void TapAt(float x, float y)
+	{
+		EngineHost.Tap(new Vector2(x, y));
+	}
+
+	/// <summary>
+	/// The stand-in's renderer: the active objects with their label texts and sprite names.
+	/// </summary>
+	public string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (GameObject go in EngineHost.AllObjects)
+		{
+			if (go.transform.parent == null) Print(sb, go.transform, 0);
+		}
+		return sb.ToString();
+	}
+
+	static void Print(StringBuilder sb, Transform t, int depth)
+	{
+		GameObject go = t.gameObject;
+		if (!go.activeSelf) return;
+		sb.Append(' ', depth * 2).Append(go.name);
+		UILabel label = go.GetComponent<UILabel>();
+		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		UISprite sprite = go.GetComponent<UISprite>();
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [").Append(sprite.spriteName).Append(']');
+		UI2DSprite sprite2D = go.GetComponent<UI2DSprite>();
+		if (sprite2D != null && sprite2D.sprite2D != null) sb.Append(" [").Append(sprite2D.sprite2D.name).Append(']');
+		sb.Append('\n');
+		for (int i = 0; i < t.childCount; i++) Print(sb, t.GetChild(i), depth + 1);
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Quit();
+		EngineHost.Reset();
+		if (Server != null) Server.Stop();
+	}
+}

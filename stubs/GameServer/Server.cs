@@ -1,0 +1,237 @@
+// Stand-in for the game server: an HttpListener on 127.0.0.1 that takes GameAPI's POSTs at /i.php and answers JSON.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Web;
+
+namespace GameServer
+{
+	/// <summary>One player's state. Data is the record under the client's UserData member names (lists as arrays).</summary>
+	public class UserState
+	{
+		public string Uuid;
+		public int UserId;
+		public string PushToken;
+		public DateTime LastPlayAt;
+		public List<int> Friends = new List<int>();
+		public JsonObject Data;
+
+		public int Int(string key) { return (int)Data[key]; }
+		public string Str(string key) { return (string)Data[key]; }
+	}
+
+	/// <summary>
+	/// The server: master data and a new user's state come from data/ (master.json, new_user.json, enemy/*.xml);
+	/// each user's state lives in memory keyed by UUID. Requests are in Requests.cs.
+	/// </summary>
+	public partial class Server
+	{
+		const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
+
+		readonly HttpListener listener = new HttpListener();
+		readonly JsonObject master;          // master.json (its "Server" part is never sent)
+		readonly JsonObject masterAnswer;    // GetServerMasterData's answer
+		readonly JsonObject newUser;
+		readonly UserState passerBy;         // the helper when no other player exists
+		readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
+		readonly Dictionary<string, (int userId, DateTime limitAt)> takeoverCodes = new Dictionary<string, (int, DateTime)>();
+		readonly Random random = new Random();
+		int lastUserId;
+		string stateFile;                    // where the users are kept between runs (null: memory only)
+
+		public string Url { get; private set; }
+
+		/// <summary>Server time: Japan time.</summary>
+		static DateTime Now { get { return DateTime.UtcNow.AddHours(9); } }
+
+		Server(string dataDir)
+		{
+			master = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "master.json")));
+			newUser = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "new_user.json")));
+			masterAnswer = (JsonObject)master.DeepClone();
+			masterAnswer.Remove("Server");
+			JsonObject tables = new JsonObject();
+			foreach (var e in (JsonObject)master["EnemySetTableDic"])
+				tables[e.Key] = File.ReadAllText(Path.Combine(dataDir, "enemy", (string)e.Value));
+			masterAnswer["EnemySetTableDic"] = tables;
+			JsonObject helper = (JsonObject)master["Server"]["Helper"].DeepClone();
+			requests = makeRequests();
+			passerBy = new UserState { Uuid = "", UserId = int.Parse((string)helper["UserID"]), Data = helper };
+		}
+
+		/// <summary>Starts listening on 127.0.0.1:port (0 = a free port); users are loaded from and saved to stateFile when given.</summary>
+		public static Server Start(string dataDir = null, int port = 0, string stateFile = null)
+		{
+			Server s = new Server(dataDir ?? Path.Combine(AppContext.BaseDirectory, "data"));
+			s.stateFile = stateFile;
+			if (stateFile != null && File.Exists(stateFile)) s.load();
+			if (port == 0) {
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			s.Url = "http://127.0.0.1:" + port;
+			s.listener.Prefixes.Add(s.Url + "/");
+			s.listener.Start();
+			new Thread(s.serve) { IsBackground = true }.Start();
+			return s;
+		}
+
+		public void Stop()
+		{
+			listener.Close();
+		}
+
+		/// <summary>The state of the user with that UUID, or null.</summary>
+		public UserState GetUser(string uuid)
+		{
+			lock (users) {
+				UserState u;
+				return users.TryGetValue(uuid ?? "", out u) ? u : null;
+			}
+		}
+
+		/// <summary>Issues a takeover code (16 characters, valid 7 days) for the user; PublishTakeoverCode uses this too.</summary>
+		public string IssueTakeoverCode(string uuid)
+		{
+			lock (users) {
+				UserState u = users[uuid];
+				const string letters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+				string code = new string(Enumerable.Range(0, 16).Select(i => letters[random.Next(letters.Length)]).ToArray());
+				DateTime limitAt = Now.AddDays(7);
+				takeoverCodes[code] = (u.UserId, limitAt);
+				u.Data["DeviceChangeCode"] = code;
+				u.Data["DeviceChangeCodeLimitAt"] = limitAt.ToString(TimeFormat);
+				return code;
+			}
+		}
+
+		void serve()
+		{
+			while (true) {
+				HttpListenerContext c;
+				try {
+					c = listener.GetContext();
+				} catch (Exception) {
+					return;     // stopped
+				}
+				string body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
+				string answer = "";
+				if (c.Request.HttpMethod != "POST" || c.Request.Url.AbsolutePath != "/i.php") {
+					c.Response.StatusCode = 404;
+				} else {
+					try {
+						lock (users) {
+							answer = handle(HttpUtility.ParseQueryString(body)).ToJsonString();
+							save();
+						}
+					} catch (Exception e) {
+						Console.WriteLine("GameServer: " + e);
+						c.Response.StatusCode = 500;
+					}
+				}
+				byte[] bytes = Encoding.UTF8.GetBytes(answer);
+				c.Response.ContentType = "application/json; charset=utf-8";
+				c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				c.Response.Close();
+			}
+		}
+
+		JsonObject handle(NameValueCollection form)
+		{
+			string api = form["api"] ?? "";
+			UserState user;
+			users.TryGetValue(form["uuid"] ?? "", out user);
+			Func<NameValueCollection, UserState, JsonObject> request;
+			JsonObject answer;
+			if (!requests.TryGetValue(api, out request) || (user == null && !withoutUser.Contains(api))) {
+				answer = fail(Code.DATA_GET);
+			} else {
+				if (user != null) {
+					recoverLife(user);
+					user.LastPlayAt = Now;
+				}
+				answer = request(form, user);
+			}
+			answer["serverTime"] = Now.ToString(TimeFormat);
+			return (JsonObject)wire(answer);
+		}
+
+		void save()
+		{
+			if (stateFile == null) return;
+			JsonArray list = new JsonArray();
+			foreach (UserState u in users.Values)
+				list.Add(new JsonObject { ["Uuid"] = u.Uuid, ["UserId"] = u.UserId, ["PushToken"] = u.PushToken, ["LastPlayAt"] = u.LastPlayAt,
+					["Friends"] = new JsonArray(u.Friends.Select(f => (JsonNode)f).ToArray()), ["Data"] = u.Data.DeepClone() });
+			JsonObject codes = new JsonObject();
+			foreach (var c in takeoverCodes) codes[c.Key] = new JsonObject { ["UserId"] = c.Value.userId, ["LimitAt"] = c.Value.limitAt };
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
+			File.WriteAllText(stateFile, new JsonObject { ["LastUserId"] = lastUserId, ["Users"] = list, ["TakeoverCodes"] = codes }.ToJsonString());
+		}
+
+		void load()
+		{
+			JsonObject state = (JsonObject)JsonNode.Parse(File.ReadAllText(stateFile));
+			lastUserId = (int)state["LastUserId"];
+			foreach (JsonObject u in (JsonArray)state["Users"])
+				users[(string)u["Uuid"]] = new UserState { Uuid = (string)u["Uuid"], UserId = (int)u["UserId"], PushToken = (string)u["PushToken"],
+					LastPlayAt = (DateTime)u["LastPlayAt"], Friends = ((JsonArray)u["Friends"]).Select(f => (int)f).ToList(), Data = (JsonObject)u["Data"].DeepClone() };
+			foreach (var c in (JsonObject)state["TakeoverCodes"])
+				takeoverCodes[c.Key] = ((int)c.Value["UserId"], (DateTime)c.Value["LimitAt"]);
+		}
+
+		// 送信形式: 配列は "j1".."jN" のマップにする
+		static JsonNode wire(JsonNode n)
+		{
+			if (n is JsonArray a) {
+				JsonObject o = new JsonObject();
+				for (int i = 0; i < a.Count; i++) o["j" + (i + 1)] = wire(a[i]);
+				return o;
+			}
+			if (n is JsonObject obj) {
+				JsonObject o = new JsonObject();
+				foreach (var e in obj) o[e.Key] = wire(e.Value);
+				return o;
+			}
+			return n == null ? null : n.DeepClone();
+		}
+
+		static JsonObject ok(JsonObject answer = null)
+		{
+			answer = answer ?? new JsonObject();
+			answer["result_code"] = (int)Code.SUCCESS;
+			return answer;
+		}
+
+		static JsonObject fail(Code code)
+		{
+			return new JsonObject { ["result_code"] = (int)code };
+		}
+
+		static DateTime parseTime(string s)
+		{
+			DateTime t;
+			return DateTime.TryParse(s, out t) ? t : DateTime.MinValue;
+		}
+
+		// マスターの表 list から key == id の行
+		JsonObject row(string list, string key, int id)
+		{
+			return ((JsonArray)master[list]).FirstOrDefault(r => (int)r[key] == id) as JsonObject;
+		}
+
+		IEnumerable<JsonObject> rows(JsonObject record, string list)
+		{
+			return ((JsonArray)record[list]).Cast<JsonObject>();
+		}
+	}
+}

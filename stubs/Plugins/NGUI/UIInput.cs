@@ -1,0 +1,27 @@
+// Stand-in for NGUI's UIInput (outside library): holds the typed text; a change runs onChange with current set.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+	public static UIInput current;
+
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	[SerializeField] string mValue = "";
+
+	public string value
+	{
+		get { return mValue; }
+		set
+		{
+			if (value == null) value = "";
+			if (mValue == value) return;
+			mValue = value;
+			UIInput before = current;
+			current = this;
+			EventDelegate.Execute(onChange);
+			current = before;
+		}
+	}
+}

@@ -1,0 +1,55 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class BootTests
+{
+	// J01: the first launch creates the account and loads the data; the next launch reuses it.
+	[Fact]
+	public void FirstLaunchCreatesTheAccountAndTheNextOneReusesIt()
+	{
+		using (HostProcess app = new HostProcess())
+		{
+			string first = app.Run("wait 3", "screen");
+			Assert.Contains("Version \"Version 2.01\"", first);
+			Assert.Contains("DeviceChangeButton", first);
+			Assert.Contains("GameStartButton", first);
+			string uuid = app.SavedUuid();
+			Assert.NotNull(app.Server.GetUser(uuid));
+
+			string second = app.Run("wait 3", "screen");
+			Assert.Contains("Exist User Data", second);
+			Assert.Contains("GameStartButton", second);
+			Assert.DoesNotContain("DeviceChangeButton", second);
+			Assert.Equal(uuid, app.SavedUuid());
+		}
+	}
+
+	// J01: a request that fails shows the retry dialog, and OK sends it again.
+	[Fact]
+	public void AFailedRequestShowsTheRetryDialogAndOkRetries()
+	{
+		using (HostProcess app = new HostProcess())
+		{
+			string deadServer = app.Server.Url;
+			app.Server.Stop();
+			string output = app.RunAt(deadServer, "wait 1", "screen", "tap Button_OK", "wait 1", "screen");
+			// one dialog on each screen: OK closed the first, and the retry failed again
+			Assert.Equal(2, Regex.Matches(output, "MASTER_DATA_RETRY_MESSAGE").Count);
+			Assert.DoesNotContain("GameStartButton", output);
+		}
+	}
+
+	// J07: on the first launch Game Start starts tutorial stage 0, which spends a heart.
+	[Fact]
+	public void GameStartOnTheFirstLaunchStartsTutorialStageZero()
+	{
+		using (HostProcess app = new HostProcess())
+		{
+			string newUser = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "new_user.json"));
+			int life = (int)System.Text.Json.Nodes.JsonNode.Parse(newUser)["Life"];
+			string output = app.Run("wait 3", "tap GameStartButton", "wait 2", "screen");
+			Assert.Equal(life - 1, app.Server.GetUser(app.SavedUuid()).Int("Life"));
+			Assert.Contains("LoadingScreen", output);
+		}
+	}
+}
