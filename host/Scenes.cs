@@ -17,6 +17,8 @@ public static class Scenes
 		EngineHost.RegisterPrefab("UITweens/window_framein_anim", typeof(TweenScale));
 		EngineHost.RegisterPrefab("UITweens/window_frameout_anim", typeof(TweenScale));
 		EngineHost.RegisterPrefab("Prefabs/UI/Shadow", typeof(Shadow), typeof(UIPanel));
+		// ウインドウのプレハブで最初は閉じている部分
+		EngineHost.RegisterPrefabInactive("Prefabs/UI/DeviceChange", "Input", "Confirm", "Success");
 	}
 
 	static GameObject Add(string name, Transform parent, params System.Type[] components)

@@ -38,6 +38,8 @@ namespace UnityEngine
 			Engine.scenes[name] = build;
 		}
 		public static void RegisterPrefab(string path, params Type[] components) => Resources.prefabs[path] = components;
+		// プレハブの中で非アクティブにしておく子 (パス)
+		public static void RegisterPrefabInactive(string path, params string[] childPaths) => Resources.inactiveChildren[path] = childPaths;
 		public static void RegisterSpriteSheet(string path, params string[] spriteNames) => Resources.sheets[path] = spriteNames;
 
 		// 1 フレーム: 通信の完了, Start, FixedUpdate, Update, コルーチン, LateUpdate, 物理, フレーム末, Destroy, LoadLevel

@@ -9,6 +9,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>(StringComparer.OrdinalIgnoreCase);
+		internal static readonly Dictionary<string, string[]> inactiveChildren = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 		internal static readonly Dictionary<string, string[]> sheets = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, Sprite[]> sheetCache = new Dictionary<string, Sprite[]>(StringComparer.OrdinalIgnoreCase);
@@ -46,6 +47,8 @@ namespace UnityEngine
 		{
 			var g = new GameObject(Leaf(path), false) { placeholder = true };
 			foreach (var t in components) g.AddComponent(t);
+			if (inactiveChildren.TryGetValue(path, out var children))
+				foreach (var c in children) g.transform.Find(c).gameObject.SetActive(false);
 			return g;
 		}
 
