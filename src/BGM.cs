@@ -9,5 +9,9 @@ internal enum BGM
 	COM0003,
 	COM0004,
 	COM0005,
-	COM0006
+	COM0006,
+	// SECLIP の添字
+	SE_06 = 6,
+	SE_43 = 43,
+	SE_52 = 52
 }

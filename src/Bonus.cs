@@ -14,7 +14,8 @@ public abstract class Bonus
 		Heart = 2,
 		Gold = 3,
 		Item = 4,
-		Bp = 5
+		Bp = 5,
+		BpBonus = Bp
 	}
 
 	public Bonus()

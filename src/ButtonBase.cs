@@ -299,7 +299,7 @@ public class ButtonBase : MonoBehaviour
         
         // Type.GetType needs a name resolvable from this assembly or an assembly-qualified name;
         // an unknown name gives null and the next lines throw.
-        Type type = Type.GetType (args ["FunctionComponentType"].ToString ());
+        Type type = System.Type.GetType (args ["FunctionComponentType"].ToString ());
         Component cp = go.GetComponent (type);
 
         // GetMethod finds public methods only and throws when several overloads share the name.
@@ -314,7 +314,7 @@ public class ButtonBase : MonoBehaviour
     /// </summary>
     void executeFunctionStatic ()
     {
-        Type type = Type.GetType (args ["FunctionStaticTypename"].ToString ());
+        Type type = System.Type.GetType (args ["FunctionStaticTypename"].ToString ());
         MethodInfo method = type.GetMethod (args ["FunctionStaticName"].ToString ());
         // The method must be static, since no instance is passed.
         method.Invoke (null, (UnityEngine.Object[])args ["FunctionStaticArgs"]);

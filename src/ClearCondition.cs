@@ -15,6 +15,7 @@ public class ClearCondition {
         Score  = 4, // スコア
         Ice	   = 8, // 雪
         Bp	   = 16,// アイテム
+        None   = -1,// 条件なし
     }
     
 }

@@ -113,7 +113,7 @@ public class EventStageMap : Map {
 			((Common.userData.UserEventStageList as List<UserStage>).Find(s => s.stageId == lastStage && s.isClear) == null);
 	}
 
-	protected override int findLastPlay(ref bool firstClearAndUnlockNext) {
+	protected override int findLastPlay(out bool firstClearAndUnlockNext) {
 		UserStage tmp = (Common.userData.UserEventStageList as List<UserStage>).Find(s => s.stageId == Common.gameConfig.StageId);
 
 		firstClearAndUnlockNext = (tmp != null);

@@ -134,10 +134,10 @@ public class MailBox : WindowCluster
 		UIButton uiClose_mailFriend = t.Find("Button_Close").GetComponent<UIButton>();
 		uiDecline_mailFriend.onClick.Add(new EventDelegate(this.MailFriendDecline));
 		uiAdmit_mailFriend.onClick.Add(new EventDelegate(this.MailFriendAdmit));
-		uiClose_mailFriend.onClick.Add(delegate () {
+		uiClose_mailFriend.onClick.Add(new EventDelegate(delegate () {
 			GuiCameraLayerMaskManager.DrawOut(this.eventLayerStackIdStack.Pop());
 			this.mailFriend.Hide();
-		});
+		}));
 		// 閉じる処理
 
 		// gateSent
@@ -163,7 +163,7 @@ public class MailBox : WindowCluster
 	/// つまり本メソッドはMailboxを表示するまで。
 	/// メールをポンポン閉じては押しポンポン閉じては押しできる、ユーザーに委ねた進行でユーザー誘導を行う。
 	/// </summary>
-	public void Show(bool inboxCalledFromFriend)	// フレンドからの呼び方フラグをboolで取る
+	public void Show(bool inboxCalledFromFriend = false)	// フレンドからの呼び方フラグをboolで取る
 	{
 		// The flag is stored inverted. When the inbox is opened from the friend screen,
 		// generateMails closes Friend and InboxClose reopens it.

@@ -387,7 +387,7 @@ public class Map : MonoBehaviour {
 	}
 
 	protected virtual IEnumerator spawnUnlockEffect(int lastPlay) {
-		string s = Common.instance.getShared("TransferFrom", null);
+		string s = Common.instance.getShared<string>("TransferFrom", null);
 		if (s == null) {
 			yield break;
 		}

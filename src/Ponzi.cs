@@ -253,7 +253,7 @@ public class Ponzi : WindowCluster
 	}
 
 	// from main menu
-	public void Show(	bool inviteCalledFromFriend )
+	public void Show(	bool inviteCalledFromFriend = false )
     {
 		// The flag is inverted: true means the screen was opened from the main menu, so closing it
 		// should not return to the friend screen.

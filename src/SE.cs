@@ -63,5 +63,8 @@ internal enum SE
 	COM0255,
 	COM0256,
 	COM0257,
-	COMKIRA
+	COMKIRA,
+	// SECLIP の添字
+	SE001 = 1,
+	SE015 = 15
 }

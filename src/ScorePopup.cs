@@ -198,11 +198,11 @@ public class ScorePopup : MonoBehaviour
 		SingletonMonoBehaviour<StageEffect>.Instance.StartCoroutine(CoEffect(transform.localPosition + new Vector3(0.0f, 0.0f, -1)));
         if (level == -1)
         {
-            SoundManager.Instance.PlaySE(BGM.SE_52, false);
+            SoundManager.Instance.PlaySE((int)BGM.SE_52, false);
         }
         else
         {
-            SoundManager.Instance.PlaySE(BGM.SE_06, false);
+            SoundManager.Instance.PlaySE((int)BGM.SE_06, false);
         }
         ObjectPool.Destroy(this.gameObject);
     }

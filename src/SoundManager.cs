@@ -45,6 +45,25 @@ public class SoundManager : MonoBehaviour
     public AudioClip[] VoiceCLIP;
     public SoundVolume volume = new SoundVolume();
 
+    // BGMCLIP の添字
+    public static class BGM
+    {
+        public const int BGM098 = 6;	// マイページ
+    }
+    public enum BGMType
+    {
+        GOAL = 4,
+        MAIN = 6,
+    }
+    // SECLIP の添字
+    public static class SEType
+    {
+        public const int BOSS_FIRE = 42;
+        public const int OPEN = 45;
+        public const int MOGURA = 48;
+        public const int JIBAKUN = 51;
+    }
+
     /// <summary>
     /// Found on first access. If none exists it logs an error and returns null.
     /// </summary>

@@ -104,7 +104,7 @@ public class StageBingo : SingletonMonoBehaviour<StageBingo>
     /// <param name="type">MissionType</param>
     /// <param name="count">USとして記録されている数値に加算する数値</param>
     /// <param name="value">条件判定用の値</param>
-    public void UpdateMission(StageBingo.MissionType type, int count, int value)
+    public void UpdateMission(StageBingo.MissionType type, int count, int value = 0)
     {
         // Type and value together are the key: an existing entry gets count added, otherwise a new
         // entry is appended, so the list holds no duplicate keys.

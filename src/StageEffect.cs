@@ -110,7 +110,7 @@ public class StageEffect : SingletonMonoBehaviour<StageEffect>
     {
         StartCoroutine(CoInvoke("Effects/cult_EFFICE002", pos, 1.0f));
 
-        SoundManager.Instance.PlaySE(BGM.SE_43, false);
+        SoundManager.Instance.PlaySE((int)BGM.SE_43, false);
     }
 
     public void InvokeItemParticle()

@@ -31,6 +31,9 @@ public class StageEntity : GameEntity
 		AlmightyBP,
 		Prisoner,
 		FreezeBP,
+		// 空きマス（何も置かれていないタイル）
+		EnemyBP = Tile,
+		NormalTile = Tile,
 	}
 
 	protected SpriteRenderer spriteRenderer;

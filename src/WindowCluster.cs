@@ -47,6 +47,12 @@ public abstract class WindowCluster : SubjectiveSpawn, IWindowContainer
 		UnityEngine.Object.Destroy(inst.gameObject);
 	}
 
+	// 派生クラスの Destroy(gameObject) は Object.Destroy を指す
+	public static new void Destroy(UnityEngine.Object obj)
+	{
+		UnityEngine.Object.Destroy(obj);
+	}
+
 	protected void register()
 	{
 		Type spawnType = this.GetType();

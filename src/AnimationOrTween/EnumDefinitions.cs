@@ -38,4 +38,14 @@ namespace AnimationOrTween
 		EnableThenPlay = 1,		// Enable the game object first, then play the animation
 		IgnoreDisabledState = 2,	// Play the animation regardless of whether it's enabled or not
 	}
+
+	/// <summary>
+	/// What triggers a UIPlayTween.
+	/// </summary>
+
+	public enum Trigger
+	{
+		OnClick,
+		OnActivate,
+	}
 }

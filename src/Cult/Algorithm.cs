@@ -16,7 +16,7 @@ namespace Cult
         /// </summary>
         public static T[] Shuffle<T>(T[] array, int times = 1)
         {
-            int seed = Environment.TickCount;
+            int seed = System.Environment.TickCount;
             for (int t = 0; t < times; t++)
             {
                 System.Random random = new System.Random(seed + t);

@@ -7,6 +7,7 @@ public class UIPlayTween : MonoBehaviour
 	public int tweenGroup;
 	public bool includeChildren;
 	public bool resetOnPlay;
+	public AnimationOrTween.Trigger trigger;
 
 	/// <summary>
 	/// Plays each tween of the group on the target (and its children, if includeChildren) in the
