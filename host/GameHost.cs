@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -44,8 +45,9 @@ public class GameHost : IDisposable
 	{
 		GameObject go = GameObject.Find(nameOrPath);
 		if (go == null) throw new ArgumentException("no active object " + nameOrPath);
-		bool ngui = go.GetComponent<UIWidget>() != null || go.GetComponent<UIButton>() != null || go.GetComponent<UIEventListener>() != null;
-		if (!ngui && (go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null))
+		// 見るだけ（GetComponent はプレースホルダに部品を足してしまう）
+		bool ngui = go.GetComponents<UIWidget>().Length > 0 || go.GetComponents<UIButton>().Length > 0 || go.GetComponents<UIEventListener>().Length > 0;
+		if (!ngui && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<Collider2D>().Length > 0))
 		{
 			Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
 			EngineHost.Tap(new Vector2(p.x, p.y));
@@ -85,12 +87,17 @@ public class GameHost : IDisposable
 		GameObject go = t.gameObject;
 		if (!go.activeSelf) return;
 		sb.Append(' ', depth * 2).Append(go.name);
-		UILabel label = go.GetComponent<UILabel>();
+		UILabel label = go.GetComponents<UILabel>().FirstOrDefault();
 		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
-		UISprite sprite = go.GetComponent<UISprite>();
+		UISprite sprite = go.GetComponents<UISprite>().FirstOrDefault();
 		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [").Append(sprite.spriteName).Append(']');
-		UI2DSprite sprite2D = go.GetComponent<UI2DSprite>();
+		UI2DSprite sprite2D = go.GetComponents<UI2DSprite>().FirstOrDefault();
 		if (sprite2D != null && sprite2D.sprite2D != null) sb.Append(" [").Append(sprite2D.sprite2D.name).Append(']');
+		// ステージの盤面・HUD はスプライトと TextMesh で描かれる
+		SpriteRenderer spriteRenderer = go.GetComponents<SpriteRenderer>().FirstOrDefault();
+		if (spriteRenderer != null && spriteRenderer.sprite != null) sb.Append(" [").Append(spriteRenderer.sprite.name).Append(']');
+		TextMesh textMesh = go.GetComponents<TextMesh>().FirstOrDefault();
+		if (textMesh != null && !string.IsNullOrEmpty(textMesh.text)) sb.Append(" \"").Append(textMesh.text).Append('"');
 		sb.Append('\n');
 		for (int i = 0; i < t.childCount; i++) Print(sb, t.GetChild(i), depth + 1);
 	}

@@ -12,6 +12,7 @@ public static class Scenes
 	{
 		EngineHost.RegisterScene("Common", Common);
 		EngineHost.RegisterScene("Title", Title);
+		EngineHost.RegisterScene("Game", Game);
 
 		// UI トゥイーンのプレハブ（Window の出入り）
 		EngineHost.RegisterPrefab("UITweens/window_framein_anim", typeof(TweenScale));
@@ -19,6 +20,9 @@ public static class Scenes
 		EngineHost.RegisterPrefab("Prefabs/UI/Shadow", typeof(Shadow), typeof(UIPanel));
 		// ウインドウのプレハブで最初は閉じている部分
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/DeviceChange", "Input", "Confirm", "Success");
+
+		StagePrefabs();
+		StageSpriteSheets();
 	}
 
 	static GameObject Add(string name, Transform parent, params System.Type[] components)
@@ -90,5 +94,194 @@ public static class Scenes
 		Add("UICamera", null, typeof(Camera));
 		Add("Version", null, typeof(UILabel));
 		UIRoot("UI Root (2D)", null);
+	}
+
+	// --- Game（ステージ） ---
+
+	// 盤面・敵・弾・宝・バリアのプレハブ（どのクラスが載っているかが効くもの）
+	static void StagePrefabs()
+	{
+		// 盤面のピースとタイル：タップは 2D コライダ（マスより小さく、上下のマスの BP に重ならない）
+		Prefab("Prefabs/Stage/BP", null, typeof(BP), typeof(SpriteRenderer), typeof(BoxCollider2D));
+		Prefab("Prefabs/Stage/Tile", null, typeof(Tile), typeof(SpriteRenderer), typeof(BoxCollider2D));
+		string[] panels = { "11", "21", "111", "231", "241", "311", "321", "401", "411", "421", "431", "441", "451", "461", "471", "481", "491", "511" };
+		System.Type[] tiles = { typeof(BonusTile), typeof(BonusTile), typeof(IceTile), typeof(PrisonTile), typeof(PrisonTile), typeof(TreasureTile), typeof(TreasureTile),
+			typeof(BeltConveyorTile), typeof(BeltConveyorTile), typeof(BeltConveyorTile), typeof(BeltConveyorTile), typeof(JibakunTile), typeof(MoleTile), typeof(CrackTile),
+			typeof(DesertTile), typeof(FreezerTile), typeof(Freezer2Tile), typeof(BPIceTile) };
+		for (int i = 0; i < panels.Length; i++)
+		{
+			Prefab("Prefabs/Stage/BGParts/cult_BGPANEL" + panels[i], null, tiles[i], typeof(SpriteRenderer), typeof(BoxCollider2D));
+		}
+
+		// 敵（Enemy{id}）：レーンを下りてきて宝に触れるとさらう。弾が当たる 3D コライダ
+		System.Type[] enemies = { typeof(Enemy10001), typeof(Enemy10002), typeof(Enemy10003), typeof(Enemy10004), typeof(Enemy10005), typeof(Enemy10100) };
+		foreach (System.Type enemy in enemies)
+		{
+			Prefab("Prefabs/Stage/Enemies/" + enemy.Name, "Enemy", enemy, typeof(Animation), typeof(Rigidbody), typeof(BoxCollider));
+		}
+
+		// 弾
+		Prefab("Prefabs/Stage/Bullets/FlameArrow", "Bullet", typeof(FlameArrow), typeof(Rigidbody), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/Bullets/NormalBullet", "Bullet", typeof(NormalBullet), typeof(Rigidbody), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/Bullets/NormalBullet_L", "Bullet", typeof(NormalBullet), typeof(Rigidbody), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/Bullets/Laser", "Bullet", typeof(NormalBullet), typeof(Rigidbody), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/Bullets/HomingBullet", "Bullet", typeof(HomingBullet), typeof(Rigidbody), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/Bullets/HomingBullet_L", "Bullet", typeof(HomingBullet), typeof(Rigidbody), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/Bullets/EnemyBullet", null, typeof(EnemyBullet), typeof(Rigidbody), typeof(BoxCollider));
+
+		// 宝（名産）：敵のコライダと重なるとさらわれる
+		for (int goods = 0; goods <= 30; goods++)
+		{
+			Prefab("Prefabs/Stage/Meisan/Meisan1" + goods.ToString("D4"), "Treasure", typeof(BaseTreasure), typeof(Animation), typeof(BoxCollider));
+		}
+		for (int i = 0; i < 5; i++)
+		{
+			Prefab("Prefabs/Stage/Meisan/Meisan11001_" + i, "Treasure", typeof(BaseTreasure), typeof(Animation), typeof(BoxCollider));
+		}
+
+		Prefab("Prefabs/Stage/Barrier", null, typeof(Barrier), typeof(BoxCollider));
+		Prefab("Prefabs/Stage/BG/cult_BGBASE", null, typeof(Cult.BG), typeof(MeshRenderer));
+		Prefab("Prefabs/Stage/cult_EFFFRIEND001", null, typeof(SpriteRenderer));
+		Prefab("Prefabs/DropItem", null, typeof(DropItem), typeof(SpriteRenderer));
+		Prefab("Effects/cult_EFFFEVER001", null, typeof(EffectFever));
+		Prefab("Prefabs/Stage/UI/POP_wave", null, typeof(WaveDisp));
+		Prefab("Prefabs/Stage/UI/SCNLH_ScorePopup", null, typeof(ScorePopup), typeof(TextMesh), typeof(MeshRenderer));
+		Prefab("Prefabs/Stage/UI/POP_combo", null, typeof(ComboDisp));
+		Prefab("Prefabs/Stage/UI/FailureMessage", null, typeof(FailureMessage));
+		Prefab("Prefabs/Stage/UI/ContinueModal", null, typeof(ContinueModal));
+		// 結果の後の窓で最初は閉じている部分
+		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Assistant", "Apply", "Done");
+	}
+
+	// プレハブの中身：タグ、コライダの大きさ、Rigidbody（重力なし）
+	static void Prefab(string path, string tag, params System.Type[] components)
+	{
+		EngineHost.RegisterPrefab(path, components);
+		GameObject prefab = Resources.Load<GameObject>(path);
+		if (tag != null) prefab.tag = tag;
+		BoxCollider2D box2D = prefab.GetComponent<BoxCollider2D>();
+		if (box2D != null) box2D.size = new Vector2(0.3f, 0.3f);
+		BoxCollider box = prefab.GetComponent<BoxCollider>();
+		if (box != null)
+		{
+			box.size = new Vector3(0.3f, 0.3f, 2f);
+			box.isTrigger = true;
+		}
+		Rigidbody body = prefab.GetComponent<Rigidbody>();
+		if (body != null) body.useGravity = false;
+	}
+
+	// コードが名前で引くスプライトシート
+	static void StageSpriteSheets()
+	{
+		// BP のシート：レベル 0〜7、フレンド 00・01
+		for (int id = 2001; id <= 2040; id++)
+		{
+			EngineHost.RegisterSpriteSheet("Textures/BP/BP" + id, "0", "1", "2", "3", "4", "5", "6", "7", "00", "01");
+		}
+		EngineHost.RegisterSpriteSheet("Sprites/Stage/cult_BATTLE_UITEXTURE00", Names("cult_HUDSCORENUMBER", 10, "cult_HUDSCORENUMBER,"));
+		EngineHost.RegisterSpriteSheet("Sprites/Stage/Tile/cult_BGPANEL110", Names("cult_BGPANEL110_", 4));
+		EngineHost.RegisterSpriteSheet("Sprites/Stage/Tile/cult_BGPANEL510", Names("cult_BGPANEL510_", 4));
+		EngineHost.RegisterSpriteSheet("Sprites/Stage/UI/cult_PAUSEBUTTON001", Names("cult_PAUSEBUTTON001_", 12));
+		EngineHost.RegisterSpriteSheet("Sprites/cult_ITEMEGG001", Names("cult_ITEMEGG001_", 4));
+		EngineHost.RegisterSpriteSheet("Sprites/cult_ITEM000D_BP", "cult_ITEM000D_BP_0");
+	}
+
+	static string[] Names(string prefix, int count, params string[] more)
+	{
+		string[] names = new string[count + more.Length];
+		for (int i = 0; i < count; i++) names[i] = prefix + i;
+		more.CopyTo(names, count);
+		return names;
+	}
+
+	static Sprite[] Sprites(string folder, int count)
+	{
+		Sprite[] sprites = new Sprite[count];
+		for (int i = 0; i < count; i++) sprites[i] = Resources.Load<Sprite>(folder + i);
+		return sprites;
+	}
+
+	static GameObject SpriteObject(string name, Transform parent, params System.Type[] components)
+	{
+		GameObject go = Add(name, parent, components);
+		go.AddComponent<SpriteRenderer>();
+		return go;
+	}
+
+	static void Game()
+	{
+		Add("Scene", null, typeof(StageScene));
+
+		// 盤面のカメラ：正射影、縦 4（y -2〜2）、横は 640×1136 の比
+		GameObject mainCamera = Add("MainCamera", null, typeof(Camera), typeof(StageCamera), typeof(MobileBloom));
+		mainCamera.tag = "MainCamera";
+		Camera camera = mainCamera.GetComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 2f;
+		mainCamera.transform.position = new Vector3(0, 0, -20);
+
+		Add("BulletManager", null, typeof(BulletManager));
+		GameObject itemManager = SpriteObject("ItemManager", null);
+		ItemManager items = itemManager.AddComponent<ItemManager>();
+		items.sprites = Sprites("Sprites/Stage/UI/ItemMessage", 5);
+		items.numberSprites = Sprites("Sprites/Stage/UI/TimeStopNumber", 10);
+		// アイテムのボタン（盤面の下、OnMouseUp で選ぶ）
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject item = SpriteObject("HUD_item0" + i, null, typeof(Item), typeof(BoxCollider));
+			item.transform.position = new Vector3(-0.6f + 0.6f * (i - 1), -1.97f, -1);
+			item.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.05f, 1);
+		}
+		GameObject phaseText = SpriteObject("PhaseText", null);
+		phaseText.AddComponent<PhaseText>().sprites = Sprites("Sprites/Stage/UI/PhaseText", 12);
+		Add("Mask", null);
+
+		Add("StageFever", null, typeof(FeverDisp));
+		Add("ElapsedTime", null, typeof(ElapsedTime), typeof(UILabel));
+		Add("HUD_dropitem", null, typeof(DropItemPockets));
+		Add("HUD_hold", null, typeof(HUD_Hold));
+		Add("HUD_tensiongauge", null, typeof(TensionGauge));
+		Transform hud = Add("HUDRoot", null, typeof(HUD_Root)).transform;
+		Add("HUD_ClearCondition", hud, typeof(HUD_ClearConditon));
+		Add("HUD_StageScore", hud, typeof(HUD_StageScore));
+		Add("HUD_EnemyGauge", hud, typeof(EnemyGauge));
+		Add("HUD_Alert", hud, typeof(HUD_Alert));
+		Transform starBar = Add("HUD_StarBar", hud, typeof(HUD_StarBar)).transform;
+		for (int i = 0; i < 3; i++)
+		{
+			SpriteObject("bar" + i, starBar);
+			SpriteObject("star" + i, starBar);
+		}
+		Add("FINFIN", null, typeof(FINFIN));
+		Add("Stage", Add("Tutorial", null).transform, typeof(StageTutorial));
+
+		// 結果・ラストハッピー・開始のスプラッシュは UI カメラの下の窓（影を敷くのに UIPanel が要る）
+		Transform ui = UIRoot("UI Root (2D)", null);
+		Add("SCN_Result", ui, typeof(UIPanel), typeof(ResultInfo));
+		Add("SCN_LastHappy", ui, typeof(UIPanel), typeof(LastHappyInfo));
+		Add("SCN_Splash", ui, typeof(UIPanel), typeof(StageSplash));
+		// ポーズメニュー：ボタンだけ出ていて、メニューと確認は閉じている
+		Transform pause = Add("PauseMenu", ui, typeof(PauseMenu)).transform;
+		Add("button01", pause, typeof(UI2DSprite), typeof(UIButton), typeof(BoxCollider));
+		Inactive("menubase", pause);
+		Inactive("black", pause);
+		Inactive("SCN_AreYouJibaku", pause);
+		Inactive("SCN_Giveup", pause);
+		// ステータス（ハート・クリスタル・ゴールド）と購入の窓（閉じている）
+		Transform status = Add("SCN_StatusNGUI", ui, typeof(StatusControllerNGUI)).transform;
+		// 数字が数え上がるラベル（NumberCounter を探されるので、プレースホルダでない本物）
+		Transform upper = Add("SCN_StatusL1", status).transform;
+		Add("STAT_TEXT_CRYSTAL", upper, typeof(UILabel));
+		Add("STAT_TEXT_GOLD", upper, typeof(UILabel));
+		Add("STAT_TEXT_FRIEND", Add("SCN_StatusL2", status).transform, typeof(UILabel));
+		Transform purchase = Add("PurchasePanel", status).transform;
+		string[] windows = { "AgeBan", "AgeSet", "CrystalAbort", "CrystalList", "CrystalCPDetail", "CrystalCPBonus", "CrystalSuccess", "GoldConfirm", "GoldList", "GoldSuccess",
+			"HeartBeg", "HeartBegPosted", "HeartConfirm", "HeartExtra", "HeartSuccess", "HeartTicker", "Abort", "ItemDetail", "ItemSuccess", "Browser" };
+		foreach (string window in windows)
+		{
+			Inactive(window, purchase);
+		}
+		Add("Camera", null, typeof(Camera)).layer = LayerMask.NameToLayer("GuiOnTop");
 	}
 }

@@ -42,6 +42,15 @@ public class AndroidPurchase : PurchaseBase
 		this.PurchaseState = paid ? State.Success : State.Cancel;
 	}
 
+	public override bool FindUnconsumed(string productId)
+	{
+		string receipt, transactionId;
+		bool found = GooglePlayBilling.GetPurchase(productId, out receipt, out transactionId);
+		this.Receipt = receipt;
+		this.TransactionID = transactionId;
+		return found;
+	}
+
 	public override void ConsumeProduct(string productId)
 	{
 		this.ConsumeState = State.Busy;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// UIカメラのイベントレイヤのスタック．
-/// 最後に積まれたオブジェクト（Next）だけが入力を受け付ける．
+/// 最後に積まれたオブジェクト（Next）を含むウインドウだけが入力を受け付ける．
 /// 積み降ろしのたびに全オブジェクトへ OnEventLayerChange(bool set) を送る．
 /// </summary>
 public static class GuiCameraLayerMaskManager
@@ -87,7 +87,14 @@ public static class GuiCameraLayerMaskManager
 		case Mask.DialogBoxOnly:
 			return go.transform.IsChildOf(Common.instance.transform.Find("UIRootCommon/Camera/Anchor/Popup"));
 		default:
-			return top.target != null && go.transform.IsChildOf(top.target.transform);
+			if (top.target == null) return false;
+			// 対象を含むウインドウ（SubjectiveSpawn）全体が受け付ける
+			Transform scope = top.target.transform;
+			for (Transform t = scope; t != null; t = t.parent)
+			{
+				if (t.GetComponents<SubjectiveSpawn>().Length > 0) scope = t;
+			}
+			return go.transform.IsChildOf(scope);
 		}
 	}
 

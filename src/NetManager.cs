@@ -5,7 +5,8 @@ using System.Collections.Generic;
 /// <summary>
 /// 通信の管理 (シングルトン)．要求をキューに積み，Common.Update から呼ばれる Update で先頭から 1 件ずつ
 /// 接続部 (NetworkConnector) に渡す．結果コードは接続 ID ごとに保持し，PopResultCode で取り出す．
-/// エラー時のダイアログは SetErrorDialogType で頼まれた要求だけ開き，閉じられるまで完了にしない．
+/// 失敗した要求には，SetErrorDialogType で頼まれた種類 (なければ ErrorMessage に文言のあるコードだけ OK) の
+/// エラーダイアログを開き，閉じられるまで完了にしない．呼び出し側が自分で処理するコード (文言なし) は黙って返す．
 /// メンテナンス / バージョンアップの応答では Common のモーダルを開く．
 /// </summary>
 public class NetManager
@@ -36,6 +37,7 @@ public class NetManager
 	private Dictionary<Connector.Type, NetworkConnector> connectors;
 	private NetworkConnector current;
 	private ErrorDialogBox dialog;
+	private ErrorMessage messages = new ErrorMessage();
 
 	private Dictionary<int, GameAPIResult.ResultCode> results = new Dictionary<int, GameAPIResult.ResultCode>();
 	private Dictionary<int, ErrorDialogBox.Select> selects = new Dictionary<int, ErrorDialogBox.Select>();
@@ -176,12 +178,14 @@ public class NetManager
 		results[connectID] = resultCode;
 		current = null;
 
+		// 頼まれていなければ OK のダイアログ (文言のあるコードだけ)
 		ErrorDialogBox.Type type;
+		bool asked = dialogTypes.TryGetValue(connectID, out type);
 		if (resultCode == GameAPIResult.ResultCode.MAINTENANCE) {
 			Common.instance.OpenMaintenanceModal();
 		} else if (resultCode == GameAPIResult.ResultCode.VERSION_UP) {
 			Common.instance.OpenVersionUpModal();
-		} else if (resultCode != GameAPIResult.ResultCode.SUCCESS && dialogTypes.TryGetValue(connectID, out type)) {
+		} else if (resultCode != GameAPIResult.ResultCode.SUCCESS && (asked || messages.GetMessageData(resultCode) != null)) {
 			dialog = new ErrorDialogBox();
 			dialog.Open(resultCode, type);
 			return;

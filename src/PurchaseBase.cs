@@ -21,4 +21,9 @@ public abstract class PurchaseBase
 	public abstract void RequestProductData(string[] productIds);
 	public abstract void PurchaseProduct(string productId, string payload);
 	public abstract void ConsumeProduct(string productId);
+
+	/// <summary>
+	/// 支払い済みでまだ消費していない購入があれば true．Receipt と TransactionID にその購入の値が入る
+	/// </summary>
+	public abstract bool FindUnconsumed(string productId);
 }

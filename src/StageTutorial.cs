@@ -255,8 +255,8 @@ public class StageTutorial : SingletonMonoBehaviour<StageTutorial> {
 			// end would hide the cut and post OnTutorialEnd a second time, but IsTutorial is false
 			// by then, so Begin no longer gets here.
 			cut.SetActive(false);
-			// 操作可能にする
-			LockObject.Instance.Unlock();
+			// 操作可能にする（Step 8・9 で重ねたロックもすべて外す）
+			LockObject.Instance.Unlock(true);
 			Enable = false;
 			// 終了）
 			Step++;

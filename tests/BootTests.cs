@@ -49,7 +49,7 @@ public class BootTests
 			int life = (int)System.Text.Json.Nodes.JsonNode.Parse(newUser)["Life"];
 			string output = app.Run("wait 3", "tap GameStartButton", "wait 2", "screen");
 			Assert.Equal(life - 1, app.Server.GetUser(app.SavedUuid()).Int("Life"));
-			Assert.Contains("LoadingScreen", output);
+			Assert.Contains("HUD_StageScore", output);
 		}
 	}
 }

@@ -514,7 +514,7 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
 
         //耐久力をセット
         int HP = (id & 0x0F00) >> 8;
-        (entity as IceTile).SetHP(HP);
+        (entity as BPIceTile).SetHP(HP);
 
         return entity;
     }
@@ -533,7 +533,7 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
 
         //耐久力をセット
         int HP = ((int)tileId & 0xF0) >> 8;
-        (entity as IceTile).SetHP(HP);
+        (entity as BPIceTile).SetHP(HP);
 
         return entity;
     }
@@ -628,8 +628,8 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
         if (stageEntityList.Where(e => e.Index == index).Any())
         {
             StageEntity obj = stageEntityList.Where(e => e.Index == index).First();
-            // This branch is checked first, so a BPIceTile that is also an IceTile is handled here
-            // and not in the branch below.
+            // The cult_BGPANEL511 prefab carries a BPIceTile (a Tile, not an IceTile), so BP ice is
+            // handled by the branch below.
             if (obj is IceTile)
             {
                 IceTile iceTile = obj as IceTile;

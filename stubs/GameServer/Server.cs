@@ -13,7 +13,10 @@ using System.Web;
 
 namespace GameServer
 {
-	/// <summary>One player's state. Data is the record under the client's UserData member names (lists as arrays).</summary>
+	/// <summary>
+	/// One player's state. Data is the record under the client's UserData member names (lists as arrays);
+	/// Own is what only the server keeps (total exp, payloads, bingo progress, dates of daily things ...).
+	/// </summary>
 	public class UserState
 	{
 		public string Uuid;
@@ -22,14 +25,30 @@ namespace GameServer
 		public DateTime LastPlayAt;
 		public List<int> Friends = new List<int>();
 		public JsonObject Data;
+		public JsonObject Own = new JsonObject();
 
 		public int Int(string key) { return (int)Data[key]; }
 		public string Str(string key) { return (string)Data[key]; }
+		public void Add(string key, int delta) { Data[key] = Int(key) + delta; }
+
+		/// <summary>The list Data[key], made empty when missing.</summary>
+		public JsonArray List(string key)
+		{
+			if (Data[key] == null) Data[key] = new JsonArray();
+			return (JsonArray)Data[key];
+		}
+
+		/// <summary>The server-only record Own[key], made empty when missing.</summary>
+		public JsonObject Record(string key)
+		{
+			if (Own[key] == null) Own[key] = new JsonObject();
+			return (JsonObject)Own[key];
+		}
 	}
 
 	/// <summary>
 	/// The server: master data and a new user's state come from data/ (master.json, new_user.json, enemy/*.xml);
-	/// each user's state lives in memory keyed by UUID. Requests are in Requests.cs.
+	/// each user's state lives in memory keyed by UUID. Requests are in Requests.cs, Social.cs and Events.cs.
 	/// </summary>
 	public partial class Server
 	{
@@ -42,6 +61,7 @@ namespace GameServer
 		readonly UserState passerBy;         // the helper when no other player exists
 		readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
 		readonly Dictionary<string, (int userId, DateTime limitAt)> takeoverCodes = new Dictionary<string, (int, DateTime)>();
+		readonly HashSet<string> usedOrders = new HashSet<string>();   // 課金の注文 ID (1 回だけ使える)
 		readonly Random random = new Random();
 		int lastUserId;
 		string stateFile;                    // where the users are kept between runs (null: memory only)
@@ -171,11 +191,12 @@ namespace GameServer
 			JsonArray list = new JsonArray();
 			foreach (UserState u in users.Values)
 				list.Add(new JsonObject { ["Uuid"] = u.Uuid, ["UserId"] = u.UserId, ["PushToken"] = u.PushToken, ["LastPlayAt"] = u.LastPlayAt,
-					["Friends"] = new JsonArray(u.Friends.Select(f => (JsonNode)f).ToArray()), ["Data"] = u.Data.DeepClone() });
+					["Friends"] = new JsonArray(u.Friends.Select(f => (JsonNode)f).ToArray()), ["Data"] = u.Data.DeepClone(), ["Own"] = u.Own.DeepClone() });
 			JsonObject codes = new JsonObject();
 			foreach (var c in takeoverCodes) codes[c.Key] = new JsonObject { ["UserId"] = c.Value.userId, ["LimitAt"] = c.Value.limitAt };
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
-			File.WriteAllText(stateFile, new JsonObject { ["LastUserId"] = lastUserId, ["Users"] = list, ["TakeoverCodes"] = codes }.ToJsonString());
+			File.WriteAllText(stateFile, new JsonObject { ["LastUserId"] = lastUserId, ["Users"] = list, ["TakeoverCodes"] = codes,
+				["UsedOrders"] = new JsonArray(usedOrders.Select(o => (JsonNode)o).ToArray()) }.ToJsonString());
 		}
 
 		void load()
@@ -184,9 +205,11 @@ namespace GameServer
 			lastUserId = (int)state["LastUserId"];
 			foreach (JsonObject u in (JsonArray)state["Users"])
 				users[(string)u["Uuid"]] = new UserState { Uuid = (string)u["Uuid"], UserId = (int)u["UserId"], PushToken = (string)u["PushToken"],
-					LastPlayAt = (DateTime)u["LastPlayAt"], Friends = ((JsonArray)u["Friends"]).Select(f => (int)f).ToList(), Data = (JsonObject)u["Data"].DeepClone() };
+					LastPlayAt = (DateTime)u["LastPlayAt"], Friends = ((JsonArray)u["Friends"]).Select(f => (int)f).ToList(), Data = (JsonObject)u["Data"].DeepClone(), Own = (JsonObject)(u["Own"] ?? new JsonObject()).DeepClone() };
 			foreach (var c in (JsonObject)state["TakeoverCodes"])
 				takeoverCodes[c.Key] = ((int)c.Value["UserId"], (DateTime)c.Value["LimitAt"]);
+			foreach (JsonNode o in (JsonArray)state["UsedOrders"] ?? new JsonArray())
+				usedOrders.Add((string)o);
 		}
 
 		// 送信形式: 配列は "j1".."jN" のマップにする
@@ -232,6 +255,51 @@ namespace GameServer
 		IEnumerable<JsonObject> rows(JsonObject record, string list)
 		{
 			return ((JsonArray)record[list]).Cast<JsonObject>();
+		}
+
+		static int num(NameValueCollection f, string key)
+		{
+			int v;
+			int.TryParse(f[key], out v);
+			return v;
+		}
+
+		// master.json の Server.Rules の値 (値段や報酬の数)
+		int rule(string key)
+		{
+			return (int)master["Server"]["Rules"][key];
+		}
+
+		// その時刻が [startAt, endAt] の中か
+		static bool within(JsonNode row)
+		{
+			return parseTime((string)row["startAt"]) <= Now && Now <= parseTime((string)row["endAt"]);
+		}
+
+		// 比率 (ratio) で 1 行を選ぶ
+		JsonObject draw(IEnumerable<JsonObject> lineup)
+		{
+			List<JsonObject> list = lineup.ToList();
+			int r = random.Next(list.Sum(x => (int)x["ratio"]));
+			foreach (JsonObject x in list) {
+				r -= (int)x["ratio"];
+				if (r < 0) return x;
+			}
+			return list.Last();
+		}
+
+		// そのユーザーのデータのうち keys の項目だけの答え
+		static JsonObject answer(UserState u, params string[] keys)
+		{
+			JsonObject a = new JsonObject();
+			foreach (string k in keys) a[k] = u.Data[k] == null ? null : u.Data[k].DeepClone();
+			return ok(a);
+		}
+
+		// ID の人 (通りすがりの助っ人を含む)．いなければ null
+		UserState byId(int userId)
+		{
+			return users.Values.FirstOrDefault(o => o.UserId == userId) ?? (passerBy.UserId == userId ? passerBy : null);
 		}
 	}
 }

@@ -194,9 +194,14 @@ namespace UnityEngine
 			else o.destroyed = true;
 		}
 
+		// アプリの終了中: OnDestroy からのシーン読み込み (Common.instance の作り直しなど) はしない
+		static bool clearing;
+
 		internal static void ClearAll()
 		{
-			foreach (var g in objects.ToArray()) if (!g.destroyed && g.tr.parentT == null) DestroyNow(g);
+			clearing = true;
+			try { foreach (var g in objects.ToArray()) if (!g.destroyed && g.tr.parentT == null) DestroyNow(g); }
+			finally { clearing = false; }
 			objects.Clear();
 			destroyQueue.Clear();
 			timedDestroy.Clear();
@@ -297,6 +302,7 @@ namespace UnityEngine
 		internal static void Build(string name)
 		{
 			CheckScene(name);
+			if (clearing) return;
 			deferDepth++;
 			try { scenes[name](); }
 			finally { deferDepth--; }

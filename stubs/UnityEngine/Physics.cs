@@ -270,7 +270,7 @@ namespace UnityEngine
 			var now = new HashSet<(Component, Component)>();
 			Pairs(Colliders().Select(c => ((Component)c, c.Shape(), c.isTrigger || c.attachedRigidbody != null)).ToArray(), false, now);
 			Pairs(Engine.objects.ToArray().Where(g => g.Live).SelectMany(g => g.comps.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed)
-				.Select(c => ((Component)c, c.Shape(), c.isTrigger || c.GetComponent<Rigidbody2D>() != null)).ToArray(), true, now);
+				.Select(c => ((Component)c, c.Shape(), c.isTrigger || c.go.GetComponents<Rigidbody2D>().Length > 0)).ToArray(), true, now);
 			foreach (var p in touching.Where(p => !now.Contains(p)).ToArray())
 				if (p.Item1 && p.Item2 && p.Item1.go.Live && p.Item2.go.Live) Notify(p, "Exit");
 			foreach (var p in now) Notify(p, touching.Contains(p) ? "Stay" : "Enter");

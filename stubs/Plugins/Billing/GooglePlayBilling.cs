@@ -8,7 +8,8 @@ public static class GooglePlayBilling
 {
 	public static bool Paid;
 
-	private static HashSet<string> owned = new HashSet<string>();
+	// paid and not yet consumed: product id -> { receipt, order id }
+	private static Dictionary<string, string[]> owned = new Dictionary<string, string[]>();
 
 	/// <summary>
 	/// True when paid: the receipt and the order id of the purchase come back.
@@ -18,13 +19,26 @@ public static class GooglePlayBilling
 	{
 		receipt = null;
 		transactionId = null;
-		if (!Paid || owned.Contains(productId)) return false;
-		owned.Add(productId);
+		if (!Paid || owned.ContainsKey(productId)) return false;
 		transactionId = "GPA." + Guid.NewGuid().ToString("N");
 		receipt = MiniJSON.Json.Serialize(new Dictionary<string, object> {
 			{ "orderId", transactionId }, { "productId", productId }, { "developerPayload", payload }
 		});
+		owned[productId] = new string[] { receipt, transactionId };
 		return true;
+	}
+
+	/// <summary>
+	/// The store's list of owned purchases: true when the item was paid and not yet consumed,
+	/// with its receipt and order id.
+	/// </summary>
+	public static bool GetPurchase(string productId, out string receipt, out string transactionId)
+	{
+		string[] p;
+		bool found = owned.TryGetValue(productId, out p);
+		receipt = found ? p[0] : null;
+		transactionId = found ? p[1] : null;
+		return found;
 	}
 
 	public static bool Consume(string productId)
