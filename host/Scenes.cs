@@ -6,7 +6,7 @@ using UnityEngine;
 /// sprite-sheet list. Children that the code only looks up come from the engine stand-in's
 /// placeholder rule.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
@@ -23,7 +23,16 @@ public static class Scenes
 
 		StagePrefabs();
 		StageSpriteSheets();
+
+		// 他のシーン（各ファイル）
+		RegisterMyPage();
+		RegisterStageSelect();
+		RegisterGacha();
 	}
+
+	static partial void RegisterMyPage();
+	static partial void RegisterStageSelect();
+	static partial void RegisterGacha();
 
 	static GameObject Add(string name, Transform parent, params System.Type[] components)
 	{
@@ -268,7 +277,13 @@ public static class Scenes
 		Inactive("black", pause);
 		Inactive("SCN_AreYouJibaku", pause);
 		Inactive("SCN_Giveup", pause);
-		// ステータス（ハート・クリスタル・ゴールド）と購入の窓（閉じている）
+		StatusBar(ui);
+		Add("Camera", null, typeof(Camera)).layer = LayerMask.NameToLayer("GuiOnTop");
+	}
+
+	// ステータス（ハート・クリスタル・ゴールド）と購入の窓（閉じている）: MyPage, StageSelect, Game, Gacha ほか
+	static void StatusBar(Transform ui)
+	{
 		Transform status = Add("SCN_StatusNGUI", ui, typeof(StatusControllerNGUI)).transform;
 		// 数字が数え上がるラベル（NumberCounter を探されるので、プレースホルダでない本物）
 		Transform upper = Add("SCN_StatusL1", status).transform;
@@ -282,6 +297,5 @@ public static class Scenes
 		{
 			Inactive(window, purchase);
 		}
-		Add("Camera", null, typeof(Camera)).layer = LayerMask.NameToLayer("GuiOnTop");
 	}
 }
