@@ -17,7 +17,8 @@ public class GameHost : IDisposable
 	/// keepServerState: the server stand-in keeps its users in a file beside the PlayerPrefs file,
 	/// so that the account saved on this "phone" is still known at the next start.
 	/// </summary>
-	public GameHost(string playerPrefsFile = null, bool keepServerState = false)
+	/// prepare: runs on the server stand-in before the first scene (e.g. a test sets the new user's state).
+	public GameHost(string playerPrefsFile = null, bool keepServerState = false, Action<GameServer.Server> prepare = null)
 	{
 		EngineHost.Reset();
 		if (playerPrefsFile != null) EngineHost.PlayerPrefsFile = playerPrefsFile;
@@ -27,6 +28,7 @@ public class GameHost : IDisposable
 			string stateFile = keepServerState ? Path.Combine(Path.GetDirectoryName(Path.GetFullPath(EngineHost.PlayerPrefsFile)), "server-state.json") : null;
 			Server = GameServer.Server.Start(null, 0, stateFile);
 			EngineHost.GameServer = Server.Url;
+			if (prepare != null) prepare(Server);
 		}
 		Scenes.Register();
 		EngineHost.LoadFirstScene("Title");

@@ -196,7 +196,7 @@ namespace GameServer
 			string uuid = f["uuid"] ?? "";
 			if (uuid == "" || users.ContainsKey(uuid)) return fail(Code.DATA_GET);
 			string now = Now.ToString(TimeFormat);
-			u = new UserState { Uuid = uuid, UserId = ++lastUserId, LastPlayAt = Now, Data = (JsonObject)newUser.DeepClone() };
+			u = new UserState { Uuid = uuid, UserId = ++lastUserId, LastPlayAt = Now, Data = (JsonObject)NewUser.DeepClone() };
 			u.Data["UserID"] = u.UserId.ToString();
 			if (!string.IsNullOrEmpty(f["name"])) u.Data["Name"] = f["name"];
 			u.Data["LifeRecoverAt"] = now;

@@ -57,7 +57,8 @@ namespace GameServer
 		readonly HttpListener listener = new HttpListener();
 		readonly JsonObject master;          // master.json (its "Server" part is never sent)
 		readonly JsonObject masterAnswer;    // GetServerMasterData's answer
-		readonly JsonObject newUser;
+		/// <summary>A new user's state (data/new_user.json); a test may change it before the app creates its account.</summary>
+		public readonly JsonObject NewUser;
 		readonly UserState passerBy;         // the helper when no other player exists
 		readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
 		readonly Dictionary<string, (int userId, DateTime limitAt)> takeoverCodes = new Dictionary<string, (int, DateTime)>();
@@ -74,7 +75,7 @@ namespace GameServer
 		Server(string dataDir)
 		{
 			master = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "master.json")));
-			newUser = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "new_user.json")));
+			NewUser = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "new_user.json")));
 			masterAnswer = (JsonObject)master.DeepClone();
 			masterAnswer.Remove("Server");
 			JsonObject tables = new JsonObject();
