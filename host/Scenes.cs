@@ -69,6 +69,8 @@ public static partial class Scenes
 		root.GetComponent<UIRoot>().manualHeight = 1136;
 		GameObject cam = Add("Camera", root.transform, typeof(Camera), typeof(UICamera));
 		cam.layer = LayerMask.NameToLayer("GUI");
+		// UI のカメラは自分のレイヤだけを写す (FindCameraForLayer が地図のカメラを取り違えない)
+		cam.GetComponent<Camera>().cullingMask = 1 << cam.layer;
 		return cam.transform;
 	}
 
@@ -78,8 +80,12 @@ public static partial class Scenes
 		Transform cam = UIRoot("UIRootCommon", common.transform);
 		Inactive("Anchor/Panel/LoadingScreen", cam, typeof(LoadingScreen));
 		Add("WebViewManager", cam.Find("Anchor"), typeof(WebViewController));
-		Inactive("Anchor/Modal/Maintenance", cam);
-		Inactive("Anchor/Modal/AppUpdate", cam);
+		// メンテナンス：公式サイトへ ／ アップデート：ストアへ
+		Common commonScript = common.GetComponent<Common>();
+		Transform maintenance = Inactive("Anchor/Modal/Maintenance", cam).transform;
+		Add("Button_OfficialSite", maintenance, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(commonScript, "ToOfficialSite"));
+		Transform appUpdate = Inactive("Anchor/Modal/AppUpdate", cam).transform;
+		Add("Button_Download", appUpdate, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(commonScript, "ToDL"));
 		Inactive("Anchor/Modal/AppUpdating", cam);
 
 		Add("FPS", null, typeof(FPS), typeof(UILabel));
@@ -155,11 +161,16 @@ public static partial class Scenes
 		Prefab("Effects/cult_EFFFEVER001", null, typeof(EffectFever));
 		Prefab("Prefabs/Stage/UI/POP_wave", null, typeof(WaveDisp));
 		Prefab("Prefabs/Stage/UI/SCNLH_ScorePopup", null, typeof(ScorePopup), typeof(TextMesh), typeof(MeshRenderer));
+		// 吹き出しの帯（ラストハッピーでは描き順を上げる）
+		Resources.Load<GameObject>("Prefabs/Stage/UI/SCNLH_ScorePopup").transform.Find("eff").gameObject.AddComponent<MeshRenderer>();
 		Prefab("Prefabs/Stage/UI/POP_combo", null, typeof(ComboDisp));
 		Prefab("Prefabs/Stage/UI/FailureMessage", null, typeof(FailureMessage));
 		Prefab("Prefabs/Stage/UI/ContinueModal", null, typeof(ContinueModal));
 		// 結果の後の窓で最初は閉じている部分
 		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Assistant", "Apply", "Done");
+		// 落ちた BP の札：「+1」（2 枚のラッシュでは「+2」に書き換えて Label_Rush を出す）
+		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Result_Drop", "Label_Rush");
+		Resources.Load<GameObject>("Prefabs/Stage/UI/Result_Drop").transform.Find("Label_PlusOne").gameObject.AddComponent<UILabel>().text = "+1";
 	}
 
 	// プレハブの中身：タグ、コライダの大きさ、Rigidbody（重力なし）
@@ -235,10 +246,11 @@ public static partial class Scenes
 		ItemManager items = itemManager.AddComponent<ItemManager>();
 		items.sprites = Sprites("Sprites/Stage/UI/ItemMessage", 5);
 		items.numberSprites = Sprites("Sprites/Stage/UI/TimeStopNumber", 10);
-		// アイテムのボタン（盤面の下、OnMouseUp で選ぶ）
+		// アイテムのボタン（盤面の下、OnMouseUp で選ぶ）：時間停止、けしけし、化け狸
 		for (int i = 1; i <= 3; i++)
 		{
 			GameObject item = SpriteObject("HUD_item0" + i, null, typeof(Item), typeof(BoxCollider));
+			item.GetComponent<Item>().Id = Item.ItemId.Id_TimeStop + (i - 1);
 			item.transform.position = new Vector3(-0.6f + 0.6f * (i - 1), -1.97f, -1);
 			item.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.05f, 1);
 		}
@@ -249,7 +261,15 @@ public static partial class Scenes
 		Add("StageFever", null, typeof(FeverDisp));
 		Add("ElapsedTime", null, typeof(ElapsedTime), typeof(UILabel));
 		Add("HUD_dropitem", null, typeof(DropItemPockets));
-		Add("HUD_hold", null, typeof(HUD_Hold));
+		// ホールドの枠（アイテム 301 / 302 を持つと出る）：盤面のタップと同じ 2D コライダで当てる
+		Transform hold = Add("HUD_hold", null, typeof(HUD_Hold)).transform;
+		float[] holdXs = { -0.64f, -0.356f };
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject frame = SpriteObject("cult_HUDHOLD00" + (i + 1) + "A", hold, typeof(BoxCollider2D));
+			frame.transform.position = new Vector3(holdXs[i], -0.18f, -2);
+			frame.GetComponent<BoxCollider2D>().size = new Vector2(0.25f, 0.25f);
+		}
 		Add("HUD_tensiongauge", null, typeof(TensionGauge));
 		Transform hud = Add("HUDRoot", null, typeof(HUD_Root)).transform;
 		Add("HUD_ClearCondition", hud, typeof(HUD_ClearConditon));
@@ -269,14 +289,23 @@ public static partial class Scenes
 		Transform ui = UIRoot("UI Root (2D)", null);
 		Add("SCN_Result", ui, typeof(UIPanel), typeof(ResultInfo));
 		Add("SCN_LastHappy", ui, typeof(UIPanel), typeof(LastHappyInfo));
-		Add("SCN_Splash", ui, typeof(UIPanel), typeof(StageSplash));
+		GameObject splash = Add("SCN_Splash", ui, typeof(UIPanel), typeof(StageSplash));
+		GameObject startButton = Add("StartButton", splash.transform, typeof(UIButton), typeof(BoxCollider));
+		startButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(splash.GetComponent<StageSplash>(), "OnPressStartButton"));
 		// ポーズメニュー：ボタンだけ出ていて、メニューと確認は閉じている
-		Transform pause = Add("PauseMenu", ui, typeof(PauseMenu)).transform;
-		Add("button01", pause, typeof(UI2DSprite), typeof(UIButton), typeof(BoxCollider));
-		Inactive("menubase", pause);
+		// メニューと確認（自爆・あきらめる）は一つの窓：メニューが入力を取っている間も確認のボタンが効く
+		Transform pause = Add("PauseMenu", ui, typeof(PauseMenu), typeof(SubjectiveSpawn)).transform;
+		PauseMenu pauseMenu = pause.GetComponent<PauseMenu>();
+		Add("button01", pause, typeof(UI2DSprite), typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(pauseMenu, "MainButton"));
+		Transform menu = Inactive("menubase", pause).transform;
+		Add("ButtonExplode", menu, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(pauseMenu, "Explode"));
+		Add("ButtonExit", menu, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(pauseMenu, "Giveup"));
 		Inactive("black", pause);
-		Inactive("SCN_AreYouJibaku", pause);
-		Inactive("SCN_Giveup", pause);
+		// 確認の「いいえ」は開いたボタンをもう一度押すのと同じ（メニューに戻る）
+		Transform jibaku = Inactive("SCN_AreYouJibaku", pause, typeof(ExplodeConfirm)).transform;
+		Add("Button_No", jibaku, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(pauseMenu, "Explode"));
+		Transform giveup = Inactive("SCN_Giveup", pause).transform;
+		Add("Button_No", giveup, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(pauseMenu, "Giveup"));
 		StatusBar(ui);
 		Add("Camera", null, typeof(Camera)).layer = LayerMask.NameToLayer("GuiOnTop");
 	}

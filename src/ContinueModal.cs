@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// ゲームオーバー後のコンティニュー確認ダイアログです（StageScene が GameOver から 2.5 秒後に出す）。
-/// はい：クリスタルを払って続ける（StageScene_Game.GameRestart(true)）。はじめての一回は無料。
+/// はい：クリスタルを払って（GameAPI.ContinueStage）続ける（StageScene_Game.GameRestart(true)）。はじめての一回は無料。
 /// いいえ：ステージを最初からやり直す（GameRestart(false) の後、StageScene が Cleanup で組み直す）。
 /// 閉じると自分を消すので、次のゲームオーバーでまた作られる。
 /// </summary>
@@ -58,8 +58,20 @@ public class ContinueModal : WindowCluster
 			return;
 		}
 		SoundManager.Instance.PlaySE_YES();
-		Common.userData.Crystal -= price;
-		Common.userData.ContinueCount++;
+		StartCoroutine(coContinue());
+	}
+
+	// サーバーでクリスタルを払う（Crystal と ContinueCount が入る）。足りなければエラーの窓の後でクリスタルを買う画面へ
+	private IEnumerator coContinue()
+	{
+		int id = Common.instance.gameAPI.ContinueStage(Common.gameConfig.StageId);
+		while (Common.instance.gameAPI.IsLoading) {
+			yield return 0;
+		}
+		if (Common.instance.gameAPI.PopResultCode(id) != GameAPIResult.ResultCode.SUCCESS) {
+			FindObjectOfType<StatusControllerNGUI>().EnterCrystalPurchase();
+			yield break;
+		}
 		close(true);
 	}
 

@@ -239,6 +239,13 @@ public class GameAPI : GameAPIResult
 		return post("UseItem", null, "itemId", itemId);
 	}
 
+	// ゲームオーバーからのコンティニュー．クリスタルはサーバーが払う (はじめての一回はただ)．Crystal / ContinueCount が入る．
+	// 足りなければ LACK_CRISTE_FOR_CHANGE_MONSTER_IN_GAME
+	public int ContinueStage(int stageId)
+	{
+		return post("ContinueStage", null, "stageId", stageId);
+	}
+
 	// FriendStageList (自分を含む，スコアの高い順) と UserFriendList が入る
 	public int GetFriendRanking(int stageId)
 	{
@@ -396,7 +403,7 @@ public class GameAPI : GameAPIResult
 		return post("GetAllHeart", null);
 	}
 
-	// UserFriendList (isSend: もうお願いした) が入る
+	// UserFriendList (isSend: 今日まだお願いできる) が入る
 	public int GetHelpLifeFriendList()
 	{
 		return post("GetHelpLifeFriendList", null);

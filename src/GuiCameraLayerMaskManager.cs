@@ -32,6 +32,7 @@ public static class GuiCameraLayerMaskManager
 	{
 		get
 		{
+			prune();
 			return stack.Count > 0 ? stack[stack.Count - 1].target : null;
 		}
 	}
@@ -78,6 +79,7 @@ public static class GuiCameraLayerMaskManager
 	/// </summary>
 	public static bool Accepts(GameObject go)
 	{
+		prune();
 		if (stack.Count <= 0) return true;
 		Entry top = stack[stack.Count - 1];
 		switch (top.mask)
@@ -96,6 +98,13 @@ public static class GuiCameraLayerMaskManager
 			}
 			return go.transform.IsChildOf(scope);
 		}
+	}
+
+	// 壊れた（シーンとともに消えた）ウインドウの積みは何も抑えない
+	// （閉じる途中で次のシーンへ移ったウインドウが None の積みを残す: Bingo を閉じてイベントのマップへ戻る時など）
+	private static void prune()
+	{
+		stack.RemoveAll(e => e.target == null);
 	}
 
 	private static void notify(bool set)

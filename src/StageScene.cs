@@ -799,6 +799,17 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 							prisoner.transform.localPosition = new Vector3(xs[ix], ys[iy]+-0.18f, -2.0f);
 							prisoner.Index = index;
 							(stageEntity as PrisonTile).SetPrisoner(prisoner);
+						} else if( Cult.TileUtility.IsBPIce(stTypeId) ) {
+							// 表の BP 氷はレベル 1 の BP を閉じ込めている（割れるとそのマスに出る。BP なしでは割れたときに落ちていた）
+							stageEntity = SingletonMonoBehaviour<TileManager>.Instance.CreateTileFromId(stTypeId);
+							StageEntity frozen = ObjectPool.InstantiateResourcesComponent<StageEntity>("Prefabs/Stage/BP");
+							frozen.Kind = StageEntity.Kinds.BP;
+							frozen.SetSprite( GetBPSprite( frozen.Kind, 0 ) );
+							frozen.IsEmpty = false;
+							frozen.Lv = 1;
+							frozen.Index = index;
+							frozen.transform.localPosition = new Vector3(xs[ix], ys[iy]+-0.18f, -0.9f);	// 氷（-1.0）の奥
+							(stageEntity as BPIceTile).SetFreezeBP(frozen);
 						} else {
 							stageEntity = SingletonMonoBehaviour<TileManager>.Instance.CreateTileFromId(stTypeId);
 						}

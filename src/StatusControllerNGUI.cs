@@ -1684,10 +1684,13 @@ public class StatusControllerNGUI : WindowCluster {
         message.text = string.Format(Localization.Get("ItemPurchaseSuccess"), ds.name, quantity);
         itemSuccess.Show();
 
-        // ds is read earlier in this method, so this check never finds it null here.
+        // ds is read earlier in this method, so this check never finds it null here. The label of
+        // the currency paid counts down.
         if (ds != null) {
             if (ds.payType == (int)MasterDataDefineLabel.ShopPayTypeType.GOLD) {
                 UpdateGoldWithEffect();
+            } else if (ds.payType == (int)MasterDataDefineLabel.ShopPayTypeType.FRIEND_POINT) {
+                UpdateFriendPointWithEffect();
             } else {
                 UpdateCrystalWithEffect();
             }

@@ -159,7 +159,7 @@ public class GameAPITests
 	{
 		using (GameHost host = new GameHost(NewPrefs())) {
 			host.Wait(3);
-			Assert.Equal(Ok, Call(host, a => a.ClearStage(1, 10, 0, null, null)));
+			Assert.Equal(Ok, Call(host, a => a.ClearStage(2, 10, 0, null, null)));
 			Assert.Equal(2017, Common.userData.UserStageDropBpList.Single().bpSetId);
 			UserBp fetched = null;
 			Assert.Equal(Ok, Call(host, a => a.GetUserBp(2017, true, bp => fetched = bp)));
@@ -279,10 +279,10 @@ public class GameAPITests
 			Assert.Equal(Ok, Call(host, a => a.ApplyFriend(2)));
 			Other(host, friend, "ApproveFriend", "userId", Common.userData.UserID);
 			Assert.Equal(Ok, Call(host, a => a.GetHelpUnlockFriendList()));
-			Assert.False(Common.userData.UserFriendList.Single().isSend);
+			Assert.True(Common.userData.UserFriendList.Single().isSend);
 			Assert.Equal(Ok, Call(host, a => a.SendHelpUnlock("2", 1)));
 			Assert.Equal(Ok, Call(host, a => a.GetHelpUnlockFriendList()));
-			Assert.True(Common.userData.UserFriendList.Single().isSend);
+			Assert.False(Common.userData.UserFriendList.Single().isSend);
 			JsonNode ask = Other(host, friend, "GetAllUserReceiveBox")["UserReceiveBoxList"]["j1"];
 			Assert.Equal(6, (int)ask["incentiveType"]);
 			Other(host, friend, "SendUnlock", "userId", Common.userData.UserID, "receiveBoxId", ask["receiveBoxId"].ToString());

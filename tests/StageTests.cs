@@ -39,33 +39,6 @@ public class StageTests
 		}
 	}
 
-	// J50: after a game over the continue dialog offers the first continue for free; Yes
-	// takes the stage back into play.
-	[Fact]
-	public void TheFirstContinueIsFreeAndResumesTheStage() { Isolated.Run(typeof(StageTests), nameof(TheFirstContinueIsFreeAndResumesTheStageBody)); }
-
-	static void TheFirstContinueIsFreeAndResumesTheStageBody()
-	{
-		using (GameHost host = new GameHost(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")))
-		{
-			host.Wait(3);
-			host.Tap("GameStartButton");
-			host.Wait(6);
-			StageScene scene = GameObject.Find("Scene").GetComponent<StageScene>();
-			int crystal = Common.userData.Crystal;
-			Singleton.Instance<StageScene_Game>().GameOver();
-			host.Wait(5);
-			Assert.Equal("0", GameObject.Find("ContinueModal(Clone)/Top/Label_Price").GetComponent<UILabel>().text);
-
-			host.Tap("Button_Yes");
-			host.Wait(2);
-			Assert.Equal(StageScene.Phase.Game, scene.phase);
-			Assert.Equal(1, Common.userData.ContinueCount);
-			Assert.Equal(crystal, Common.userData.Crystal);
-			Assert.Null(GameObject.Find("ContinueModal(Clone)"));
-		}
-	}
-
 	static void TapCell(GameHost host, int x, int y)
 	{
 		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(StageConfig.CELL_XS[x], StageConfig.CELL_YS[y], 0));

@@ -274,8 +274,8 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
         entity.Lv = 0;
         entity.Kind = StageEntity.Kinds.IceTile;
 
-        //耐久力をセット
-        int HP = ((int)tileId & 0xF0) >> 8;
+        //耐久力をセット（Tile.Ids は Ice1 = 0x121, Ice2 = 0x131, Ice3 = 0x141：2 桁目 - 1 が耐久。>> 8 では常に 0 だった）
+        int HP = (((int)tileId & 0xF0) >> 4) - 1;
         (entity as IceTile).SetHP(HP);
 
         return entity;
@@ -504,8 +504,7 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
     /// <returns>宝箱ばりに氷結BP</returns>
     public StageEntity CreateBPIceTile(int id)
     {
-        // The HP is taken from the third hex digit in the same way as ice. Example: id 0x5200
-        // gives 2.
+        // 0x50xx の表の ID には耐久の桁がない（3 桁目は 0）：冷凍庫で凍ったときと同じく 1 から（LevelUp で増える）
         var prefabName = "Prefabs/Stage/BGParts/cult_BGPANEL511";
         var entity = ObjectPool.InstantiateResourcesComponent<StageEntity>(prefabName, false);
         entity.IsEmpty = false;
@@ -513,7 +512,7 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
         entity.Kind = StageEntity.Kinds.BPIceTile;
 
         //耐久力をセット
-        int HP = (id & 0x0F00) >> 8;
+        int HP = 1;
         (entity as BPIceTile).SetHP(HP);
 
         return entity;
@@ -531,8 +530,8 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
         entity.Lv = 0;
         entity.Kind = StageEntity.Kinds.BPIceTile;
 
-        //耐久力をセット
-        int HP = ((int)tileId & 0xF0) >> 8;
+        //耐久力をセット（氷と同じく 2 桁目 - 1。>> 8 では常に 0 だった）
+        int HP = (((int)tileId & 0xF0) >> 4) - 1;
         (entity as BPIceTile).SetHP(HP);
 
         return entity;

@@ -13,6 +13,8 @@ namespace GameServer
 	public enum Code
 	{
 		SUCCESS = 0,
+		MAINTENANCE = 10,
+		VERSION_UP = 11,
 		DATA_GET = 13,
 		DATA_READ = 100,
 		DATA_END_BONUS_COMPLETE = 101,
@@ -35,6 +37,7 @@ namespace GameServer
 		INVITATION_INVAID = 153,
 		INVITATION_INVAID_2 = 154,
 		LACK_HEART = 158,
+		LACK_CRISTE_FOR_CHANGE_MONSTER_IN_GAME = 159,
 		ALREADY_LV_MAX = 167,
 		LACK_GOLDE_FOR_UPGRADE = 168,
 		ALREADY_LIFE_LIMIT = 169,
@@ -103,6 +106,14 @@ namespace GameServer
 					if (item == null || (int)item["num"] <= 0) return fail(Code.LACK_ITEM);
 					item["num"] = (int)item["num"] - 1;
 					return answer(u, "UserItemList");
+				},
+				["ContinueStage"] = (f, u) => {
+					// はじめての一回はただ (ContinueTutorial の吹き出し)，二回目からは ContinueCrystal
+					int price = u.Int("ContinueCount") == 0 ? 0 : rule("ContinueCrystal");
+					if (u.Int("Crystal") < price) return fail(Code.LACK_CRISTE_FOR_CHANGE_MONSTER_IN_GAME);
+					u.Add("Crystal", -price);
+					u.Add("ContinueCount", 1);
+					return answer(u, "Crystal", "ContinueCount");
 				},
 				["GetFriendRanking"] = friendRanking,
 				["GetReleaseEventData"] = (f, u) => {
@@ -262,8 +273,19 @@ namespace GameServer
 			return new JsonObject {
 				["friendId"] = o.UserId, ["name"] = o.Str("Name"), ["level"] = o.Int("Level"),
 				["lastStage"] = o.Int("LatestStage"), ["bpSetId"] = (int)leader(o)["bpSetId"],
-				["isSend"] = false, ["lastPlayAt"] = o.LastPlayAt.ToString(TimeFormat),
+				["isSend"] = false, ["lastPlayAt"] = o.LastPlayAt.ToString(TimeFormat), ["lastEventStage"] = lastEventStages(o),
 			};
+		}
+
+		// イベントごと ([eventId]，0 番はイベント 0) の最後にクリアしたステージ (なければ 0): イベントのマップの友達
+		JsonArray lastEventStages(UserState o)
+		{
+			JsonArray a = new JsonArray();
+			for (int e = 0; e <= rows(master, "EventList").Max(x => (int)x["eventId"]); e++) {
+				// 通りすがり (helper) にはイベントの記録がない
+				a.Add(((o.Data["UserEventStageList"] as JsonArray) ?? new JsonArray()).Select(s => (int)s["stageId"]).Where(id => (int)row("EventStageList", "id", id)["eventId"] == e).DefaultIfEmpty(0).Max());
+			}
+			return a;
 		}
 
 		JsonObject leader(UserState u)
@@ -388,9 +410,10 @@ namespace GameServer
 			JsonObject leaderBp = leader(h);
 			JsonObject a = answer(u, "Life", "ExtraLife", "LifeRecoverAt");
 			a["eventFlag"] = kind == "Event";
+			// isFriendApply: 申請できる (まだフレンドでなく，申請中でもない) なら結果で友達申請を勧める (PassbyAssistant)
 			a["UserHelp"] = new JsonObject {
 				["userId"] = h.UserId, ["bpSetId"] = (int)leaderBp["bpSetId"], ["lastStageId"] = h.Int("LatestStage"),
-				["level"] = h.Int("Level"), ["name"] = h.Str("Name"), ["isFriendApply"] = u.Friends.Contains(h.UserId),
+				["level"] = h.Int("Level"), ["name"] = h.Str("Name"), ["isFriendApply"] = !u.Friends.Contains(h.UserId) && !requestsFrom(h, u.UserId, Mail.FRIEND_REQUEST).Any(),
 				["leaderBp"] = bpRecord(h, leaderBp),
 			};
 			return a;
@@ -443,7 +466,8 @@ namespace GameServer
 			u.Data["UserStageDropBpList"] = drops;
 			string latest = kind == "Event" ? "LatestEventStage" : "LatestStage";
 			if (kind != "Hard" && stageId > u.Int(latest)) u.Data[latest] = stageId;
-			if (kind == "" && stageId <= 2) u.Data["TutorialId"] = Math.Max(u.Int("TutorialId"), stageId == 0 ? 2 : 5);
+			// チュートリアルのステージ 0 / 1 / 2 を終えたら 2 / 4 / 5 (タイトルからは 2 でステージ 1，4 でステージ 2 へ戻る)
+			if (kind == "" && stageId <= 2) u.Data["TutorialId"] = Math.Max(u.Int("TutorialId"), new[] { 2, 4, 5 }[stageId]);
 			JsonObject a = answer(u, "Gold", "Crystal", "Level", "CurrentExp", "Life", "LifeRecoverAt", "UserStageDropBpList");
 			a["UserStage"] = us.DeepClone();
 			a["grownBps"] = grown;
@@ -654,6 +678,12 @@ namespace GameServer
 			if (have + got > 999) return fail(Code.SHOP_MAX_ITEM);
 			u.Add(money[payType], -total);
 			grant(u, 4, (int)shop["itemId"], got);
+			// 303 (ハートの器): ハートの上限がその param になり，満タンになる
+			if ((int)shop["itemId"] == 303) {
+				int max = (int)row("ItemList", "itemId", 303)["param"];
+				u.Data["LifeMax"] = max;
+				u.Data["Life"] = max;
+			}
 			return answer(u, "Crystal", "Gold", "FriendPoint", "UserItemList");
 		}
 

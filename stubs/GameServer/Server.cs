@@ -1,4 +1,4 @@
-// Stand-in for the game server: an HttpListener on 127.0.0.1 that takes GameAPI's POSTs at /i.php and answers JSON.
+// Stand-in for the game server: an HttpListener on 127.0.0.1 that takes GameAPI's POSTs at /i.php and answers JSON; a GET (an image or asset bundle of the resource hosts) gets an empty file.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -63,11 +63,17 @@ namespace GameServer
 		readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
 		readonly Dictionary<string, (int userId, DateTime limitAt)> takeoverCodes = new Dictionary<string, (int, DateTime)>();
 		readonly HashSet<string> usedOrders = new HashSet<string>();   // 課金の注文 ID (1 回だけ使える)
-		readonly Random random = new Random();
+		/// <summary>Draws (gacha, roulettes, helpers ...); a test may seed it.</summary>
+		public Random random = new Random();
 		int lastUserId;
 		string stateFile;                    // where the users are kept between runs (null: memory only)
 
 		public string Url { get; private set; }
+
+		/// <summary>The operator's switches (kept in the state file too): while Maintenance is set every request answers
+		/// MAINTENANCE; an app older than MinAppVersion (the "version" it sends, e.g. 201) gets VERSION_UP.</summary>
+		public bool Maintenance;
+		public int MinAppVersion;
 
 		/// <summary>Server time: Japan time.</summary>
 		static DateTime Now { get { return DateTime.UtcNow.AddHours(9); } }
@@ -146,7 +152,9 @@ namespace GameServer
 				}
 				string body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
 				string answer = "";
-				if (c.Request.HttpMethod != "POST" || c.Request.Url.AbsolutePath != "/i.php") {
+				if (c.Request.HttpMethod == "GET") {
+					// 画像やアセットバンドルの置き場 (res.*.example): 中身の無いファイル
+				} else if (c.Request.HttpMethod != "POST" || c.Request.Url.AbsolutePath != "/i.php") {
 					c.Response.StatusCode = 404;
 				} else {
 					try {
@@ -173,7 +181,12 @@ namespace GameServer
 			users.TryGetValue(form["uuid"] ?? "", out user);
 			Func<NameValueCollection, UserState, JsonObject> request;
 			JsonObject answer;
-			if (!requests.TryGetValue(api, out request) || (user == null && !withoutUser.Contains(api))) {
+			int version;
+			if (Maintenance) {
+				answer = fail(Code.MAINTENANCE);
+			} else if (int.TryParse(form["version"], out version) && version < MinAppVersion) {
+				answer = fail(Code.VERSION_UP);
+			} else if (!requests.TryGetValue(api, out request) || (user == null && !withoutUser.Contains(api))) {
 				answer = fail(Code.DATA_GET);
 			} else {
 				if (user != null) {
@@ -197,7 +210,7 @@ namespace GameServer
 			foreach (var c in takeoverCodes) codes[c.Key] = new JsonObject { ["UserId"] = c.Value.userId, ["LimitAt"] = c.Value.limitAt };
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
 			File.WriteAllText(stateFile, new JsonObject { ["LastUserId"] = lastUserId, ["Users"] = list, ["TakeoverCodes"] = codes,
-				["UsedOrders"] = new JsonArray(usedOrders.Select(o => (JsonNode)o).ToArray()) }.ToJsonString());
+				["UsedOrders"] = new JsonArray(usedOrders.Select(o => (JsonNode)o).ToArray()), ["Maintenance"] = Maintenance, ["MinAppVersion"] = MinAppVersion }.ToJsonString());
 		}
 
 		void load()
@@ -211,6 +224,8 @@ namespace GameServer
 				takeoverCodes[c.Key] = ((int)c.Value["UserId"], (DateTime)c.Value["LimitAt"]);
 			foreach (JsonNode o in (JsonArray)state["UsedOrders"] ?? new JsonArray())
 				usedOrders.Add((string)o);
+			Maintenance = (bool?)state["Maintenance"] ?? false;
+			MinAppVersion = (int?)state["MinAppVersion"] ?? 0;
 		}
 
 		// 送信形式: 配列は "j1".."jN" のマップにする

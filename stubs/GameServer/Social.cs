@@ -31,7 +31,8 @@ namespace GameServer
 				JsonObject m = mailOf(u, num(f, "receiveBoxId"));
 				if (m == null) return fail(Code.DATA_READ);
 				u.List("UserReceiveBoxList").Remove(m);
-				return mailAnswer(u);
+				// 一覧は返さない: 端末は自分の一覧から消して描き直す (MailBox.delete)
+				return ok();
 			};
 			t["GetAllHeart"] = (f, u) => {
 				if (u.Int("Life") >= u.Int("LifeMax")) return fail(Code.ALREADY_LIFE_LIMIT);
@@ -211,12 +212,12 @@ namespace GameServer
 			}
 		}
 
-		// 友達と，今日もうお願いしたか (isSend)
+		// 友達と，今日まだお願いできるか (isSend: StatusControllerNGUI は isSend の友達だけを選ばせる)
 		JsonArray helpList(UserState u, string askedKey)
 		{
 			JsonObject asked = u.Record(askedKey);
 			JsonArray list = friendList(u);
-			foreach (JsonObject fr in list.Cast<JsonObject>()) fr["isSend"] = (string)asked[fr["friendId"].ToString()] == today();
+			foreach (JsonObject fr in list.Cast<JsonObject>()) fr["isSend"] = (string)asked[fr["friendId"].ToString()] != today();
 			return list;
 		}
 

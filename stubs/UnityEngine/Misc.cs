@@ -1,4 +1,4 @@
-// Stand-in for Unity's inert parts that keep state: renderers, text mesh, audio, animation, particles, Android Java bridge, Handheld, Random.
+// Stand-in for Unity's inert parts that keep state: renderers, text mesh, audio, animation, particles, Android Java bridge (the push plugin hands back a device token), Handheld, Random.
 using System;
 using System.Collections.Generic;
 
@@ -172,7 +172,14 @@ namespace UnityEngine
 			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(cls + "." + method) : default;
 		}
 		public T CallStatic<T>(string methodName, params object[] args) => Result<T>(className, methodName);
-		public void CallStatic(string methodName, params object[] args) => EngineHost.AndroidCalls.Add(className + "." + methodName);
+		public void CallStatic(string methodName, params object[] args)
+		{
+			EngineHost.AndroidCalls.Add(className + "." + methodName);
+			// 端末のプッシュ通知プラグイン: Publish で端末のトークンを Common へ返す (プラグインの UnitySendMessage の代わり)
+			if (className.StartsWith(PushPlugin) && methodName == "Publish") GameObject.Find("Common")?.SendMessage("OnPublishGCMToken", PushToken);
+		}
+		const string PushPlugin = "jp.zalrotec.obaoke.pn.UnityPlugin";
+		public const string PushToken = "device-push-token";
 		public T Call<T>(string methodName, params object[] args) => Result<T>(className, methodName);
 		public void Call(string methodName, params object[] args) => EngineHost.AndroidCalls.Add(className + "." + methodName);
 		public T GetStatic<T>(string fieldName) => Result<T>(className, fieldName);
