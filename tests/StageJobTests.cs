@@ -1,0 +1,601 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The jobs of playing a stage (J42-J58), each driven from the start by taps as a player would,
+/// on stages of the server stand-in's data that hold what the job needs.
+/// </summary>
+public class StageJobTests
+{
+	// J42: stage 5's table lays bonus cells at its four inner corners; four starting pieces stand
+	// apart and five treasures wait at the bottom; the splash shows the helper, Start begins play.
+	[Fact]
+	public void J42_TheBoardComesFromTheStageTableAndTheSplashStartsPlay() { Isolated.Run(typeof(StageJobTests), nameof(J42Body)); }
+
+	static void J42Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 5, false);
+			Assert.Equal(StageScene.Phase.Splash, scene.phase);
+			Assert.Contains(Common.userData.UserHelp.name, GameObject.Find("SCN_Splash/Helper/Sprite_helpBP/Label_helptext").GetComponent<UILabel>().text);
+
+			Assert.Equal(new[] { 6, 8, 16, 18 }, scene.StageEntityList.Where(e => e.Kind == StageEntity.Kinds.BonusTileX2).Select(e => e.Index).OrderBy(i => i));
+			int[] bps = scene.StageEntityList.Where(e => e.IsBP()).Select(e => e.Index).ToArray();
+			Assert.Equal(4, bps.Length);
+			Assert.DoesNotContain(bps, a => bps.Any(b => Math.Abs(a - b) == 5 || (Math.Abs(a - b) == 1 && a / 5 == b / 5)));
+			Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<BaseTreasure>().Length);
+
+			host.Tap("SCN_Splash/StartButton");
+			host.Wait(2);
+			Assert.Equal(StageScene.Phase.Game, scene.phase);
+			Assert.False(LockObject.Instance.IsLock());
+		}
+	}
+
+	// J43: on tutorial stage 0 three level-1 pieces merge into the cell placed last, and the
+	// level-2 piece made there joins two others into level 3 (a combo); each placement is a turn.
+	[Fact]
+	public void J43_ThreeTouchingPiecesMergeAndTheMergedOneChainsOn() { Isolated.Run(typeof(StageJobTests), nameof(J43Body)); }
+
+	static void J43Body()
+	{
+		using (GameHost host = Boot(0))
+		{
+			host.Tap("GameStartButton");
+			host.Wait(6);
+			StageScene scene = Scene();
+			Cell(host, 2, 2);	// the first cut
+			Cell(host, 2, 2, 7);
+			Cell(host, 1, 1);
+			Cell(host, 1, 3);
+			Assert.Equal(new[] { 1, 2, 1 }, new[] { At(scene, 1, 1).Lv, At(scene, 2, 2).Lv, At(scene, 1, 3).Lv });
+
+			Cell(host, 1, 2);
+			Assert.Equal(new[] { 0, 2, 2, 0 }, new[] { At(scene, 1, 1).Lv, At(scene, 1, 2).Lv, At(scene, 2, 2).Lv, At(scene, 1, 3).Lv });
+			Assert.True(At(scene, 1, 1).IsEmpty && At(scene, 1, 3).IsEmpty);
+			Assert.Equal(4, scene.Turn);
+
+			// the front piece is level 2: with (1,2) and (2,2) it makes level 3 at (2,3)
+			Cell(host, 2, 3);
+			Assert.Equal(3, At(scene, 2, 3).Lv);
+			Assert.Equal(1, scene.StageEntityList.Count(e => e.IsBP()));
+			Assert.True(GameObject.Find("HUD_tensiongauge").GetComponent<TensionGauge>().Number > 0);
+		}
+	}
+
+	// J44: the owner of hold item 301 parks the front piece in the hold slot (the next one moves
+	// up) and swaps it back with a second tap; three next pieces are always shown.
+	[Fact]
+	public void J44_TheHoldSlotParksTheFrontPieceAndSwapsItBack() { Isolated.Run(typeof(StageJobTests), nameof(J44Body)); }
+
+	static void J44Body()
+	{
+		using (GameHost host = Boot(7, server => Items(server, 301, 1)))
+		{
+			StageScene scene = Enter(host, 3);
+			List<StageEntity> next = Next();
+			Assert.Equal(3, next.Count);
+			int front = next[0].Lv, second = next[1].Lv, third = next[2].Lv;
+
+			host.TapAt(138, 517);	// the hold slot left of the next piece
+			host.Wait(1);
+			HUD_Hold hold = GameObject.Find("HUD_hold").GetComponent<HUD_Hold>();
+			Assert.True(hold.IsSet001);
+			Assert.Equal(front, hold.holdBP001.Lv);
+			Assert.Equal(new[] { second, third }, Next().Take(2).Select(e => e.Lv));
+			Assert.Equal(3, Next().Count);
+
+			host.TapAt(138, 517);
+			host.Wait(1);
+			Assert.Equal(front, Next()[0].Lv);
+			Assert.Equal(second, hold.holdBP001.Lv);
+			Assert.Equal(0, scene.Turn);
+		}
+	}
+
+	// J45: enemies enter on the turns of the stage's spawn table (stage 3: lane 2 after the first
+	// placement, lanes 1 and 3 two turns later); a tapped enemy is locked on.
+	[Fact]
+	public void J45_EnemiesEnterOnTheirScheduledTurnsAndATappedOneIsLockedOn() { Isolated.Run(typeof(StageJobTests), nameof(J45Body)); }
+
+	static void J45Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 3);
+			EnemyManager enemies = GameObject.Find("EnemyManager").GetComponent<EnemyManager>();
+			Assert.Empty(enemies.EnemyList);
+			Place(host, scene, false);
+			Assert.Equal(new[] { 2 }, enemies.EnemyList.Select(e => e.LineId));
+			Place(host, scene, false);
+			Assert.Single(enemies.EnemyList);
+			Place(host, scene, false);
+			Assert.Equal(new[] { 1, 2, 3 }, enemies.EnemyList.Select(e => e.LineId).OrderBy(l => l));
+
+			// the enemies walk down a step each turn; tapping one locks it on
+			BaseEnemy lane3 = enemies.EnemyList.Single(e => e.LineId == 3);
+			float y = lane3.transform.position.y;
+			Place(host, scene, false);
+			Assert.True(lane3.transform.position.y < y);
+			Vector3 at = Camera.main.WorldToScreenPoint(lane3.transform.position);
+			host.TapAt(at.x, at.y);
+			host.Wait(1);
+			Assert.Same(lane3.gameObject, GameObject.Find("BulletManager").GetComponent<BulletManager>().GetCurrentLockOnTarget());
+		}
+	}
+
+	// J46: a merge that fills the gauge starts fever: a placement then spends no turn, fires a
+	// flame arrow, and the enemies walk at 0.3 times their pace.
+	[Fact]
+	public void J46_AFullGaugeStartsFeverWhereTurnsStopAndEnemiesSlow() { Isolated.Run(typeof(StageJobTests), nameof(J46Body)); }
+
+	static void J46Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 3);
+			// the merges so far have all but filled the gauge: the next merge fills it
+			GameObject.Find("HUD_tensiongauge").GetComponent<TensionGauge>().SetTension(9.9f);
+			for (int i = 0; i < 12 && !scene.IsFever; i++)
+			{
+				Place(host, scene, true);
+			}
+			Assert.True(GameObject.Find("StageFever").activeInHierarchy);
+			int turn = scene.Turn;
+			BaseEnemy enemy = GameObject.Find("EnemyManager").GetComponent<EnemyManager>().EnemyList.First(e => !e.IsDead);
+			float y = enemy.transform.position.y;
+			StageEntity cell = scene.StageEntityList.First(e => e.IsEmpty && e.X != enemy.LineId && !Neighbours(scene, e.Index).Any(n => n.IsBP()));
+			Cell(host, cell.X, cell.Y);
+			Assert.Equal(turn, scene.Turn);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FlameArrow>());
+			float step = Common.masterData.GetDataEnemy(enemy.EnemyId).moveDown / 100f;
+			Assert.InRange(y - enemy.transform.position.y, step * 0.25f, step * 0.35f);
+		}
+	}
+
+	// J47: turn-driven tiles from the tables: stage 27's conveyor ring carries a piece on a turn,
+	// stage 28's freezer ices a cell every 5 turns, stage 29's BP ice holds a piece.
+	[Fact]
+	public void J47_ConveyorFreezerAndBpIceWorkFromTheStageTables() { Isolated.Run(typeof(StageJobTests), nameof(J47Body)); }
+
+	static void J47Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 27);
+			Assert.Equal(8, scene.BgStageEntityList.Count(e => e is BeltConveyorTile));
+			Cell(host, 1, 1);	// a belt to the right
+			host.Wait(1);
+			Assert.True(At(scene, 1, 1).IsEmpty);
+			Assert.True(At(scene, 2, 1).IsBP());
+
+			scene = Enter(host, 28);
+			Assert.Contains(scene.BgStageEntityList, e => e is FreezerTile && e.Index == 12);
+			for (int i = 0; i < 5; i++)
+			{
+				Place(host, scene, false);
+			}
+			Assert.Equal(1, scene.StageEntityList.Count(e => e.Kind == StageEntity.Kinds.IceTile || e.Kind == StageEntity.Kinds.BPIceTile));
+
+			scene = Enter(host, 29);
+			BPIceTile[] ice = scene.StageEntityList.OfType<BPIceTile>().ToArray();
+			Assert.Equal(new[] { 0, 4 }, ice.Select(t => t.Index).OrderBy(i => i));
+			Assert.All(ice, t => Assert.Equal(1, t.HP));
+			Assert.All(ice, t => Assert.Equal(StageEntity.Kinds.FreezeBP, t.FreezeBP.Kind));
+		}
+	}
+
+	// J48: x2 candy and the garlic barrier chosen before the stage are spent at its start (three
+	// bonus cells, a barrier); time stop in the stage lets a placement pass without a turn.
+	[Fact]
+	public void J48_ItemsBeforeAndInTheStageAreSpentAndWork() { Isolated.Run(typeof(StageJobTests), nameof(J48Body)); }
+
+	static void J48Body()
+	{
+		using (GameHost host = Boot(7, server => Items(server, 101, 2)))
+		{
+			StageScene scene = Enter(host, 3, true, 201, 203);
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			Assert.Equal(3, scene.StageEntityList.Count(e => e.Kind == StageEntity.Kinds.BonusTileX2));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<Barrier>());
+			Assert.Equal(0, ItemCount(user, 201));
+			Assert.Equal(0, ItemCount(user, 203));
+
+			host.Tap("HUD_item01");	// time stop
+			host.Wait(3);
+			Assert.Equal(1, ItemCount(user, 101));
+			Place(host, scene, false);
+			Assert.Equal(0, scene.Turn);
+			Assert.True(scene.Result.IsPenalty);
+		}
+	}
+
+	// J49: stage 9 must be won within 60 seconds: the HUD counts down, and at 0 the stage fails
+	// with "time over" and offers to continue; No starts the stage over from "Ready".
+	[Fact]
+	public void J49_TheTimeGoalRunsOutIntoGameOverAndNoStartsOver() { Isolated.Run(typeof(StageJobTests), nameof(J49Body)); }
+
+	static void J49Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 9);
+			Assert.Equal(ClearCondition.Type.Time, scene.StageClearCondition.Type);
+			host.Wait(10);
+			Assert.InRange(scene.LeftTime, 48, 51);
+			host.Wait(52);
+			Assert.Equal(StageScene.Phase.GameOver, scene.phase);
+			host.Wait(3);
+			Assert.NotNull(GameObject.Find("ContinueModal(Clone)/Top"));
+
+			host.Tap("Button_No");
+			host.Wait(3);
+			Assert.Equal(StageScene.Phase.Game, scene.phase);
+			Assert.InRange(scene.StageClearCondition.Value, 570, 600);
+		}
+	}
+
+	// J50: after a game over the first continue is free and the second costs 5 crystals, both
+	// spent by the server; Yes puts 20 seconds back on the clock.
+	[Fact]
+	public void J50_TheFirstContinueIsFreeTheSecondIsPaidAtTheServer() { Isolated.Run(typeof(StageJobTests), nameof(J50Body)); }
+
+	static void J50Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 9);
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			int crystal = user.Int("Crystal");
+			foreach (int price in new[] { 0, 5 })
+			{
+				host.Wait(64);
+				Assert.Equal(price.ToString(), GameObject.Find("ContinueModal(Clone)/Top/Label_Price").GetComponent<UILabel>().text);
+				host.Tap("Button_Yes");
+				host.Wait(2);
+				crystal -= price;
+				Assert.Equal(crystal, user.Int("Crystal"));
+				Assert.Equal(crystal, Common.userData.Crystal);
+				Assert.Equal(StageScene.Phase.Game, scene.phase);
+				Assert.InRange(scene.LeftTime, 17, 20);
+			}
+			Assert.Equal(2, user.Int("ContinueCount"));
+		}
+	}
+
+	// J51: the pause menu's self-destruct blows up the pieces and lays a new board; give up leaves
+	// for the stage map.
+	[Fact]
+	public void J51_SelfDestructRebuildsTheBoardAndGiveUpLeaves() { Isolated.Run(typeof(StageJobTests), nameof(J51Body)); }
+
+	static void J51Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 3);
+			Place(host, scene, false);
+			Place(host, scene, false);
+			host.Tap("PauseMenu/button01");
+			host.Wait(1);
+			host.Tap("PauseMenu/menubase/ButtonExplode");
+			host.Wait(1);
+			host.Tap("SCN_AreYouJibaku/Button_Yes");
+			host.Wait(6);
+			Assert.Equal(StageScene.Phase.Game, scene.phase);
+			Assert.True(scene.Result.IsPenalty);
+			Assert.Equal(4, scene.StageEntityList.Count(e => e.IsBP()));
+
+			host.Tap("PauseMenu/button01");
+			host.Wait(1);
+			host.Tap("PauseMenu/menubase/ButtonExit");
+			host.Wait(1);
+			host.Tap("SCN_Giveup/Button_Yes");
+			host.Wait(4);
+			Assert.Equal("StageSelect", Application.loadedLevelName);
+		}
+	}
+
+	// J52, J53, J55: replaying stage 0 after the tutorial: the last happy pays 600 a turn left, the
+	// result adds it up, stars it and records it at the server; Retry spends a heart and restarts.
+	[Fact]
+	public void J52_J53_J55_TheClearPaysTheBonusesRecordsTheResultAndRetries() { Isolated.Run(typeof(StageJobTests), nameof(J52Body)); }
+
+	static void J52Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 0);
+			PlayTutorialStage0(host);
+			Assert.Equal(StageScene.Phase.GameClear, scene.phase);
+			host.Wait(8);
+			int left = scene.TurnMax - scene.Turn;
+			Assert.Equal((left * 600).ToString("N0"), GameObject.Find("SCN_LastHappy/LH_spdbase/Label_Bonus").GetComponent<UILabel>().text);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(5);
+			ResultInfo result = scene.Result;
+			Assert.Equal(result.stagescore + left * 600 + result.evoscore, result.totalscore);
+			Assert.Equal(result.totalscore.ToString("N0"), GameObject.Find("Label_BestScore").GetComponent<UILabel>().text);
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			JsonObject record = user.List("UserStageList").Cast<JsonObject>().Single(s => (int)s["stageId"] == 0);
+			Assert.Equal(result.totalscore, (int)record["score"]);
+			Assert.Equal(3, (int)record["star"]);
+
+			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			host.Wait(8);
+			host.Tap("Result_BpExp(Clone)/Button_OK");	// the team's EXP (counted up)
+			host.Wait(3);
+			host.Tap("Assistant(Clone)/Apply/Button_No");
+			host.Wait(2);
+			int life = user.Int("Life");
+			host.Tap("Button_Retry/Foreground");
+			host.Wait(6);
+			Assert.Equal(life - 1, user.Int("Life"));
+			Assert.Equal(0, Scene().Turn);
+			Assert.Equal(StageScene.Phase.Game, Scene().phase);
+		}
+	}
+
+	// J54, J56: clearing stage 2 drops its BP card (2017) and then offers to befriend the helper:
+	// Yes sends the request to the helper at the server.
+	[Fact]
+	public void J54_J56_TheRewardsComeInTurnAndTheHelperIsAskedToBeAFriend() { Isolated.Run(typeof(StageJobTests), nameof(J54Body)); }
+
+	static void J54Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 2);
+			PlayTutorialStage2(host);
+			host.Wait(10);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(5);
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			Assert.Contains(user.List("UserBpList").Cast<JsonObject>(), bp => (int)bp["bpSetId"] == 2017);
+			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			WaitFor(host, () => GameObject.Find("Result_Unlock/Label_Name") != null);	// the card's gauge fills first (longer for a double drop)
+			host.Wait(1);
+			Assert.Equal("チュートリアルBP", GameObject.Find("Result_Unlock/Label_Name").GetComponent<UILabel>().text);
+			host.Tap("Result_Unlock/Button_OK");
+			host.Wait(8);
+			host.Tap("Result_BpExp(Clone)/Button_OK");
+			host.Wait(3);
+			host.Tap("Assistant(Clone)/Apply/Button_Yes");
+			host.Wait(2);
+			Assert.NotNull(GameObject.Find("Assistant(Clone)/Done"));	// the server took the request
+			host.Tap("Assistant(Clone)/Done/Button_OK");
+			host.Wait(2);
+			Assert.True(GameObject.Find("Button_Next/Foreground").GetComponent<UIButton>().isEnabled);
+		}
+	}
+
+	// J57: a stage with a hint tutorial (stage 4) shows its cuts one tap at a time before play.
+	[Fact]
+	public void J57_AHintTutorialShowsItsCutsBeforePlay() { Isolated.Run(typeof(StageJobTests), nameof(J57Body)); }
+
+	static void J57Body()
+	{
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 4);
+			StageTutorial tutorial = StageTutorial.Instance;
+			Assert.True(tutorial.IsTutorial);
+			Assert.NotNull(GameObject.Find("Tutorial/Stage/s5/c1_1"));
+			Cell(host, 0, 0);
+			Cell(host, 0, 0);
+			Assert.NotNull(GameObject.Find("Tutorial/Stage/s5/c1_3"));
+			Assert.Equal(0, scene.Turn);
+			Cell(host, 0, 0);
+			Assert.False(tutorial.IsTutorial);
+			Place(host, scene, false);
+			Assert.Equal(1, scene.Turn);
+		}
+	}
+
+	// J58: a first launch plays tutorial stages 0, 1 and 2 in a row from the title, each result's
+	// Next leading on, and lands on MyPage with the first BP card (TutorialId 5).
+	[Fact]
+	public void J58_TheFirstRunPlaysTheThreeTutorialStagesIntoMyPage() { Isolated.Run(typeof(StageJobTests), nameof(J58Body)); }
+
+	static void J58Body()
+	{
+		using (GameHost host = Boot(0))
+		{
+			host.Tap("GameStartButton");
+			host.Wait(6);
+			PlayTutorialStage0(host);
+			host.Wait(10);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(5);
+			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			host.Wait(4);
+			Assert.False(GameObject.Find("Button_Retry/Foreground").GetComponent<UIButton>().isEnabled);
+			host.Tap("Button_Next/Foreground");
+			host.Wait(8);
+			Assert.Equal(1, Scene().StageNumber);
+			Assert.Equal(2, Common.userData.TutorialId);
+
+			PlayTutorialStage1(host);
+			host.Wait(10);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(8);
+			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			host.Wait(4);
+			host.Tap("Button_Next/Foreground");
+			host.Wait(8);
+			Assert.Equal(2, Scene().StageNumber);
+			Assert.Equal(4, Common.userData.TutorialId);
+
+			host.Wait(2);
+			host.Tap("SCN_Splash/StartButton");
+			host.Wait(4);
+			PlayTutorialStage2(host);
+			host.Wait(10);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(8);
+			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			host.Wait(3);
+			host.Tap("RatingBonusComplete(Clone)/Main/Button_Open");
+			host.Wait(5);
+			host.Tap("RatingBonusComplete(Clone)/Main/Hidden/Button_OK");
+			WaitFor(host, () => UnityEngine.Object.FindObjectOfType<AcquiryCutIn>() != null);
+			host.Wait(1);
+			// the first card: the finger points at the cut-in's OK, then the card is explained (a tap each)
+			for (int i = 0; i < 4 && Application.loadedLevelName != "MyPage"; i++)
+			{
+				host.TapAt(320, 568);
+				host.Wait(3);
+			}
+			Assert.Equal("MyPage", Application.loadedLevelName);
+			Assert.Equal(5, Common.userData.TutorialId);
+			Assert.Equal(5, host.Server.GetUser(Common.instance.appData.UUID).Int("TutorialId"));
+		}
+	}
+
+	// --- playing as a player would ---
+
+	// cells (x 0-4 left to right, y 0-4 top to bottom) on the 640x1136 screen
+	static readonly int[] XS = { 99, 209, 320, 431, 542 };
+	static readonly int[] YS = { 456, 357, 258, 159, 60 };
+
+	static GameHost Boot(int tutorialId = 7, Action<GameServer.Server> prepare = null)
+	{
+		GameHost host = new GameHost(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"), false, server => {
+			server.NewUser["TutorialId"] = tutorialId;
+			if (prepare != null) prepare(server);
+		});
+		host.Wait(3);
+		return host;
+	}
+
+	static void Items(GameServer.Server server, int itemId, int num)
+	{
+		((JsonArray)server.NewUser["UserItemList"]).Add(new JsonObject { ["itemId"] = itemId, ["num"] = num });
+	}
+
+	static int ItemCount(GameServer.UserState user, int itemId)
+	{
+		return (int)user.List("UserItemList").Cast<JsonObject>().Single(i => (int)i["itemId"] == itemId)["num"];
+	}
+
+	// as the stage popup starts a stage: StartStage, the items checked in it, the Game scene, and
+	// (from stage 2 on) Start on the splash
+	static StageScene Enter(GameHost host, int stage, bool start = true, params int[] items)
+	{
+		StartStage.Open(stage, eventFlag => {
+			Common.instance.setShared("ItemInUse", items);
+			Common.instance.setShared("EventFlag", eventFlag);
+			Common.instance.sceneChanger.start("Game");
+		}, null);
+		host.Wait(4);
+		if (start && stage >= 2)
+		{
+			host.Tap("SCN_Splash/StartButton");
+		}
+		host.Wait(2);
+		return Scene();
+	}
+
+	static void WaitFor(GameHost host, Func<bool> shown)
+	{
+		for (int i = 0; i < 30 && !shown(); i++)
+		{
+			host.Wait(0.5f);
+		}
+	}
+
+	static StageScene Scene()
+	{
+		return GameObject.Find("Scene").GetComponent<StageScene>();
+	}
+
+	static void Cell(GameHost host, int x, int y, float wait = 2)
+	{
+		host.TapAt(XS[x], YS[y]);
+		host.Wait(wait);
+	}
+
+	static StageEntity At(StageScene scene, int x, int y)
+	{
+		return scene.StageEntityList.Single(e => e.Index == y * 5 + x);
+	}
+
+	// the next pieces, front first
+	static List<StageEntity> Next()
+	{
+		FieldInfo field = typeof(StageScene_Game).GetField("nextCandidates", BindingFlags.NonPublic | BindingFlags.Instance);
+		return ((IEnumerable<BP>)field.GetValue(Singleton.Instance<StageScene_Game>())).Cast<StageEntity>().ToList();
+	}
+
+	// places the front piece where it merges (merge) or where it touches no piece of its level
+	static void Place(GameHost host, StageScene scene, bool merge)
+	{
+		StageEntity front = Next()[0];
+		Func<StageEntity, int> same = cell => Neighbours(scene, cell.Index).Count(n => n.IsBP() && n.Lv == front.Lv && (front.Lv == 1 || n.Kind == front.Kind));
+		List<StageEntity> empty = scene.StageEntityList.Where(e => e.IsEmpty).ToList();
+		StageEntity target = merge ? empty.OrderByDescending(same).First() : empty.OrderBy(same).First();
+		Cell(host, target.X, target.Y);
+	}
+
+	static IEnumerable<StageEntity> Neighbours(StageScene scene, int index)
+	{
+		return scene.StageEntityList.Where(e => (Math.Abs(e.Index - index) == 5) || (Math.Abs(e.Index - index) == 1 && e.Index / 5 == index / 5));
+	}
+
+	// the scripted turns of tutorial stage 0: three level-1 pieces at (2,2), then (1,1), (1,3),
+	// (1,2) and the level-2 piece at (2,3) that makes level 3; its shot kills the single enemy
+	static void PlayTutorialStage0(GameHost host)
+	{
+		Cell(host, 2, 2);
+		Cell(host, 2, 2, 7);
+		Cell(host, 1, 1);
+		Cell(host, 1, 3);
+		Cell(host, 1, 2);
+		Cell(host, 2, 3);
+	}
+
+	// tutorial stage 1: the scripted cells, then merges on the left until fever, whose cuts
+	// are tapped through; the fever finishes the last enemy
+	static void PlayTutorialStage1(GameHost host)
+	{
+		Cell(host, 1, 1);
+		Cell(host, 1, 1, 4);
+		Cell(host, 2, 1, 4);
+		Cell(host, 2, 2, 5);
+		Cell(host, 2, 2, 4);
+		foreach (int[] c in new[] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 0, 1 }, new[] { 0, 4 }, new[] { 1, 4 }, new[] { 0, 3 }, new[] { 1, 1 }, new[] { 1, 2 }, new[] { 0, 2 } })
+		{
+			Cell(host, c[0], c[1]);
+		}
+		host.Wait(2);
+		Cell(host, 2, 2);
+		Cell(host, 2, 2);
+	}
+
+	// tutorial stage 2: the scripted cells of its cuts, then flame arrows of the fever up the
+	// lanes of the enemies left
+	static void PlayTutorialStage2(GameHost host)
+	{
+		Cell(host, 1, 2, 4);
+		Cell(host, 2, 2, 4);
+		Cell(host, 3, 2, 5);
+		Cell(host, 2, 2, 4);
+		Cell(host, 2, 2, 4);
+		foreach (int[] c in new[] { new[] { 1, 3 }, new[] { 2, 3 }, new[] { 3, 3 }, new[] { 1, 3 }, new[] { 1, 2 } })
+		{
+			Cell(host, c[0], c[1], 4);
+		}
+		Cell(host, 2, 2, 6);
+		Cell(host, 2, 2);
+		foreach (int[] c in new[] { new[] { 2, 4 }, new[] { 0, 4 }, new[] { 4, 4 }, new[] { 2, 3 }, new[] { 0, 3 }, new[] { 4, 3 } })
+		{
+			Cell(host, c[0], c[1]);
+		}
+	}
+}
