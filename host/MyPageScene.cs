@@ -42,6 +42,8 @@ public static partial class Scenes
 		{
 			Add(button, myPage, typeof(UIButton));
 		}
+		// ガチャの窓を開くボタン（押せる間だけ揺れている）
+		Add("GachaButton", ui, typeof(UIButton), typeof(TweenScale), typeof(GachaButton));
 		StatusBar(ui);
 		Add("Camera", null, typeof(Camera)).layer = LayerMask.NameToLayer("GuiOnTop");
 	}
