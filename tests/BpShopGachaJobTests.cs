@@ -31,13 +31,13 @@ public class BpShopGachaJobTests
 				stages.Add(new JsonObject { ["stageId"] = stars[i], ["score"] = 1000, ["star"] = stars[i + 1], ["clearCount"] = 1 });
 			server.NewUser["UserStageList"] = stages;
 			string uuid = Guid.NewGuid().ToString();
-			Post(server, uuid, "CreateUserData");
+			AnotherPhone.Post(server, uuid, "CreateUserData");
 			// the daily roulette was spun today (its prize would change the balances), and the draws are seeded
 			server.GetUser(uuid).Own["RouletteDate"] = DateTime.UtcNow.AddHours(9).ToString("yyyy-MM-dd");
 			server.random = new System.Random(1);
 			if (friendBp != 0)
 			{
-				Post(server, "friend", "CreateUserData");
+				AnotherPhone.Post(server, "friend", "CreateUserData");
 				GameServer.UserState me = server.GetUser(uuid), friend = server.GetUser("friend");
 				me.Friends.Add(friend.UserId);
 				friend.Friends.Add(me.UserId);
@@ -49,16 +49,6 @@ public class BpShopGachaJobTests
 			Prefs.Save<AppData>("app_data", appData);
 			PlayerPrefs.Save();
 		});
-	}
-
-	// a request to the server as GameAPI posts it (another phone's, or this one's before it starts)
-	static void Post(GameServer.Server server, string uuid, string api)
-	{
-		using (HttpClient http = new HttpClient())
-		{
-			FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { ["api"] = api, ["uuid"] = uuid });
-			http.PostAsync(server.Url + "/i.php", form).Result.EnsureSuccessStatusCode();
-		}
 	}
 
 	// Game Start on the title, then the arrival pop-ups of MyPage are closed as a player closes them

@@ -37,17 +37,6 @@ public class GameAPITests
 
 	static GameAPIResult.ResultCode Ok = GameAPIResult.ResultCode.SUCCESS;
 
-	// Another player's phone: a plain POST to the same server.
-	static JsonObject Other(GameHost host, string uuid, string api, params string[] args)
-	{
-		Dictionary<string, string> form = new Dictionary<string, string> { { "api", api }, { "uuid", uuid } };
-		for (int i = 0; i < args.Length; i += 2) form[args[i]] = args[i + 1];
-		using (HttpClient http = new HttpClient()) {
-			string text = http.PostAsync(host.Server.Url + "/i.php", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-			return (JsonObject)JsonNode.Parse(text);
-		}
-	}
-
 	// §1.2: names are checked (NG words refused), a takeover code is issued; on a second phone (a fresh start of the
 	// app with its own PlayerPrefs, the same server state) DeviceChange takes the account over.
 	[Fact]
@@ -275,17 +264,17 @@ public class GameAPITests
 			Assert.Equal(GameAPIResult.ResultCode.ALREADY_LIFE_LIMIT, Call(host, a => a.AddHeart()));
 
 			string friend = Guid.NewGuid().ToString();
-			Other(host, friend, "CreateUserData", "uuid", friend);
+			AnotherPhone.Post(host.Server, friend, "CreateUserData", "uuid", friend);
 			Assert.Equal(Ok, Call(host, a => a.ApplyFriend(2)));
-			Other(host, friend, "ApproveFriend", "userId", Common.userData.UserID);
+			AnotherPhone.Post(host.Server, friend, "ApproveFriend", "userId", Common.userData.UserID);
 			Assert.Equal(Ok, Call(host, a => a.GetHelpUnlockFriendList()));
 			Assert.True(Common.userData.UserFriendList.Single().isSend);
 			Assert.Equal(Ok, Call(host, a => a.SendHelpUnlock("2", 1)));
 			Assert.Equal(Ok, Call(host, a => a.GetHelpUnlockFriendList()));
 			Assert.False(Common.userData.UserFriendList.Single().isSend);
-			JsonNode ask = Other(host, friend, "GetAllUserReceiveBox")["UserReceiveBoxList"]["j1"];
+			JsonNode ask = AnotherPhone.Post(host.Server, friend, "GetAllUserReceiveBox")["UserReceiveBoxList"]["j1"];
 			Assert.Equal(6, (int)ask["incentiveType"]);
-			Other(host, friend, "SendUnlock", "userId", Common.userData.UserID, "receiveBoxId", ask["receiveBoxId"].ToString());
+			AnotherPhone.Post(host.Server, friend, "SendUnlock", "userId", Common.userData.UserID, "receiveBoxId", ask["receiveBoxId"].ToString());
 			bool unlocked = true;
 			Assert.Equal(Ok, Call(host, a => a.ConfirmHelpCount(1, u => unlocked = u)));
 			Assert.False(unlocked);
@@ -314,8 +303,8 @@ public class GameAPITests
 			Assert.Empty(Common.userData.UserReceiveBoxList);
 
 			string friend = Guid.NewGuid().ToString();
-			Other(host, friend, "CreateUserData", "uuid", friend);
-			Other(host, friend, "ApplyFriend", "userId", Common.userData.UserID);
+			AnotherPhone.Post(host.Server, friend, "CreateUserData", "uuid", friend);
+			AnotherPhone.Post(host.Server, friend, "ApplyFriend", "userId", Common.userData.UserID);
 			Assert.Equal(Ok, Call(host, a => a.GetAllUserReceiveBox()));
 			UserReceiveBox request = Common.userData.UserReceiveBoxList.Single();
 			Assert.Equal(2, request.incentiveType);
@@ -326,7 +315,7 @@ public class GameAPITests
 
 			Assert.Equal(Ok, Call(host, a => a.SendHeart(2)));
 			Assert.Equal(10, Common.userData.FriendPoint);
-			JsonNode heart = Other(host, friend, "GetAllUserReceiveBox")["UserReceiveBoxList"]["j1"];
+			JsonNode heart = AnotherPhone.Post(host.Server, friend, "GetAllUserReceiveBox")["UserReceiveBoxList"]["j1"];
 			Assert.Equal(1, (int)heart["incentiveType"]);
 			Assert.Equal(GameAPIResult.ResultCode.INVALID_HEART_SEND, Call(host, a => a.SendHeart(2)));
 
@@ -351,8 +340,8 @@ public class GameAPITests
 			Assert.True(TimeZone.IsValidWithinDays(Common.userData.InviteCodeGeneratedAt, 5));
 			for (int i = 0; i < 5; i++) {
 				string other = Guid.NewGuid().ToString();
-				Other(host, other, "CreateUserData", "uuid", other);
-				JsonObject answer = Other(host, other, "ConfirmInviteCode", "code", code);
+				AnotherPhone.Post(host.Server, other, "CreateUserData", "uuid", other);
+				JsonObject answer = AnotherPhone.Post(host.Server, other, "ConfirmInviteCode", "code", code);
 				Assert.Equal(0, (int)answer["result_code"]);
 				Assert.Equal(Common.userData.UserID, answer["UserFriend"]["friendId"].ToString());
 			}

@@ -298,7 +298,7 @@ public class StageSelectJobTests
 	// Another player (on another phone) who has reached that stage and the event's first, befriended.
 	static void MakeFriend(GameHost host, int latestStage)
 	{
-		Post(host, "CreateUserData", "friend");
+		AnotherPhone.Post(host.Server, "friend", "CreateUserData");
 		GameServer.UserState friend = host.Server.GetUser("friend");
 		GameServer.UserState me = host.Server.GetUser(Common.instance.appData.UUID);
 		friend.Data["Name"] = "ともだち";
@@ -306,15 +306,7 @@ public class StageSelectJobTests
 		friend.Data["UserEventStageList"] = new JsonArray(new JsonObject { ["stageId"] = 1001, ["score"] = 100, ["star"] = 1, ["clearCount"] = 1, ["isClear"] = true });
 		friend.Friends.Add(me.UserId);
 		me.Friends.Add(friend.UserId);
-		Post(host, "GetAllUserFriend", "friend");	// the server keeps its state at each request
-	}
-
-	static void Post(GameHost host, string api, string uuid)
-	{
-		using (HttpClient http = new HttpClient()) {
-			FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "api", api }, { "uuid", uuid } });
-			http.PostAsync(host.Server.Url + "/i.php", form).Result.EnsureSuccessStatusCode();
-		}
+		AnotherPhone.Post(host.Server, "friend", "GetAllUserFriend");	// the server keeps its state at each request
 	}
 
 	// Game Start, then MyPage: OK on each window that greets the player, then Start.

@@ -32,7 +32,7 @@ public class TitleMyPageJobTests
 		string uuid = Guid.NewGuid().ToString();
 		GameHost host = new GameHost(TempPrefs(), false, server => {
 			server.NewUser["TutorialId"] = 7;
-			Post(server, uuid, "CreateUserData");
+			AnotherPhone.Post(server, uuid, "CreateUserData");
 			if (user != null) user(server, server.GetUser(uuid));
 			AppData appData = new AppData();
 			appData.Initialize();
@@ -42,17 +42,6 @@ public class TitleMyPageJobTests
 		});
 		host.Wait(3);
 		return host;
-	}
-
-	// another player's phone: a request to the server as GameAPI posts it
-	static JsonNode Post(GameServer.Server server, string uuid, string api, params string[] args)
-	{
-		Dictionary<string, string> form = new Dictionary<string, string> { ["api"] = api, ["uuid"] = uuid };
-		for (int i = 0; i < args.Length; i += 2) form[args[i]] = args[i + 1];
-		using (HttpClient http = new HttpClient())
-		{
-			return JsonNode.Parse(http.PostAsync(server.Url + "/i.php", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
-		}
 	}
 
 	static GameServer.UserState Me(GameHost host)
@@ -248,7 +237,7 @@ public class TitleMyPageJobTests
 		string old = Guid.NewGuid().ToString(), code = null;
 		int oldUserId = 0;
 		using (GameHost host = FirstLaunch(server => {
-			Post(server, old, "CreateUserData", "name", "Old Phone");
+			AnotherPhone.Post(server, old, "CreateUserData", "name", "Old Phone");
 			server.GetUser(old).Data["TutorialId"] = 7;
 			oldUserId = server.GetUser(old).UserId;
 			code = server.IssueTakeoverCode(old);
@@ -448,7 +437,7 @@ public class TitleMyPageJobTests
 	static void J15Body()
 	{
 		using (GameHost host = Returning((server, me) => {
-			Post(server, me.Uuid, "GetUserDailyMission");
+			AnotherPhone.Post(server, me.Uuid, "GetUserDailyMission");
 			me.Data["UserDailyMission"]["count"] = 4000;
 		}))
 		{
@@ -520,8 +509,8 @@ public class TitleMyPageJobTests
 	{
 		string other = Guid.NewGuid().ToString();
 		using (GameHost host = Returning((server, me) => {
-			Post(server, other, "CreateUserData", "name", "Jiro");
-			Post(server, other, "ApplyFriend", "userId", me.UserId.ToString());
+			AnotherPhone.Post(server, other, "CreateUserData", "name", "Jiro");
+			AnotherPhone.Post(server, other, "ApplyFriend", "userId", me.UserId.ToString());
 		}))
 		{
 			Arrive(host);
@@ -551,8 +540,8 @@ public class TitleMyPageJobTests
 	{
 		string inviter = Guid.NewGuid().ToString(), code = null;
 		using (GameHost host = Returning((server, me) => {
-			Post(server, inviter, "CreateUserData", "name", "Saburo");
-			code = (string)Post(server, inviter, "PublishInviteCode")["InviteCode"];
+			AnotherPhone.Post(server, inviter, "CreateUserData", "name", "Saburo");
+			code = (string)AnotherPhone.Post(server, inviter, "PublishInviteCode")["InviteCode"];
 			me.Data["InviteSuccessCount"] = 5;
 		}))
 		{
