@@ -218,7 +218,7 @@ public class GameAPI : GameAPIResult
 			for (int i = 0; i < bps.Length; i++) {
 				DBResult bp = g.getNestResult("j" + (i + 1));
 				if (bp != null && bp.count > 0) {
-					bps[i] = addUserBp(bp);
+					bps[i] = new UserBp(bp);	// the EXP window adds it to the list when it shows the growth (BpExpWindow quit)
 				}
 			}
 			if (grown != null) grown(bps);

@@ -90,14 +90,20 @@ public static class GuiCameraLayerMaskManager
 			return go.transform.IsChildOf(Common.instance.transform.Find("UIRootCommon/Camera/Anchor/Popup"));
 		default:
 			if (top.target == null) return false;
-			// 対象を含むウインドウ（SubjectiveSpawn）全体が受け付ける
-			Transform scope = top.target.transform;
-			for (Transform t = scope; t != null; t = t.parent)
-			{
-				if (t.GetComponents<SubjectiveSpawn>().Length > 0) scope = t;
-			}
-			return go.transform.IsChildOf(scope);
+			// 対象を含むウインドウ（SubjectiveSpawn）全体が受け付ける．
+			// そのあとに同じカメラの下へ開いたウインドウも上に重なって受け付ける（自分では積まない SpBaseLevelUpDialog など）
+			Transform scope = window(top.target.transform), mine = window(go.transform);
+			return go.transform.IsChildOf(scope) || (mine.GetComponents<SubjectiveSpawn>().Length > 0 && mine.parent == scope.parent && mine.GetSiblingIndex() > scope.GetSiblingIndex());
 		}
+	}
+
+	private static Transform window(Transform scope)
+	{
+		for (Transform t = scope; t != null; t = t.parent)
+		{
+			if (t.GetComponents<SubjectiveSpawn>().Length > 0) scope = t;
+		}
+		return scope;
 	}
 
 	// 壊れた（シーンとともに消えた）ウインドウの積みは何も抑えない

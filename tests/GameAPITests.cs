@@ -123,7 +123,7 @@ public class GameAPITests
 			Assert.Equal(new[] { crystal + 1, crystal + 2 }, crystals);       // three stars, then the level-up
 			Assert.Equal(2, Common.userData.Level);
 			Assert.True(grown[0].exp > leaderExp && grown[1] == null && grown[2] == null);
-			Assert.Same(grown[0], UserBp.Leader);
+			Assert.Equal(leaderExp, UserBp.Leader.exp);                       // the EXP window takes the grown BP in (J29)
 
 			Assert.Equal(Ok, Call(host, a => a.UseItem(201)));
 			Assert.Equal(0, Common.userData.UserItemList.Find(i => i.itemId == 201).num);

@@ -375,6 +375,39 @@ public class StageJobTests
 		}
 	}
 
+	// J29: a leader 5 EXP short of its last level clears stage 0 (10 EXP): the EXP window levels it
+	// to the maximum, and the first max-level BP raises the support base in a dialog before OK.
+	[Fact]
+	public void J29_TheClearsExpLevelsTheLeaderToMaxAndRaisesTheSupportBase() { Isolated.Run(typeof(StageJobTests), nameof(J29Body)); }
+
+	static void J29Body()
+	{
+		using (GameHost host = Boot(7, server => {
+			JsonObject leader = (JsonObject)((JsonArray)server.NewUser["UserBpList"])[0];
+			leader["level"] = 9;
+			leader["exp"] = 2695;
+		}))
+		{
+			Assert.Equal(0, UserBp.LevelMaxCount);
+			Enter(host, 0);
+			PlayTutorialStage0(host);
+			host.Wait(8);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(5);
+			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			WaitFor(host, () => GameObject.Find("SpBaseLevelUpDialog(Clone)") != null);	// after the bars, the level-up and the hint
+			host.Wait(2);
+			Assert.Equal("10", GameObject.Find("Result_BpExp(Clone)/LineUp/0/Label_Level").GetComponent<UILabel>().text);
+			Assert.Equal("-", GameObject.Find("Result_BpExp(Clone)/LineUp/0/Label_Exp").GetComponent<UILabel>().text);
+			Assert.Equal(1, UserBp.LevelMaxCount);
+			Assert.False(GameObject.Find("Result_BpExp(Clone)/Button_OK").GetComponent<UIButton>().isEnabled);
+			host.Tap("SpBaseLevelUpDialog(Clone)/Button_OK");
+			host.Wait(1);
+			Assert.True(GameObject.Find("Result_BpExp(Clone)/Button_OK").GetComponent<UIButton>().isEnabled);
+			Assert.Equal(10, (int)host.Server.GetUser(Common.instance.appData.UUID).List("UserBpList")[0]["level"]);
+		}
+	}
+
 	// J57: a stage with a hint tutorial (stage 4) shows its cuts one tap at a time before play.
 	[Fact]
 	public void J57_AHintTutorialShowsItsCutsBeforePlay() { Isolated.Run(typeof(StageJobTests), nameof(J57Body)); }
@@ -399,7 +432,8 @@ public class StageJobTests
 	}
 
 	// J58: a first launch plays tutorial stages 0, 1 and 2 in a row from the title, each result's
-	// Next leading on, and lands on MyPage with the first BP card (TutorialId 5).
+	// Next leading on (stage 2's clear completes the tutorial area: J31's chest), and lands on MyPage
+	// with the first BP card (TutorialId 5).
 	[Fact]
 	public void J58_TheFirstRunPlaysTheThreeTutorialStagesIntoMyPage() { Isolated.Run(typeof(StageJobTests), nameof(J58Body)); }
 
@@ -441,8 +475,13 @@ public class StageJobTests
 			host.Wait(8);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
 			host.Wait(3);
+			// J31: the clear completes area 1, whose bonus (500 gold) the server has paid; the chest shows it
+			Assert.NotNull(host.Server.GetUser(Common.instance.appData.UUID).Record("AreaBonus")["1"]);
+			int gold = Common.userData.Gold;
 			host.Tap("RatingBonusComplete(Clone)/Main/Button_Open");
 			host.Wait(5);
+			Assert.Equal("500", GameObject.Find("RatingBonusComplete(Clone)/Main/Hidden/Label_BonusNum").GetComponent<UILabel>().text);
+			Assert.Equal(gold + 500, Common.userData.Gold);
 			host.Tap("RatingBonusComplete(Clone)/Main/Hidden/Button_OK");
 			WaitFor(host, () => UnityEngine.Object.FindObjectOfType<AcquiryCutIn>() != null);
 			host.Wait(1);
@@ -550,7 +589,7 @@ public class StageJobTests
 
 	// the scripted turns of tutorial stage 0: three level-1 pieces at (2,2), then (1,1), (1,3),
 	// (1,2) and the level-2 piece at (2,3) that makes level 3; its shot kills the single enemy
-	static void PlayTutorialStage0(GameHost host)
+	internal static void PlayTutorialStage0(GameHost host)
 	{
 		Cell(host, 2, 2);
 		Cell(host, 2, 2, 7);

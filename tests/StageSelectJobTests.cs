@@ -13,28 +13,26 @@ using Xunit;
 /// </summary>
 public class StageSelectJobTests
 {
-	// J37: the map shows stars per cleared stage, unlocks the next stage (blinking) and keeps the
-	// one after it locked; a friend stands at the stage they reached; the national map is still
-	// locked. Back from a first clear with "Next", the unlock effect plays and the next stage opens.
+	// J37: before any clear the map opens the first stage (blinking) and keeps the next one locked;
+	// a friend stands at the stage they reached; the national map is still locked. The player plays
+	// the open stage from its pin and clears it; the result's Next brings the map back with the
+	// stage's stars, where the unlock effect plays and the next stage's popup opens.
 	[Fact]
-	public void J37_StageMap() { Launch("4", 2); Isolated.Run(typeof(StageSelectJobTests), nameof(J37Body)); }
+	public void J37_StageMap() { Launch("0", 1); Isolated.Run(typeof(StageSelectJobTests), nameof(J37Body)); }
 
 	static void J37Body()
 	{
 		using (GameHost host = Boot())
 		{
 			ToStageSelect(host);
-			Assert.NotNull(GameObject.Find("Stages/1/Stars/3"));
-			Assert.NotNull(GameObject.Find("Stages/3/Stars/1"));
-			Assert.Null(GameObject.Find("Stages/3/Stars/2"));
-			Assert.True(Pin(5).IsActive && Pin(5).IsLatest);
-			Assert.False(Pin(6).IsActive);
-			host.Tap("Stages/6/Sprite_Pin");
+			Assert.True(Pin(1).IsActive && Pin(1).IsLatest);
+			Assert.False(Pin(2).IsActive);
+			host.Tap("Stages/2/Sprite_Pin");
 			host.Wait(2);
 			Assert.Null(GameObject.Find("StageInfo(Clone)/Main"));
 			GameObject friend = GameObject.Find("Stages/Friend(Clone)");
 			Assert.Equal("ともだち", friend.transform.Find("Label_Name").GetComponent<UILabel>().text);
-			Assert.Equal(GameObject.Find("Stages/3").transform.localPosition, friend.transform.localPosition);
+			Assert.Equal(GameObject.Find("Stages/2").transform.localPosition, friend.transform.localPosition);
 
 			Assert.Equal("AreaSelect_lock", GameObject.Find("RegionSelectButton").GetComponent<UISprite>().spriteName);
 			host.Tap("RegionSelectButton");
@@ -43,17 +41,28 @@ public class StageSelectJobTests
 			host.Tap("NationalMapLocked(Clone)/Button_OK");
 			host.Wait(2);
 
-			// stage 3 was played and cleared; the result's Next (ResultInfo.returnToMap, the Game scene's) sends
-			// the player back to the map to open stage 4
-			Common.gameConfig.StageId = 3;
-			Common.instance.setShared("AutoNextStage", 4);
-			Common.instance.setShared("TransferFrom", "Game");
-			Common.instance.sceneChanger.start("StageSelect", true);
-			Assert.True(WaitFor(host, () => GameObject.Find("cult_EFFMAPPIN001(Clone)") != null, 8));
-			Assert.Equal(GameObject.Find("Stages/5").transform.localPosition, GameObject.Find("cult_EFFMAPPIN001(Clone)").transform.localPosition);
+			host.Tap("Stages/1/Sprite_Pin");
+			host.Wait(2);
+			host.Tap("Button_Play");
+			Assert.True(WaitFor(host, () => Application.loadedLevelName == "Game", 5));
+			host.Wait(4);
+			StageJobTests.PlayTutorialStage0(host);
+			host.Wait(10);
+			host.Tap("SCN_LastHappy/Button_Next");
+			host.Wait(8);
+			for (int i = 0; i < 20 && !GameObject.Find("Button_Next/Foreground").GetComponent<UIButton>().isEnabled; i++) {
+				// the result's pop-ups, each closed as it comes (the helper is not befriended)
+				string open = new[] { "TristellaCrystal(Clone)/Button_OK", "Result_BpExp(Clone)/Button_OK", "Assistant(Clone)/Apply/Button_No" }.FirstOrDefault(c => GameObject.Find(c) != null);
+				if (open != null) host.Tap(open);
+				host.Wait(2);
+			}
+			host.Tap("Button_Next/Foreground");
+			Assert.True(WaitFor(host, () => GameObject.Find("cult_EFFMAPPIN001(Clone)") != null, 12));
+			Assert.Equal(GameObject.Find("Stages/2").transform.localPosition, GameObject.Find("cult_EFFMAPPIN001(Clone)").transform.localPosition);
 			Assert.True(WaitFor(host, () => GameObject.Find("StageInfo(Clone)/Main") != null, 8));
 			host.Wait(1.5f);
-			Assert.Equal("5", Label("StageInfo(Clone)/Main/Upper/Label_Number"));
+			Assert.Equal("2", Label("StageInfo(Clone)/Main/Upper/Label_Number"));
+			Assert.NotNull(GameObject.Find("Stages/1/Stars/3"));
 		}
 	}
 
@@ -194,8 +203,8 @@ public class StageSelectJobTests
 
 	// J41: the entry on the map opens the event map (a friend at the event stage they cleared); its
 	// pins open the event stage popup; the event window shows the event and leads to its bingo, whose
-	// close comes back to the event map; the official site opens; after an event stage the player is
-	// back on the event map.
+	// close comes back to the event map; the official site opens; giving up an event stage brings the
+	// player back to the event map.
 	[Fact]
 	public void J41_EventStages() { Launch("4", 2); Isolated.Run(typeof(StageSelectJobTests), nameof(J41Body)); }
 
@@ -238,8 +247,15 @@ public class StageSelectJobTests
 			host.Tap("Button_Play");
 			Assert.True(WaitFor(host, () => Application.loadedLevelName == "Game", 5));
 			Assert.True(Common.instance.getShared<bool>("EventFlag"));
-			// the stage's end (the result's Map, or giving up) goes back through the tunnel
-			EventStageTunnel.TryGoBackToEventStage(GameObject.Find("Scene"));
+			// the stage's end (here giving up in the pause menu) goes back through the tunnel
+			host.Wait(4);
+			host.Tap("SCN_Splash/StartButton");
+			host.Wait(2);
+			host.Tap("PauseMenu/button01");
+			host.Wait(1);
+			host.Tap("PauseMenu/menubase/ButtonExit");
+			host.Wait(1);
+			host.Tap("SCN_Giveup/Button_Yes");
 			Assert.True(WaitFor(host, () => Application.loadedLevelName == "EventStageSelect", 5));
 		}
 	}

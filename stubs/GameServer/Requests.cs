@@ -490,7 +490,7 @@ namespace GameServer
 			u.Data["CurrentExp"] = total - (prev != null ? (int)prev["nextExp"] : 0);
 		}
 
-		// BP の経験値 (累計)．BpExpList の nextExp に届くごとにレベルが上がる (maxLevel まで)
+		// BP の経験値 (累計)．BpExpList の nextExp に届くごとにレベルが上がる (maxLevel まで．そこで経験値も止まる)
 		void growBp(JsonObject bp, int exp)
 		{
 			JsonObject set = row("BpSetList", "bpSetId", (int)bp["bpSetId"]);
@@ -499,6 +499,8 @@ namespace GameServer
 				JsonObject next = rows(master, "BpExpList").FirstOrDefault(e => (int)e["bpExpId"] == (int)set["bpExpId"] && (int)e["level"] == (int)bp["level"]);
 				if (next == null || (int)bp["exp"] < (int)next["nextExp"]) break;
 				bp["level"] = (int)bp["level"] + 1;
+				// 最大レベルでは経験値はそこで止まる (余りは捨てる)
+				if ((int)bp["level"] == (int)set["maxLevel"]) bp["exp"] = (int)next["nextExp"];
 			}
 		}
 
