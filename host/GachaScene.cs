@@ -50,6 +50,22 @@ public static partial class Scenes
 		Transform sortMenu = slots.parent.parent.Find("SortMenu");
 		foreach (string sort in System.Enum.GetNames(typeof(UserBpComparer.SortType))) sortMenu.Find("Button_" + sort);
 		EngineHost.RegisterSpriteSheet("Sprites/button_formation", System.Enum.GetNames(typeof(BpSelect.ButtonSprite)));
+		// はじめての編成の手順が指で指す所: Sub1，控えの一段目（左から 97 おき），決定
+		Transform main = slots.parent;
+		Hit(main.Find("Startup/Sub1"), 64, 125, 90);
+		RandomIndexBilinearSpawner reserves = main.Find("ClippingPanel").GetComponent<RandomIndexBilinearSpawner>();
+		reserves.ori = new Vector3(-194, -208);
+		reserves.column = new Vector3(97, 0);
+		reserves.row = new Vector3(0, -97);
+		Hit(Resources.Load<GameObject>("Prefabs/BPSelect/BpItem").transform, 0, 0, 90);
+		Hit(main.Find("Button_Submit"), 124, -433, 90);
+	}
+
+	// x, y に置いて size 四方の当たりを付ける
+	static void Hit(Transform t, float x, float y, float size)
+	{
+		t.localPosition = new Vector3(x, y);
+		t.GetComponent<BoxCollider>().size = new Vector3(size, size, 1);
 	}
 
 	// --- Gacha（引いた結果の演出） ---

@@ -71,6 +71,10 @@ public static partial class Scenes
 		cam.layer = LayerMask.NameToLayer("GUI");
 		// UI のカメラは自分のレイヤだけを写す (FindCameraForLayer が地図のカメラを取り違えない)
 		cam.GetComponent<Camera>().cullingMask = 1 << cam.layer;
+		// NGUI の写し方: 正射影で UI の 1 単位が画面の 1 点 (640×1136)，手前も写す
+		cam.GetComponent<Camera>().orthographic = true;
+		cam.GetComponent<Camera>().orthographicSize = 568;
+		cam.GetComponent<Camera>().nearClipPlane = -10;
 		return cam.transform;
 	}
 

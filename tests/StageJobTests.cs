@@ -433,9 +433,10 @@ public class StageJobTests
 
 	// J58: a first launch plays tutorial stages 0, 1 and 2 in a row from the title, each result's
 	// Next leading on (stage 2's clear completes the tutorial area: J31's chest), and lands on MyPage
-	// with the first BP card (TutorialId 5).
+	// with the first BP card (TutorialId 5); MyPage's tutorial has it put in the team (6), and at the
+	// next visit of MyPage the player is named (7).
 	[Fact]
-	public void J58_TheFirstRunPlaysTheThreeTutorialStagesIntoMyPage() { Isolated.Run(typeof(StageJobTests), nameof(J58Body)); }
+	public void J58_TheFirstRunPlaysTheTutorialStagesFormsTheTeamAndNamesThePlayer() { Isolated.Run(typeof(StageJobTests), nameof(J58Body)); }
 
 	static void J58Body()
 	{
@@ -494,6 +495,49 @@ public class StageJobTests
 			Assert.Equal("MyPage", Application.loadedLevelName);
 			Assert.Equal(5, Common.userData.TutorialId);
 			Assert.Equal(5, host.Server.GetUser(Common.instance.appData.UUID).Int("TutorialId"));
+
+
+			// the formation step: the finger points at the BP button (its collider, tapped on the screen)
+			host.Wait(3);
+			host.TapAt(166, 222);
+			host.Wait(3);
+			host.TapAt(320, 568);		// FormationTutorial's two cuts
+			host.Wait(1);
+			host.TapAt(320, 568);
+			host.Wait(1);
+			host.TapAt(384, 693);		// Sub1
+			host.Wait(1);
+			host.TapAt(223, 360);		// the card got in stage 2, second in the reserve row
+			host.Wait(1);
+			Assert.Equal(2017, GameObject.Find("BpSelect(Clone)/Main/Startup/Sub1").GetComponent<SubBpItem>().Data.bpSetId);
+			host.TapAt(320, 568);
+			host.Wait(1);
+			host.TapAt(320, 568);
+			host.Wait(1);
+			host.TapAt(444, 135);		// Submit
+			host.Wait(3);
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			Assert.Equal(6, user.Int("TutorialId"));
+			Assert.Equal(2017, (int)user.List("UserBpList").Cast<JsonObject>().Single(b => (int)b["useFlag"] == 2)["bpSetId"]);
+			host.TapAt(320, 568);
+			host.Wait(2);
+
+			// the naming step comes at the next visit of MyPage: to the map and back through its pause menu
+			StageSelectJobTests.FromMyPage(host);	// the greeting windows closed, then Start
+			host.Tap("PauseMenu/button01");
+			host.Wait(1);
+			host.Tap("PauseMenu/menubase/ButtonExit");
+			host.Wait(6);
+			host.Type("Settings(Clone)/UsernameInput/Input_Username", "Taro");
+			host.Tap("Settings(Clone)/UsernameInput/Button_OK");
+			host.Wait(2);
+			host.Tap("Settings(Clone)/UsernameConfirm/Button_Yes");
+			host.Wait(2);
+			host.TapAt(320, 568);
+			host.Wait(2);
+			Assert.Equal(7, Common.userData.TutorialId);
+			Assert.Equal(7, user.Int("TutorialId"));
+			Assert.Equal("Taro", (string)user.Data["Name"]);
 		}
 	}
 

@@ -330,6 +330,12 @@ public class StageSelectJobTests
 	{
 		host.Tap("GameStartButton");
 		host.Wait(4);
+		FromMyPage(host);
+	}
+
+	// On MyPage: OK on each window that greets the player, then Start.
+	internal static void FromMyPage(GameHost host)
+	{
 		for (int i = 0; i < 30 && Application.loadedLevelName != "StageSelect"; i++) {
 			GameObject held = GuiCameraLayerMaskManager.Next;
 			if (held == null) {
