@@ -176,10 +176,11 @@ public partial class StageScene_Game
         }
 
         // 進化したマスの周りのタイル（氷・牢獄・宝箱・砂漠）に効く。二つのBPに接するタイルには二回効く
+        // 置いたマスはもうリストにないので、置いたBPで調べる
         TileManager tileManager = SingletonMonoBehaviour<TileManager>.Instance;
         foreach (int i in group)
         {
-            StageEntity entity = list.FirstOrDefault(n => n.Index == i);
+            StageEntity entity = (i == index) ? placed : list.FirstOrDefault(n => n.Index == i);
             if (entity == null)
             {
                 continue;

@@ -160,14 +160,16 @@ public class StageJobTests
 		}
 	}
 
-	// J47: turn-driven tiles from the tables: stage 27's conveyor ring carries a piece on a turn,
-	// stage 28's freezer ices a cell every 5 turns, stage 29's BP ice holds a piece.
+	// J47: the gimmick tiles of the stage tables in play: a merge on a bonus cell fires twice,
+	// merges beside a prison, treasure chest or ice hit it, a jibakun blows its piece up after 5
+	// turns, a crack wears under pieces, a mole blocks its cell, the desert spreads every 4 turns,
+	// the conveyor carries a piece, the freezer ices a cell every 5 turns, BP ice holds a piece.
 	[Fact]
-	public void J47_ConveyorFreezerAndBpIceWorkFromTheStageTables() { Isolated.Run(typeof(StageJobTests), nameof(J47Body)); }
+	public void J47_EveryGimmickTileOfTheStageTablesWorksInPlay() { Isolated.Run(typeof(StageJobTests), nameof(J47Body)); }
 
 	static void J47Body()
 	{
-		using (GameHost host = Boot())
+		using (GameHost host = Boot(7, server => server.NewUser["ExtraLife"] = 10))	// hearts for eleven stages
 		{
 			StageScene scene = Enter(host, 27);
 			Assert.Equal(8, scene.BgStageEntityList.Count(e => e is BeltConveyorTile));
@@ -189,6 +191,105 @@ public class StageJobTests
 			Assert.Equal(new[] { 0, 4 }, ice.Select(t => t.Index).OrderBy(i => i));
 			Assert.All(ice, t => Assert.Equal(1, t.HP));
 			Assert.All(ice, t => Assert.Equal(StageEntity.Kinds.FreezeBP, t.FreezeBP.Kind));
+
+			// stage 5: a merge made on the bonus cell (1,1) shows "x2" (its shots fire twice)
+			scene = Enter(host, 5);
+			MergeOn(host, scene, 6);
+			Assert.True(At(scene, 1, 1).Lv >= 2);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<ComboDisp>(), p => p.type == 5);
+			host.Wait(1);
+
+			// stage 10: a merge made at (2,1), its other pieces not touching the prison (2,2),
+			// frees the level-3 captive there
+			scene = Enter(host, 10);
+			Assert.IsType<PrisonTile>(At(scene, 2, 2));
+			MergeOn(host, scene, 7);
+			Assert.True(At(scene, 2, 2).IsBP());
+			Assert.Equal(3, At(scene, 2, 2).Lv);
+
+			// stage 11: a merge beside a treasure chest opens it for 50 gold
+			scene = Enter(host, 11);
+			for (int i = 0; i < 15 && scene.StageEntityList.Count(e => e is TreasureTile) == 4; i++)
+			{
+				Place(host, scene, true, 6);
+			}
+			Assert.True(scene.Result.gold > 0);
+			Assert.Equal(50 * (4 - scene.StageEntityList.Count(e => e is TreasureTile)), scene.Result.gold);
+
+			// stage 25: ice of 3 HP loses HP to merges beside it, then breaks into a free cell
+			scene = Enter(host, 25);
+			IceTile ice3 = (IceTile)At(scene, 1, 1);
+			Assert.Equal(3, ice3.HP);
+			for (int i = 0; i < 15 && ice3.HP == 3; i++)
+			{
+				Place(host, scene, true, 6);
+			}
+			Assert.True(ice3.HP < 3);
+			for (int i = 0; i < 20 && ice3.HP > 0; i++)
+			{
+				Place(host, scene, true, 6);
+			}
+			Assert.True(At(scene, 1, 1).IsEmpty);
+
+			// stage 16: a piece on the jibakun cell (1,2) counts down from 5 and blows up on turn 6
+			scene = Enter(host, 16);
+			Cell(host, 1, 2);
+			Assert.True(scene.BgStageEntityList.Single(e => e.Index == 11).transform.Find("count5").gameObject.activeSelf);
+			for (int i = 0; i < 4; i++)
+			{
+				Place(host, scene, false, 24);
+			}
+			Assert.True(At(scene, 1, 2).IsBP());
+			Place(host, scene, false, 24);
+			Assert.True(At(scene, 1, 2).IsEmpty);
+
+			// stage 17: a turn ending on the crack (2,2) wears 2 of its 6 HP; the third opens a hole
+			scene = Enter(host, 17);
+			CrackTile crack = scene.BgStageEntityList.OfType<CrackTile>().Single();
+			Cell(host, 2, 2);
+			Assert.Equal(4, crack.Hp);
+			for (int i = 0; i < 30 && crack.Hp > 0; i++)
+			{
+				if (At(scene, 2, 2).IsEmpty) Cell(host, 2, 2); else Place(host, scene, true, 12);
+			}
+			Assert.True(crack.transform.Find("mode6").gameObject.activeSelf);
+
+			// stage 20: a mole pops up from a hole within 5 turns; its cell takes no piece then
+			scene = Enter(host, 20);
+			MoleTile[] moles = scene.BgStageEntityList.OfType<MoleTile>().ToArray();
+			for (int i = 0; i < 5 && moles.All(m => m.IsEnable()); i++)
+			{
+				Place(host, scene, false, 10);
+			}
+			MoleTile mole = moles.First(m => !m.IsEnable());
+			int turn = scene.Turn;
+			Cell(host, mole.X, mole.Y);
+			Assert.Equal(turn, scene.Turn);
+			Assert.False(At(scene, mole.X, mole.Y).IsEmpty || At(scene, mole.X, mole.Y).IsBP());
+
+			// stage 26: the desert (2,2) takes a cell beside it on every 4th turn
+			scene = Enter(host, 26);
+			Cell(host, 0, 0);	// the stage's cut takes this tap
+			for (int i = 0; i < 4; i++)
+			{
+				Assert.Single(scene.StageEntityList, e => e is DesertTile);
+				Place(host, scene, false, 0);
+			}
+			Assert.Equal(2, scene.StageEntityList.Count(e => e is DesertTile));
+			Assert.Contains(Neighbours(scene, 12), e => e is DesertTile);
+		}
+	}
+
+	// level-1 pieces gather beside the cell (other pieces go to the far corner) until one placed
+	// on the cell merges
+	static void MergeOn(GameHost host, StageScene scene, int cell)
+	{
+		for (int i = 0; i < 20 && At(scene, cell % 5, cell / 5).Lv < 2; i++)
+		{
+			StageEntity side = Neighbours(scene, cell).FirstOrDefault(n => n.IsEmpty);
+			if (Next()[0].Lv == 1 && Neighbours(scene, cell).Count(n => n.IsBP() && n.Lv == 1) >= 2) Cell(host, cell % 5, cell / 5, 1);
+			else if (Next()[0].Lv == 1 && side != null) Cell(host, side.X, side.Y);
+			else Place(host, scene, false, 24);
 		}
 	}
 
@@ -616,13 +717,15 @@ public class StageJobTests
 		return ((IEnumerable<BP>)field.GetValue(Singleton.Instance<StageScene_Game>())).Cast<StageEntity>().ToList();
 	}
 
-	// places the front piece where it merges (merge) or where it touches no piece of its level
-	static void Place(GameHost host, StageScene scene, bool merge)
+	// places the front piece where it merges (merge) or where it touches no piece of its level;
+	// of equal cells the one nearest to cell `near` (when given)
+	static void Place(GameHost host, StageScene scene, bool merge, int near = -1)
 	{
 		StageEntity front = Next()[0];
 		Func<StageEntity, int> same = cell => Neighbours(scene, cell.Index).Count(n => n.IsBP() && n.Lv == front.Lv && (front.Lv == 1 || n.Kind == front.Kind));
+		Func<StageEntity, int> far = cell => near < 0 ? 0 : Math.Abs(cell.X - near % 5) + Math.Abs(cell.Y - near / 5);
 		List<StageEntity> empty = scene.StageEntityList.Where(e => e.IsEmpty).ToList();
-		StageEntity target = merge ? empty.OrderByDescending(same).First() : empty.OrderBy(same).First();
+		StageEntity target = merge ? empty.OrderByDescending(same).ThenBy(far).First() : empty.OrderBy(same).ThenBy(far).First();
 		Cell(host, target.X, target.Y);
 	}
 
