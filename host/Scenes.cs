@@ -122,6 +122,8 @@ public static partial class Scenes
 	{
 		// 盤面のピースとタイル：タップは 2D コライダ（マスより小さく、上下のマスの BP に重ならない）
 		Prefab("Prefabs/Stage/BP", null, typeof(BP), typeof(SpriteRenderer), typeof(BoxCollider2D));
+		// BP はマスの 0.18 下に置かれる（絵の足もと）ので、コライダはその分上げてマスに重ねる（けしけしで BP をタップする）
+		Resources.Load<GameObject>("Prefabs/Stage/BP").GetComponent<BoxCollider2D>().offset = new Vector2(0, 0.18f);
 		Prefab("Prefabs/Stage/Tile", null, typeof(Tile), typeof(SpriteRenderer), typeof(BoxCollider2D));
 		string[] panels = { "11", "21", "111", "231", "241", "311", "321", "401", "411", "421", "431", "441", "451", "461", "471", "481", "491", "511" };
 		System.Type[] tiles = { typeof(BonusTile), typeof(BonusTile), typeof(IceTile), typeof(PrisonTile), typeof(PrisonTile), typeof(TreasureTile), typeof(TreasureTile),
@@ -183,16 +185,14 @@ public static partial class Scenes
 		EngineHost.RegisterPrefab(path, components);
 		GameObject prefab = Resources.Load<GameObject>(path);
 		if (tag != null) prefab.tag = tag;
-		BoxCollider2D box2D = prefab.GetComponent<BoxCollider2D>();
-		if (box2D != null) box2D.size = new Vector2(0.3f, 0.3f);
-		BoxCollider box = prefab.GetComponent<BoxCollider>();
-		if (box != null)
+		// 見るだけ（プレハブはプレースホルダなので、GetComponent は無い部品を足してしまう）
+		foreach (BoxCollider2D box2D in prefab.GetComponents<BoxCollider2D>()) box2D.size = new Vector2(0.3f, 0.3f);
+		foreach (BoxCollider box in prefab.GetComponents<BoxCollider>())
 		{
 			box.size = new Vector3(0.3f, 0.3f, 2f);
 			box.isTrigger = true;
 		}
-		Rigidbody body = prefab.GetComponent<Rigidbody>();
-		if (body != null) body.useGravity = false;
+		foreach (Rigidbody body in prefab.GetComponents<Rigidbody>()) body.useGravity = false;
 	}
 
 	// コードが名前で引くスプライトシート

@@ -37,6 +37,8 @@ public partial class StageScene_Game
             // 化け狸（なんでも合うBP）は周りで一番レベルの高いBPに化ける
             if (kind == StageEntity.Kinds.AlmightyBP)
             {
+                // 化け狸のアイテムはこれで使い終わり（選択を解いて、ほかのアイテムを選べるようにする）
+                this.itemManager.ResetItem();
                 StageEntity maxLvEntity = this.CheckMaxLvStageEntity(index);
                 if (maxLvEntity != null && maxLvEntity.IsBP())
                 {

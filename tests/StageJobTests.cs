@@ -293,35 +293,66 @@ public class StageJobTests
 		}
 	}
 
-	// J48: x2 candy and the garlic barrier chosen before the stage are spent at its start (three
-	// bonus cells, a barrier); time stop in the stage lets a placement pass without a turn.
+	// J48: x2 candy, the fever drink and the garlic barrier chosen before the stage are spent at its
+	// start (three bonus cells, a barrier, more gauge for each merged piece); in the stage
+	// keshi-keshi removes a tapped piece, bake-danuki turns the next piece into one that merges with
+	// any, and time stop lets a placement pass without a turn.
 	[Fact]
-	public void J48_ItemsBeforeAndInTheStageAreSpentAndWork() { Isolated.Run(typeof(StageJobTests), nameof(J48Body)); }
+	public void J48_PreStageItemsAndKeshiKeshiBakeDanukiTimeStopAreSpentAndWork() { Isolated.Run(typeof(StageJobTests), nameof(J48Body)); }
 
 	static void J48Body()
 	{
-		using (GameHost host = Boot(7, server => Items(server, 101, 2)))
+		using (GameHost host = Boot(7, server => { Items(server, 101, 2); Items(server, 102, 1); Items(server, 103, 1); }))
 		{
-			StageScene scene = Enter(host, 3, true, 201, 203);
+			StageScene scene = Enter(host, 3, true, 201, 202, 203);
 			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
 			Assert.Equal(3, scene.StageEntityList.Count(e => e.Kind == StageEntity.Kinds.BonusTileX2));
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<Barrier>());
-			Assert.Equal(0, ItemCount(user, 201));
-			Assert.Equal(0, ItemCount(user, 203));
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { ItemCount(user, 201), ItemCount(user, 202), ItemCount(user, 203) });
 
+			int piece = scene.StageEntityList.First(e => e.IsBP()).Index;
+			int pieces = scene.StageEntityList.Count(e => e.IsBP());
+			host.Tap("HUD_item02");	// keshi-keshi, then the piece to remove
+			host.Wait(1);
+			Cell(host, piece % 5, piece / 5);
+			Assert.True(At(scene, piece % 5, piece / 5).IsEmpty);
+			Assert.Equal(pieces - 1, scene.StageEntityList.Count(e => e.IsBP()));
+			Assert.Equal(0, ItemCount(user, 102));
+
+			// pieces placed apart until a cell touches two level-1 pieces; bake-danuki's piece there merges
+			Func<StageEntity> between = () => scene.StageEntityList.FirstOrDefault(e => e.IsEmpty && Neighbours(scene, e.Index).Count(n => n.IsBP() && n.Lv == 1) >= 2);
+			for (int i = 0; i < 10 && between() == null; i++)
+			{
+				Place(host, scene, false);
+			}
+			int cell = between().Index;
+			host.Tap("HUD_item03");
+			host.Wait(1);
+			Assert.Equal(StageEntity.Kinds.AlmightyBP, Next()[0].Kind);
+			Cell(host, cell % 5, cell / 5);
+			Assert.True(At(scene, cell % 5, cell / 5).Lv >= 2);
+			Assert.Equal(0, ItemCount(user, 103));
+			// with the drink (item 202, param 2 %) each merged piece adds 0.8 x 1.02 to the gauge, not 0.8
+			float merged = GameObject.Find("HUD_tensiongauge").GetComponent<TensionGauge>().Number / (0.8f * 1.02f);
+			Assert.Equal(Math.Round(merged), merged, 3);
+
+			int turn = scene.Turn;
 			host.Tap("HUD_item01");	// time stop
 			host.Wait(3);
 			Assert.Equal(1, ItemCount(user, 101));
 			Place(host, scene, false);
-			Assert.Equal(0, scene.Turn);
+			Assert.Equal(turn, scene.Turn);
 			Assert.True(scene.Result.IsPenalty);
 		}
 	}
 
 	// J49: stage 9 must be won within 60 seconds: the HUD counts down, and at 0 the stage fails
-	// with "time over" and offers to continue; No starts the stage over from "Ready".
+	// with "time over" and offers to continue; No starts the stage over from "Ready". The ice goal
+	// (stage 13), the evolution goal (stage 15: three evolutions to level 2) and the score goal
+	// (stage 12: 6,000) show their value on the HUD; when the last enemy falls, the goals met clear
+	// the stage, and the score still short of its goal fails it.
 	[Fact]
-	public void J49_TheTimeGoalRunsOutIntoGameOverAndNoStartsOver() { Isolated.Run(typeof(StageJobTests), nameof(J49Body)); }
+	public void J49_TimeIceEvolutionAndScoreGoalsShowOnTheHudAndEndInClearOrGameOver() { Isolated.Run(typeof(StageJobTests), nameof(J49Body)); }
 
 	static void J49Body()
 	{
@@ -340,6 +371,30 @@ public class StageJobTests
 			host.Wait(3);
 			Assert.Equal(StageScene.Phase.Game, scene.phase);
 			Assert.InRange(scene.StageClearCondition.Value, 570, 600);
+
+			// the goal's value on the HUD; merges played until the stage ends
+			Func<TextMesh> hud = () => GameObject.Find("HUDRoot/HUD_ClearCondition/cond" + ((int)Scene().StageClearCondition.Type).ToString("D2") + "/number").GetComponent<TextMesh>();
+			Action playOut = () => { for (int i = 0; i < 80 && Scene().phase == StageScene.Phase.Game; i++) { Place(host, Scene(), true); } };
+			scene = Enter(host, 13);	// the ice count falls as merges beside the ice break it
+			Assert.Equal("×4", hud().text);
+			Assert.Equal(4, scene.StageEntityList.Count(e => e.Kind == StageEntity.Kinds.IceTile));
+			playOut();
+			Assert.Equal(StageScene.Phase.GameClear, scene.phase);
+			Assert.Equal("×0", hud().text);
+
+			scene = Enter(host, 15);	// the count falls with each evolution to level 2, and OK shows at 0
+			Assert.Equal("×3", hud().text);
+			playOut();
+			Assert.Equal(StageScene.Phase.GameClear, scene.phase);
+			Assert.Equal("×0", hud().text);
+			Assert.NotNull(GameObject.Find("HUDRoot/HUD_ClearCondition/cond16/icon_ok"));
+
+			scene = Enter(host, 12);	// the HUD shows the score to reach; all enemies down short of it fails
+			Assert.Equal("6,000", hud().text);
+			playOut();
+			Assert.Equal(StageScene.Phase.GameOver, scene.phase);
+			Assert.Equal(0, scene.EnemyLeftCount);
+			Assert.InRange(scene.Result.stagescore, 1, 5999);
 		}
 	}
 
