@@ -226,7 +226,7 @@ public class BpShopGachaJobTests
 			Common.userData.FriendPoint = 150;
 			host.Tap("Button_Shop");
 			host.Wait(1.5f);
-			Assert.Equal("ターン回復", Label("ClippingPanel/ConsumableItem#1/Label_Name"));
+			Assert.Equal("2倍キャンディ", Label("ClippingPanel/ConsumableItem#1/Label_Name"));
 			host.Tap("ConsumableItem#1/Button_Purchase");
 			host.Wait(1.5f);
 			host.Tap("ItemDetail/PopupList");
