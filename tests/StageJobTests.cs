@@ -101,9 +101,10 @@ public class StageJobTests
 	}
 
 	// J45: enemies enter on the turns of the stage's spawn table (stage 3: lane 2 after the first
-	// placement, lanes 1 and 3 two turns later); a tapped enemy is locked on.
+	// placement, lanes 1 and 3 two turns later); a tapped enemy is locked on; the boss (10100,
+	// stage 23) shoots a free cell into ice.
 	[Fact]
-	public void J45_EnemiesEnterOnTheirScheduledTurnsAndATappedOneIsLockedOn() { Isolated.Run(typeof(StageJobTests), nameof(J45Body)); }
+	public void J45_EnemiesEnterOnTheirScheduledTurnsATappedOneIsLockedOnAndTheBossIcesATile() { Isolated.Run(typeof(StageJobTests), nameof(J45Body)); }
 
 	static void J45Body()
 	{
@@ -128,6 +129,21 @@ public class StageJobTests
 			host.TapAt(at.x, at.y);
 			host.Wait(1);
 			Assert.Same(lane3.gameObject, GameObject.Find("BulletManager").GetComponent<BulletManager>().GetCurrentLockOnTarget());
+		}
+
+		// the boss (stage 23: lane 2 on the second turn) fires at a free cell two turn ends later; the cell turns to ice
+		using (GameHost host = Boot())
+		{
+			StageScene scene = Enter(host, 23);
+			for (int i = 0; i < 3; i++) Place(host, scene, false);
+			Assert.Single(GameObject.Find("EnemyManager").GetComponent<EnemyManager>().EnemyList.OfType<Enemy10100>());
+			Assert.DoesNotContain(scene.StageEntityList, e => e.Kind == StageEntity.Kinds.IceTile);
+			StageEntity cell = scene.StageEntityList.First(e => e.IsEmpty);
+			Cell(host, cell.X, cell.Y, 0);
+			WaitFor(host, () => UnityEngine.Object.FindObjectOfType<EnemyBullet>() != null);
+			int aim = ((StageEntity)typeof(EnemyBullet).GetField("targetTile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<EnemyBullet>())).Index;
+			host.Wait(2);
+			Assert.Equal(new[] { aim }, scene.StageEntityList.Where(e => e.Kind == StageEntity.Kinds.IceTile).Select(e => e.Index));
 		}
 	}
 
