@@ -129,12 +129,9 @@ public class StageJobTests
 			host.TapAt(at.x, at.y);
 			host.Wait(1);
 			Assert.Same(lane3.gameObject, GameObject.Find("BulletManager").GetComponent<BulletManager>().GetCurrentLockOnTarget());
-		}
 
-		// the boss (stage 23: lane 2 on the second turn) fires at a free cell two turn ends later; the cell turns to ice
-		using (GameHost host = Boot())
-		{
-			StageScene scene = Enter(host, 23);
+			// the boss (stage 23: lane 2 on the second turn) fires at a free cell two turn ends later; the cell turns to ice
+			scene = Enter(host, 23);
 			for (int i = 0; i < 3; i++) Place(host, scene, false);
 			Assert.Single(GameObject.Find("EnemyManager").GetComponent<EnemyManager>().EnemyList.OfType<Enemy10100>());
 			Assert.DoesNotContain(scene.StageEntityList, e => e.Kind == StageEntity.Kinds.IceTile);
