@@ -101,10 +101,10 @@ public class StageJobTests
 	}
 
 	// J45: enemies enter on the turns of the stage's spawn table (stage 3: lane 2 after the first
-	// placement, lanes 1 and 3 two turns later); a tapped enemy is locked on; the boss (10100,
-	// stage 23) shoots a free cell into ice.
+	// placement, lanes 1 and 3 two turns later); a tapped enemy is locked on; an enemy that reaches
+	// the treasures carries one up; the boss (10100, stage 23) shoots a free cell into ice.
 	[Fact]
-	public void J45_EnemiesEnterOnTheirScheduledTurnsATappedOneIsLockedOnAndTheBossIcesATile() { Isolated.Run(typeof(StageJobTests), nameof(J45Body)); }
+	public void J45_EnemiesEnterOnScheduleAreLockedOnCarryTreasuresAndTheBossIcesATile() { Isolated.Run(typeof(StageJobTests), nameof(J45Body)); }
 
 	static void J45Body()
 	{
@@ -129,6 +129,13 @@ public class StageJobTests
 			host.TapAt(at.x, at.y);
 			host.Wait(1);
 			Assert.Same(lane3.gameObject, GameObject.Find("BulletManager").GetComponent<BulletManager>().GetCurrentLockOnTarget());
+
+			// an enemy that reaches the treasures carries one up
+			for (int i = 0; i < 12 && !UnityEngine.Object.FindObjectsOfType<BaseTreasure>().Any(t => t.IsSnatched); i++)
+			{
+				Place(host, scene, false);
+			}
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<BaseTreasure>(), t => t.IsSnatched);
 
 			// the boss (stage 23: lane 2 on the second turn) fires at a free cell two turn ends later; the cell turns to ice
 			scene = Enter(host, 23);
