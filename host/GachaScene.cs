@@ -61,13 +61,6 @@ public static partial class Scenes
 		Hit(main.Find("Button_Submit"), 124, -433, 90);
 	}
 
-	// x, y に置いて size 四方の当たりを付ける
-	static void Hit(Transform t, float x, float y, float size)
-	{
-		t.localPosition = new Vector3(x, y);
-		t.GetComponent<BoxCollider>().size = new Vector3(size, size, 1);
-	}
-
 	// --- Gacha（引いた結果の演出） ---
 
 	static void Gacha()

@@ -43,9 +43,7 @@ public static partial class Scenes
 			Add(button, myPage, typeof(UIButton), typeof(BoxCollider));
 		}
 		// 編成のボタン：はじめての MyPage の手順が指で指す所（当たりは 120×120）
-		Transform bp = myPage.Find("Button_BP");
-		bp.localPosition = new Vector3(-154, -346);
-		bp.GetComponent<BoxCollider>().size = new Vector3(120, 120);
+		Hit(myPage.Find("Button_BP"), -154, -346, 120);
 		Add("MyPageTutorial", null, typeof(MyPageTutorial));
 		// ガチャの窓を開くボタン（押せる間だけ揺れている）
 		Add("GachaButton", ui, typeof(UIButton), typeof(TweenScale), typeof(GachaButton));

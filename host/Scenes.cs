@@ -41,6 +41,13 @@ public static partial class Scenes
 		return go;
 	}
 
+	// x, y に置いて size 四方の当たりを付ける
+	static void Hit(Transform t, float x, float y, float size)
+	{
+		t.localPosition = new Vector3(x, y);
+		t.GetComponent<BoxCollider>().size = new Vector3(size, size, 1);
+	}
+
 	static GameObject Inactive(string path, Transform root, params System.Type[] components)
 	{
 		Transform parent = root;
@@ -70,11 +77,12 @@ public static partial class Scenes
 		GameObject cam = Add("Camera", root.transform, typeof(Camera), typeof(UICamera));
 		cam.layer = LayerMask.NameToLayer("GUI");
 		// UI のカメラは自分のレイヤだけを写す (FindCameraForLayer が地図のカメラを取り違えない)
-		cam.GetComponent<Camera>().cullingMask = 1 << cam.layer;
+		Camera camera = cam.GetComponent<Camera>();
+		camera.cullingMask = 1 << cam.layer;
 		// NGUI の写し方: 正射影で UI の 1 単位が画面の 1 点 (640×1136)，手前も写す
-		cam.GetComponent<Camera>().orthographic = true;
-		cam.GetComponent<Camera>().orthographicSize = 568;
-		cam.GetComponent<Camera>().nearClipPlane = -10;
+		camera.orthographic = true;
+		camera.orthographicSize = 568;
+		camera.nearClipPlane = -10;
 		return cam.transform;
 	}
 
