@@ -326,8 +326,9 @@ public class GameAPITests
 		}
 	}
 
-	// §1.9: a code is published; another player confirms it (crystals for them, one success for the inviter);
-	// an own code is refused; five successes give one pending reward tier.
+	// §1.9: a code is published; another player confirms it once stage 4 (map number 5) is cleared (crystals for
+	// them, one success for the inviter), not twice; an own code and an unknown code are refused; five successes
+	// give one pending reward tier.
 	[Fact]
 	public void Invites() { Isolated.Run(typeof(GameAPITests), nameof(InvitesBody)); }
 	static void InvitesBody()
@@ -338,14 +339,21 @@ public class GameAPITests
 			string code = Common.userData.InviteCode;
 			Assert.Equal(9, code.Length);
 			Assert.True(TimeZone.IsValidWithinDays(Common.userData.InviteCodeGeneratedAt, 5));
+			Func<string, GameAPIResult.ResultCode> confirm = uuid => (GameAPIResult.ResultCode)(int)AnotherPhone.Post(host.Server, uuid, "ConfirmInviteCode", "code", code)["result_code"];
+			string other = null;
 			for (int i = 0; i < 5; i++) {
-				string other = Guid.NewGuid().ToString();
+				other = Guid.NewGuid().ToString();
 				AnotherPhone.Post(host.Server, other, "CreateUserData", "uuid", other);
+				if (i == 0) Assert.Equal(GameAPIResult.ResultCode.INVITATION_NOT_PLAYED_STAGE, confirm(other));
+				host.Server.GetUser(other).List("UserStageList").Add(new JsonObject { ["stageId"] = 4, ["score"] = 1000, ["star"] = 1, ["clearCount"] = 1 });
 				JsonObject answer = AnotherPhone.Post(host.Server, other, "ConfirmInviteCode", "code", code);
 				Assert.Equal(0, (int)answer["result_code"]);
 				Assert.Equal(Common.userData.UserID, answer["UserFriend"]["friendId"].ToString());
 			}
-			Assert.Equal(GameAPIResult.ResultCode.INVITATION_INVAID_2, Call(host, a => a.ConfirmInviteCode(int.Parse(code))));
+			Assert.Equal(GameAPIResult.ResultCode.INVITATION_INVAID_3, confirm(other));
+			Assert.Equal(GameAPIResult.ResultCode.INVITATION_INVAID, Call(host, a => a.ConfirmInviteCode(int.Parse(code))));
+			Assert.NotNull(Common.userData.PopUserFriend());
+			Assert.Equal(GameAPIResult.ResultCode.INVITATION_INVAID_2, Call(host, a => a.ConfirmInviteCode(int.Parse(code) ^ 1)));
 			Assert.NotNull(Common.userData.PopUserFriend());
 			Assert.Equal(GameAPI.ResultCode.SUCCEEDED, Call(host, a => a.GetInviteSuccessBonus()));
 			Assert.Equal(5, Common.userData.InviteSuccessCount);

@@ -532,7 +532,8 @@ public class TitleMyPageJobTests
 	}
 
 	// J19: five successful invites pay the reward tier's BP on arrival; an inviter's code (nine digits; a shorter one is not
-	// sent) pays the adoption bonus and sends the inviter a friend request.
+	// sent) is refused with its message before stage 5 is cleared, then pays the adoption bonus and sends the inviter a
+	// friend request.
 	[Fact]
 	public void J19_AnInviteCodePaysTheBonusAndBefriends() { Isolated.Run(typeof(TitleMyPageJobTests), nameof(J19Body)); }
 
@@ -574,6 +575,12 @@ public class TitleMyPageJobTests
 			Assert.False(Shown("Ponzi(Clone)/AdoptionBonus"));
 
 			host.Type("Ponzi(Clone)/Code/Input_Code", code);
+			host.Tap("Ponzi(Clone)/Code/Button_OK");
+			host.Wait(1.5f);
+			Assert.Equal("もう少しプレイしてください", Label("ErrorDialogBox(Clone)/Label_Title"));
+			host.Tap("ErrorDialogBox(Clone)/Button_OK");
+			host.Wait(1);
+			Me(host).List("UserStageList").Add(new JsonObject { ["stageId"] = 4, ["score"] = 1000, ["star"] = 1, ["clearCount"] = 1 });	// stage 5 on the map
 			host.Tap("Ponzi(Clone)/Code/Button_OK");
 			host.Wait(1.5f);
 			Assert.Equal(crystal + 5, Me(host).Int("Crystal"));

@@ -117,14 +117,15 @@ namespace GameServer
 				u.Data["InviteCodeGeneratedAt"] = Now.ToString(TimeFormat);
 				return answer(u, "InviteCode", "InviteCodeGeneratedAt");
 			};
-			// 招待された人が 1 度だけ: 招待した人の成功数が増え，自分はクリスタルをもらう
+			// 招待された人が 1 度だけ，ステージ Rules.InviteStage (地図ではその +1 番) をクリアしてから: 招待した人の成功数が増え，自分はクリスタルをもらう
 			t["ConfirmInviteCode"] = (f, u) => {
 				string code = num(f, "code").ToString();
 				UserState inviter = users.Values.FirstOrDefault(o => (string)o.Data["InviteCode"] == code);
-				if (u.Own["InvitedBy"] != null) return fail(Code.INVALID_INVITATION_CODE_CATCH);
-				if (inviter == null) return fail(Code.INVITATION_INVAID);
-				if (inviter == u) return fail(Code.INVITATION_INVAID_2);
+				if (u.Own["InvitedBy"] != null) return fail(Code.INVITATION_INVAID_3);
+				if (inviter == null) return fail(Code.INVITATION_INVAID_2);
+				if (inviter == u) return fail(Code.INVITATION_INVAID);
 				if (parseTime(inviter.Str("InviteCodeGeneratedAt")).AddDays(rule("InviteDays")) < Now) return fail(Code.INVITATION_HAS_EXPIRATION);
+				if (!rows(u.Data, "UserStageList").Any(s => (int)s["stageId"] == rule("InviteStage"))) return fail(Code.INVITATION_NOT_PLAYED_STAGE);
 				u.Own["InvitedBy"] = inviter.UserId;
 				inviter.Add("InviteSuccessCount", 1);
 				u.Add("Crystal", rule("InviteCrystal"));
