@@ -550,7 +550,8 @@ public class StageJobTests
 	}
 
 	// J29: a leader 5 EXP short of its last level clears stage 0 (10 EXP): the EXP window levels it
-	// to the maximum, and the first max-level BP raises the support base in a dialog before OK.
+	// to the maximum, and the first max-level BP raises the support base (and its attack) in a
+	// dialog before OK. A second clear adds no EXP to the maxed leader and passes the EXP window.
 	[Fact]
 	public void J29_TheClearsExpLevelsTheLeaderToMaxAndRaisesTheSupportBase() { Isolated.Run(typeof(StageJobTests), nameof(J29Body)); }
 
@@ -574,11 +575,27 @@ public class StageJobTests
 			Assert.Equal("10", GameObject.Find("Result_BpExp(Clone)/LineUp/0/Label_Level").GetComponent<UILabel>().text);
 			Assert.Equal("-", GameObject.Find("Result_BpExp(Clone)/LineUp/0/Label_Exp").GetComponent<UILabel>().text);
 			Assert.Equal(1, UserBp.LevelMaxCount);
+			Assert.True(int.Parse(GameObject.Find("SpBaseLevelUpDialog(Clone)/Label_Attack").GetComponent<UILabel>().text) > (int)Common.masterData.GetDataSpBase(1).atk);
 			Assert.False(GameObject.Find("Result_BpExp(Clone)/Button_OK").GetComponent<UIButton>().isEnabled);
 			host.Tap("SpBaseLevelUpDialog(Clone)/Button_OK");
 			host.Wait(1);
 			Assert.True(GameObject.Find("Result_BpExp(Clone)/Button_OK").GetComponent<UIButton>().isEnabled);
-			Assert.Equal(10, (int)host.Server.GetUser(Common.instance.appData.UUID).List("UserBpList")[0]["level"]);
+			JsonNode leader = host.Server.GetUser(Common.instance.appData.UUID).List("UserBpList")[0];
+			Assert.Equal(10, (int)leader["level"]);
+
+			host.Wait(1);
+			host.Tap("Result_BpExp(Clone)/Button_OK");
+			host.Wait(3);
+			host.Tap("Assistant(Clone)/Apply/Button_No");
+			host.Wait(2);
+			host.Tap("Button_Retry/Foreground");
+			host.Wait(6);
+			PlayTutorialStage0(host);
+			host.Wait(8);
+			host.Tap("SCN_LastHappy/Button_Next");
+			WaitFor(host, () => GameObject.Find("Assistant(Clone)/Apply") != null);
+			Assert.NotNull(GameObject.Find("Assistant(Clone)/Apply"));
+			Assert.Equal(2700, (int)leader["exp"]);
 		}
 	}
 

@@ -495,6 +495,7 @@ namespace GameServer
 		void growBp(JsonObject bp, int exp)
 		{
 			JsonObject set = row("BpSetList", "bpSetId", (int)bp["bpSetId"]);
+			if ((int)bp["level"] >= (int)set["maxLevel"]) return;
 			bp["exp"] = (int)bp["exp"] + exp;
 			while ((int)bp["level"] < (int)set["maxLevel"]) {
 				JsonObject next = rows(master, "BpExpList").FirstOrDefault(e => (int)e["bpExpId"] == (int)set["bpExpId"] && (int)e["level"] == (int)bp["level"]);
