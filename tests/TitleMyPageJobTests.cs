@@ -406,13 +406,13 @@ public class TitleMyPageJobTests
 		}
 	}
 
-	// J14: the heaven roulette on the stage map spins for five crystals (friend points short: that button is off).
+	// J14: the heaven roulette on the stage map spins for the friend points its button asks (300), the crystals kept.
 	[Fact]
-	public void J14_TheHeavenRouletteSpinsForCrystals() { Isolated.Run(typeof(TitleMyPageJobTests), nameof(J14Body)); }
+	public void J14_TheHeavenRouletteSpinsForItsFriendPointPrice() { Isolated.Run(typeof(TitleMyPageJobTests), nameof(J14Body)); }
 
 	static void J14Body()
 	{
-		using (GameHost host = Returning((server, me) => me.Data["Crystal"] = 30))
+		using (GameHost host = Returning((server, me) => me.Data["FriendPoint"] = 300))
 		{
 			Arrive(host);
 			int crystal = Me(host).Int("Crystal");
@@ -420,13 +420,14 @@ public class TitleMyPageJobTests
 			host.Wait(4);
 			host.Tap("RouletteAkasaTrigger");
 			host.Wait(1.5f);
-			Assert.False(GameObject.Find("RouletteAkasa(Clone)/Confirm/Button_FP").GetComponent<UIButton>().isEnabled);
-			host.Tap("RouletteAkasa(Clone)/Confirm/Button_C");
+			Assert.True(GameObject.Find("RouletteAkasa(Clone)/Confirm/Button_FP").GetComponent<UIButton>().isEnabled);
+			host.Tap("RouletteAkasa(Clone)/Confirm/Button_FP");
 			host.Wait(12);
 			UserHeavenRoulette drawn = Common.userData.UserHeavenRoulette;
 			Assert.Equal(drawn.fortuneMessage, Label("RouletteAkasa(Clone)/Result/Label_Message"));
 			UserBonus bonus = Common.userData.UserHeavenRouletteBonusList.Single();
-			Assert.Equal(crystal - 5 + (bonus.bonusType == 1 ? bonus.bonusNum : 0), Me(host).Int("Crystal"));
+			Assert.Equal(0, Me(host).Int("FriendPoint"));
+			Assert.Equal(crystal + (bonus.bonusType == 1 ? bonus.bonusNum : 0), Me(host).Int("Crystal"));
 		}
 	}
 
