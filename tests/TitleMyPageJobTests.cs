@@ -384,13 +384,13 @@ public class TitleMyPageJobTests
 		}
 	}
 
-	// J13: the daily roulette stops on the slot the server drew and shows its fortune; the bonus is granted.
+	// J13: the daily roulette stops on the slot the server drew and shows its fortune and its bonus by the item's name.
 	[Fact]
 	public void J13_TheDailyRouletteStopsOnTheServersSlot() { Isolated.Run(typeof(TitleMyPageJobTests), nameof(J13Body)); }
 
 	static void J13Body()
 	{
-		using (GameHost host = Returning())
+		using (GameHost host = Returning((server, me) => server.random = new System.Random(15)))	// the draw: slot 3, an item
 		{
 			host.Tap("GameStartButton");
 			host.Wait(5);
@@ -403,6 +403,9 @@ public class TitleMyPageJobTests
 			Assert.Equal(drawn.fortuneMessage, Label("Roulette(Clone)/Result/Label_Message"));
 			float angle = GameObject.Find("Roulette(Clone)/Main/Texture_Roulette").transform.localEulerAngles.z;
 			Assert.Equal(drawn.rouletteNumberId, Mathf.CeilToInt(angle / 45f));
+			Bonus bonus = Bonus.New(Common.userData.UserRouletteBonusList.Single());
+			Assert.IsType<ItemBonus>(bonus);
+			Assert.StartsWith(bonus.ToString(), Label("Roulette(Clone)/Result/BonusZone/Label_Name"));
 		}
 	}
 
@@ -695,7 +698,7 @@ public class TitleMyPageJobTests
 		}
 	}
 
-	// J24: a wrong item code is refused with a dialog; the campaign's code grants its items.
+	// J24: a wrong item code is refused with a dialog; the campaign's code grants its items, named as they are.
 	[Fact]
 	public void J24_AnItemCodeGrantsItsBonus() { Isolated.Run(typeof(TitleMyPageJobTests), nameof(J24Body)); }
 
@@ -704,8 +707,8 @@ public class TitleMyPageJobTests
 		using (GameHost host = Returning())
 		{
 			Arrive(host);
-			Func<int> turns = () => (int)Me(host).List("UserItemList").Single(i => (int)i["itemId"] == 201)["num"];
-			int before = turns();
+			Func<int> candies = () => (int)Me(host).List("UserItemList").Single(i => (int)i["itemId"] == 201)["num"];
+			int before = candies();
 			OpenSettings(host, "Settings(Clone)/Main/ClippingPanel/Button_Itemcode");
 			host.Tap("Settings(Clone)/ItemCode/ClippingPanel/MenuItem/Button");
 			host.Wait(1.5f);
@@ -720,7 +723,8 @@ public class TitleMyPageJobTests
 			host.Tap("Settings(Clone)/ItemCodeInput/Button_OK");
 			host.Wait(2);
 			Assert.Equal("記念キャンペーン", Label("Settings(Clone)/ItemCodeSuccess/Label_Name"));
-			Assert.Equal(before + 3, turns());
+			Assert.StartsWith(Common.masterData.GetDataItem(201).name, Label("Settings(Clone)/ItemCodeSuccess/Label_Content"));
+			Assert.Equal(before + 3, candies());
 		}
 	}
 
