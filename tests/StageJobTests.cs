@@ -315,8 +315,8 @@ public class StageJobTests
 
 	// J48: x2 candy, the fever drink and the garlic barrier chosen before the stage are spent at its
 	// start (three bonus cells, a barrier, more gauge for each merged piece); in the stage
-	// keshi-keshi removes a tapped piece, bake-danuki turns the next piece into one that merges with
-	// any, and time stop lets a placement pass without a turn.
+	// keshi-keshi removes a tapped piece (with none left its button sells one), bake-danuki turns the
+	// next piece into one that merges with any, and time stop lets a placement pass without a turn.
 	[Fact]
 	public void J48_PreStageItemsAndKeshiKeshiBakeDanukiTimeStopAreSpentAndWork() { Isolated.Run(typeof(StageJobTests), nameof(J48Body)); }
 
@@ -338,6 +338,13 @@ public class StageJobTests
 			Assert.True(At(scene, piece % 5, piece / 5).IsEmpty);
 			Assert.Equal(pieces - 1, scene.StageEntityList.Count(e => e.IsBP()));
 			Assert.Equal(0, ItemCount(user, 102));
+			host.Tap("HUD_item02");	// none left: the button offers the purchase
+			host.Wait(1.5f);
+			host.Tap("ItemDetail/Button_Purchase");
+			host.Wait(3);
+			host.Tap("ItemSuccess/Button_OK");
+			host.Wait(1.5f);
+			Assert.Equal(1, ItemCount(user, 102));
 
 			// pieces placed apart until a cell touches two level-1 pieces; bake-danuki's piece there merges
 			Func<StageEntity> between = () => scene.StageEntityList.FirstOrDefault(e => e.IsEmpty && Neighbours(scene, e.Index).Count(n => n.IsBP() && n.Lv == 1) >= 2);
