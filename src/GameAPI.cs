@@ -17,9 +17,13 @@ public class GameAPI : GameAPIResult
 		OK = 0,
 	}
 
-	// 失敗の応答でも (UNKNOWN / TIME_OUT 以外) 応答のフレンドをキューに積む要求．呼び出し側が必ず取り出す
-	private static readonly HashSet<string> FRIEND_ANSWERS = new HashSet<string>() {
-		"CheckTakeoverCode", "SearchFriend", "ApproveFriend", "ConfirmInviteCode",
+	// 応答のフレンドをキューに積む要求と，積む結果: 呼び出し側が取り出す時だけ (UNKNOWN / TIME_OUT では積まない)．
+	// メンテナンス / バージョンアップで取り出すのは引き継ぎだけ，フレンドの承認は失敗の時だけ取り出す
+	private static readonly Dictionary<string, Func<ResultCode, bool>> FRIEND_ANSWERS = new Dictionary<string, Func<ResultCode, bool>>() {
+		{"CheckTakeoverCode", c => true},
+		{"SearchFriend", c => c != ResultCode.MAINTENANCE && c != ResultCode.VERSION_UP},
+		{"ConfirmInviteCode", c => c != ResultCode.MAINTENANCE && c != ResultCode.VERSION_UP},
+		{"ApproveFriend", c => c != ResultCode.SUCCESS && c != ResultCode.MAINTENANCE && c != ResultCode.VERSION_UP},
 	};
 
 	// 名前どおりのメンバーへは書かず，ここで処理する項目
@@ -617,7 +621,7 @@ public class GameAPI : GameAPIResult
 	private void answer(string api, DBResult r, Action<DBResult> then)
 	{
 		ResultCode code = (ResultCode)r.getValue<int>("result_code", (int)ResultCode.UNKNOWN);
-		if (FRIEND_ANSWERS.Contains(api) && code != ResultCode.UNKNOWN) {
+		if (FRIEND_ANSWERS.ContainsKey(api) && code != ResultCode.UNKNOWN && FRIEND_ANSWERS[api](code)) {
 			DBResult friend = r.getNestResult("UserFriend");
 			Common.userData.PushUserFriend(friend != null ? new UserFriend(friend) : new UserFriend());
 		}

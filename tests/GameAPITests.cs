@@ -285,8 +285,8 @@ public class GameAPITests
 		}
 	}
 
-	// §1.8: the welcome notice gives its crystals when opened; a friend request is approved; a heart is sent and earns
-	// friend points; a search for nobody is answered with an error and still queues a friend to pop.
+	// §1.8: the welcome notice gives its crystals when opened; a friend request is approved (queuing no friend); a heart
+	// is sent and earns friend points; a search for nobody is answered with an error and still queues a friend to pop.
 	[Fact]
 	public void InboxAndFriends() { Isolated.Run(typeof(GameAPITests), nameof(InboxAndFriendsBody)); }
 	static void InboxAndFriendsBody()
@@ -309,7 +309,7 @@ public class GameAPITests
 			UserReceiveBox request = Common.userData.UserReceiveBoxList.Single();
 			Assert.Equal(2, request.incentiveType);
 			Assert.Equal(Ok, Call(host, a => a.ApproveFriend(request.noticeUserId)));
-			Assert.Equal(request.noticeUserId, Common.userData.PopUserFriend().friendId);
+			Assert.Null(Common.userData.PopUserFriend());	// MailBox takes the friend of a failed approval only
 			Assert.Equal(2, Common.userData.UserFriendList.Single().friendId);
 			Assert.Empty(Common.userData.UserReceiveBoxList);
 
