@@ -452,6 +452,38 @@ public class ErrorMessage
 		"データ取得エラー", 
 		"サーバからのデータの取得に失敗しました。もう一度通信を行います。")
 		
+		,new MessageData((int)GameAPIResult.ResultCode.MASTER_DATA_RETRY_MESSAGE, 
+		"データ取得エラー", 
+		"ゲームデータの取得に失敗しました。\nOKを押すともう一度通信を行います。")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.USER_DATA_RETRY_MESSAGE, 
+		"データ取得エラー", 
+		"ユーザーデータの取得に失敗しました。\nOKを押すともう一度通信を行います。")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.STAGE_CLEAR_ORIGINAL_ERROR_MESSAGE, 
+		"ネットワーク接続エラー", 
+		"ステージのクリア情報の送信に失敗しました。通信状況の良い場所でプレイしてください。\n通信をリトライしますか？")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.STAGE_CLEAR_ERROR_CONFIRM_GO_TO_MY_PAGE, 
+		"本部へ戻りますか？", 
+		"クリア情報の送信をあきらめて本部へ戻ると、獲得したゴールデやおばけ、スコアは無効化されます。本当によろしいですか？")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.SHOP_BUY_CRYSTAL_AGE_UNKNOWN, 
+		"年齢を設定してください", 
+		"あなたの年齢が設定されていません。クリステ購入には年齢情報が必要です。\nOKを押して年齢を設定してください。")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.SHOP_BUY_CRYSTAL_GOOGLE_AND_APPLE_PURCHASE_CANCEL, 
+		"購入キャンセル", 
+		"クリステの購入をキャンセルしました。")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.SHOP_BUY_CRYSTAL_GOOGLE_AND_APPLE_PURCHASE_ERROR, 
+		"クリステ購入失敗", 
+		"ストアでの決済に失敗しました。\n恐れ入りますが、購入をはじめからやり直してください。")
+		
+		,new MessageData((int)GameAPIResult.ResultCode.SHOP_BUY_CRYSTAL_PLUGIN_NOTIFICATION_ERROR_MESSAGE, 
+		"決済エラー", 
+		"ストアからの応答がありません。恐れ入りますが\nアプリを再起動してください。\n\n決済が完了していた場合、再起動後にクリステが付与されます。")
+		
 	};
 	
 	/// <summary>

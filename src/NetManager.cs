@@ -178,16 +178,18 @@ public class NetManager
 		results[connectID] = resultCode;
 		current = null;
 
-		// 頼まれていなければ OK のダイアログ (文言のあるコードだけ)
+		// 頼まれていなければ OK のダイアログ (文言のあるコードだけ)．通信エラーとタイムアウトはネットワークの文言で出す
 		ErrorDialogBox.Type type;
 		bool asked = dialogTypes.TryGetValue(connectID, out type);
+		GameAPIResult.ResultCode message = resultCode == GameAPIResult.ResultCode.UNKNOWN ? GameAPIResult.ResultCode.NET_CONNECT
+			: resultCode == GameAPIResult.ResultCode.TIME_OUT ? GameAPIResult.ResultCode.NET_TIMEOUT : resultCode;
 		if (resultCode == GameAPIResult.ResultCode.MAINTENANCE) {
 			Common.instance.OpenMaintenanceModal();
 		} else if (resultCode == GameAPIResult.ResultCode.VERSION_UP) {
 			Common.instance.OpenVersionUpModal();
-		} else if (resultCode != GameAPIResult.ResultCode.SUCCESS && (asked || messages.GetMessageData(resultCode) != null)) {
+		} else if (resultCode != GameAPIResult.ResultCode.SUCCESS && (asked || messages.GetMessageData(message) != null)) {
 			dialog = new ErrorDialogBox();
-			dialog.Open(resultCode, type);
+			dialog.Open(message, type);
 			return;
 		}
 		finish(connectID);

@@ -24,7 +24,7 @@ public class BootTests
 		}
 	}
 
-	// J01: a request that fails shows the retry dialog, and OK sends it again.
+	// J01, J03: a request that fails shows the network message, then the retry dialog, and OK sends it again.
 	[Fact]
 	public void AFailedRequestShowsTheRetryDialogAndOkRetries()
 	{
@@ -32,9 +32,10 @@ public class BootTests
 		{
 			string deadServer = app.Server.Url;
 			app.Server.Stop();
-			string output = app.RunAt(deadServer, "wait 1", "screen", "tap Button_OK", "wait 1", "screen");
-			// one dialog on each screen: OK closed the first, and the retry failed again
-			Assert.Equal(2, Regex.Matches(output, "MASTER_DATA_RETRY_MESSAGE").Count);
+			string output = app.RunAt(deadServer, "wait 1", "screen", "tap Button_OK", "wait 1", "screen", "tap Button_OK", "wait 1", "screen");
+			// one dialog on each screen: the network message, the retry dialog, and the network message of the failed retry
+			Assert.Equal(2, Regex.Matches(output, "サーバとの接続に失敗しました。").Count);
+			Assert.Single(Regex.Matches(output, "ゲームデータの取得に失敗しました。"));
 			Assert.DoesNotContain("GameStartButton", output);
 		}
 	}

@@ -173,7 +173,7 @@ public class BpShopGachaJobTests
 			Assert.Equal("クリスタル10個", Label("CrystalPurchaseItemNormal/Label_Name"));
 			host.Tap("CrystalPurchaseItemNormal/Button_Purchase");
 			host.Wait(3);
-			Assert.Equal("SHOP_BUY_CRYSTAL_GOOGLE_AND_APPLE_PURCHASE_CANCEL", Label("ErrorDialogBox(Clone)/Label_Message"));
+			Assert.Equal("クリステの購入をキャンセルしました。", Label("ErrorDialogBox(Clone)/Label_Message"));
 			Assert.Equal(0, User(host).Int("Crystal"));
 			host.Tap("ErrorDialogBox(Clone)/Button_OK");
 			host.Wait(2);

@@ -89,7 +89,8 @@ public class TitleMyPageJobTests
 		host.Wait(1.5f);
 	}
 
-	// J01: a request that fails shows the retry dialog; OK sends it again, and once the server answers the title is ready.
+	// J01: a request that fails shows the network message, then the retry dialog; OK sends it again, and once the server
+	// answers the title is ready.
 	[Fact]
 	public void J01_BootRetriesAFailedRequestUntilTheServerAnswers() { Isolated.Run(typeof(TitleMyPageJobTests), nameof(J01Body)); }
 
@@ -97,9 +98,12 @@ public class TitleMyPageJobTests
 	{
 		using (GameHost host = FirstLaunch(server => EngineHost.GameServer = "http://127.0.0.1:1"))
 		{
-			Assert.Equal("MASTER_DATA_RETRY_MESSAGE", Label("ErrorDialogBox(Clone)/Label_Message"));
+			Assert.Equal("ネットワーク接続エラー", Label("ErrorDialogBox(Clone)/Label_Title"));
 			Assert.False(Shown("GameStartButton"));
 			EngineHost.GameServer = host.Server.Url;
+			host.Tap("ErrorDialogBox(Clone)/Button_OK");
+			host.Wait(1);
+			Assert.Equal("データ取得エラー", Label("ErrorDialogBox(Clone)/Label_Title"));
 			host.Tap("ErrorDialogBox(Clone)/Button_OK");
 			host.Wait(3);
 			Assert.True(Shown("GameStartButton"));
