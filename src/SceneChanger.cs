@@ -3,9 +3,12 @@ using UnityEngine;
 
 /// <summary>
 /// シーン切替．start でローディングを出して遷移し，遷移先の準備ができたら finish で閉じる．
+/// ローディングが出てくる間 (LOADING_IN_SECONDS 秒，実時間) は今のシーンが動き続ける (その間の遅延呼び出しも届く)．
 /// </summary>
 public class SceneChanger : MonoBehaviour
 {
+	private const float LOADING_IN_SECONDS = 1.5f;
+
 	public bool processing { get; private set; }
 
 	public void start(string sceneName, bool frameDelay = false)
@@ -26,6 +29,8 @@ public class SceneChanger : MonoBehaviour
 	{
 		// ローディング画面を１フレーム描かせてから読み込む
 		if (frameDelay) yield return null;
+		float end = Time.realtimeSinceStartup + LOADING_IN_SECONDS;
+		while (Time.realtimeSinceStartup < end) yield return null;
 		Application.LoadLevel(sceneName);
 	}
 }

@@ -40,7 +40,7 @@ public class BootTests
 		}
 	}
 
-	// J07: on the first launch Game Start starts tutorial stage 0, which spends a heart.
+	// J07: on the first launch Game Start plays the opening movie and starts tutorial stage 0, which spends a heart.
 	[Fact]
 	public void GameStartOnTheFirstLaunchStartsTutorialStageZero()
 	{
@@ -51,6 +51,7 @@ public class BootTests
 			string output = app.Run("wait 3", "tap GameStartButton", "wait 2", "screen");
 			Assert.Equal(life - 1, app.Server.GetUser(app.SavedUuid()).Int("Life"));
 			Assert.Contains("HUD_StageScore", output);
+			Assert.Contains("PlayFullScreenMovie: cult_op.mp4", output);
 		}
 	}
 }
