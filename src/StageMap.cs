@@ -110,6 +110,10 @@ public class StageMap : Map {
 	protected override IEnumerator startEnds() {
 		// 次に遊ぶステージが見えるところから始める
 		Focus(latestStageButton);
-		yield break;
+		// 全国マップが開いて初めての地図ではお知らせを出し，閉じるまで待つ
+		if (NationalMapSentinel.Inst.UnlockState == NationalMapSentinel.State.VirginUnlock) {
+			NationalMapUnlocked notice = NationalMapUnlocked.Open();
+			while (notice != null) yield return null;
+		}
 	}
 }

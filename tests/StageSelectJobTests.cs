@@ -168,8 +168,9 @@ public class StageSelectJobTests
 		}
 	}
 
-	// J40: with stage 25 cleared the region button opens the national map: each region's cleared
-	// stages and stars, New on an untouched one; a region not open yet takes no tap; Kanto opens its map.
+	// J40: the first map after stage 25 is cleared tells that the national map is open (once); the
+	// region button opens it: each region's cleared stages and stars, New on an untouched one; a
+	// region not open yet takes no tap; Kanto opens its map.
 	[Fact]
 	public void J40_RegionSelect() { Launch("26,1,2"); Isolated.Run(typeof(StageSelectJobTests), nameof(J40Body)); }
 
@@ -178,6 +179,8 @@ public class StageSelectJobTests
 		using (GameHost host = Boot())
 		{
 			ToStageSelect(host);
+			host.Tap("NationalMapUnLocked(Clone)/Button_OK");
+			host.Wait(2);
 			host.Tap("RegionSelectButton");
 			Assert.True(WaitFor(host, () => Application.loadedLevelName == "RegionSelect", 5));
 			host.Wait(2);
@@ -198,6 +201,7 @@ public class StageSelectJobTests
 			Assert.Equal(3, GameObject.Find("SCN_StageMap/Stages").transform.childCount);
 			Assert.True(Pin(28).IsActive);
 			Assert.False(Pin(29).IsActive);
+			Assert.Null(GameObject.Find("NationalMapUnLocked(Clone)"));
 		}
 	}
 
