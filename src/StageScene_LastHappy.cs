@@ -126,14 +126,14 @@ public class StageScene_LastHappy : Singleton, IState<StageScene>
 					lastHappy.speedscore = 999999;
 				}
 				if (deltaTime >= 0.5f) {
-					// Counts up 100 per half second; e.g. a 1,250 bonus takes 13 ticks, the last
-					// one clamping to 1,250.
+					// Counts up 100 per half second, each tick starting the next half second; e.g. a
+					// 1,250 bonus takes 13 ticks, the last one clamping to 1,250.
+					deltaTime = 0;
 					lastHappy.speedscore += 100;
 					if (lastHappy.speedscore > result.speedscore) {
 						lastHappy.speedscore = result.speedscore;
 						StageEffect.Instance.InvokeScorePopup(new Vector3(0.0f, -0.1f, -2.5f), result.speedscore, -1);
 						phase++;
-						deltaTime = 0;
 					}
 					lastHappy.score002Text.text = lastHappy.speedscore.ToString("#,##0");
 				}

@@ -476,8 +476,9 @@ public class StageJobTests
 		}
 	}
 
-	// J52, J53, J55: replaying stage 0 after the tutorial: the last happy pays 600 a turn left, the
-	// result adds it up, stars it and records it at the server; Retry spends a heart and restarts.
+	// J52, J53, J55: replaying stage 0 after the tutorial: the last happy pays 600 a turn left,
+	// counted up by 100 a half second; the result adds it up, stars it and records it at the
+	// server; Retry spends a heart and restarts.
 	[Fact]
 	public void J52_J53_J55_TheClearPaysTheBonusesRecordsTheResultAndRetries() { Isolated.Run(typeof(StageJobTests), nameof(J52Body)); }
 
@@ -490,7 +491,12 @@ public class StageJobTests
 			Assert.Equal(StageScene.Phase.GameClear, scene.phase);
 			host.Wait(8);
 			int left = scene.TurnMax - scene.Turn;
-			Assert.Equal((left * 600).ToString("N0"), GameObject.Find("SCN_LastHappy/LH_spdbase/Label_Bonus").GetComponent<UILabel>().text);
+			UILabel bonus = GameObject.Find("SCN_LastHappy/LH_spdbase/Label_Bonus").GetComponent<UILabel>();
+			int counted = int.Parse(bonus.text, System.Globalization.NumberStyles.AllowThousands);
+			host.Wait(2);
+			Assert.InRange(int.Parse(bonus.text, System.Globalization.NumberStyles.AllowThousands) - counted, 300, 400);
+			host.Wait(14);
+			Assert.Equal((left * 600).ToString("N0"), bonus.text);
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(5);
 			ResultInfo result = scene.Result;
@@ -566,6 +572,7 @@ public class StageJobTests
 			Enter(host, 0);
 			PlayTutorialStage0(host);
 			host.Wait(8);
+			WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null);	// the last happy counts the turns left up
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(5);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
@@ -620,6 +627,7 @@ public class StageJobTests
 			host.Wait(6);
 			PlayTutorialStage0(host);
 			host.Wait(10);
+			WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null);	// the last happy counts the turns left up
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(5);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
@@ -632,6 +640,7 @@ public class StageJobTests
 
 			PlayTutorialStage1(host);
 			host.Wait(10);
+			WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null);
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(8);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");

@@ -47,7 +47,7 @@ public class StageSelectJobTests
 			Assert.True(WaitFor(host, () => Application.loadedLevelName == "Game", 5));
 			host.Wait(4);
 			StageJobTests.PlayTutorialStage0(host);
-			host.Wait(10);
+			Assert.True(WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null, 25));	// the last happy counts the turns left up
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(8);
 			for (int i = 0; i < 20 && !GameObject.Find("Button_Next/Foreground").GetComponent<UIButton>().isEnabled; i++) {
