@@ -410,6 +410,11 @@ public class StageJobTests
 
 			scene = Enter(host, 12);	// the HUD shows the score to reach; the kills pass it
 			Assert.Equal("1,000", hud().text);
+			// each kill's pop-up adds its score to the HUD score and goes
+			for (int i = 0; i < 40 && scene.Result.stagescore < 500; i++) { Place(host, scene, true); }
+			host.Wait(4);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<ScorePopup>());
+			Assert.Equal(scene.Result.stagescore, GameObject.Find("HUD_StageScore").GetComponent<HUD_StageScore>().Score);
 			playOut();
 			Assert.Equal(StageScene.Phase.GameClear, scene.phase);
 			Assert.True(scene.Result.stagescore >= 1000);
