@@ -611,6 +611,7 @@ public class StageJobTests
 			host.Wait(6);
 			PlayTutorialStage0(host);
 			host.Wait(8);
+			WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null);
 			host.Tap("SCN_LastHappy/Button_Next");
 			WaitFor(host, () => GameObject.Find("Assistant(Clone)/Apply") != null);
 			Assert.NotNull(GameObject.Find("Assistant(Clone)/Apply"));
