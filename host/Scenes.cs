@@ -299,7 +299,10 @@ public static partial class Scenes
 
 		// 結果・ラストハッピー・開始のスプラッシュは UI カメラの下の窓（影を敷くのに UIPanel が要る）
 		Transform ui = UIRoot("UI Root (2D)", null);
-		Add("SCN_Result", ui, typeof(UIPanel), typeof(ResultInfo));
+		// 結果の下段（友達の順位）は場面を作る時に Awake を済ませている（Main は結果を出すまで閉じている）
+		GameObject result = Add("SCN_Result", ui, typeof(UIPanel));
+		Add("Lower", Add("Main", result.transform).transform, typeof(StageRank));
+		result.AddComponent<ResultInfo>();
 		Add("SCN_LastHappy", ui, typeof(UIPanel), typeof(LastHappyInfo));
 		GameObject splash = Add("SCN_Splash", ui, typeof(UIPanel), typeof(StageSplash));
 		GameObject startButton = Add("StartButton", splash.transform, typeof(UIButton), typeof(BoxCollider));

@@ -50,6 +50,7 @@ public class StageSelectJobTests
 			host.Wait(10);
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(8);
+			Assert.Equal("ともだち", GameHost.Find("Lower/ClippingPanel/FriendRank#2/Label_Name").GetComponent<UILabel>().text);	// the result's friend ranking
 			for (int i = 0; i < 20 && !GameObject.Find("Button_Next/Foreground").GetComponent<UIButton>().isEnabled; i++) {
 				// the result's pop-ups, each closed as it comes (the helper is not befriended)
 				string open = new[] { "TristellaCrystal(Clone)/Button_OK", "Result_BpExp(Clone)/Button_OK", "Assistant(Clone)/Apply/Button_No" }.FirstOrDefault(c => GameObject.Find(c) != null);
