@@ -516,8 +516,8 @@ public class StageJobTests
 		}
 	}
 
-	// J54, J56: clearing stage 2 drops its BP card (2017) and then offers to befriend the helper:
-	// Yes sends the request to the helper at the server.
+	// J54, J56: clearing stage 2 levels the player up (a tap passes the panel), drops its BP card
+	// (2017) and then offers to befriend the helper: Yes sends the request to the helper at the server.
 	[Fact]
 	public void J54_J56_TheRewardsComeInTurnAndTheHelperIsAskedToBeAFriend() { Isolated.Run(typeof(StageJobTests), nameof(J54Body)); }
 
@@ -525,14 +525,18 @@ public class StageJobTests
 	{
 		using (GameHost host = Boot())
 		{
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			user.Own["TotalExp"] = 30;	// the stage's 20 EXP reach level 2 (50)
 			StageScene scene = Enter(host, 2);
 			PlayTutorialStage2(host);
 			host.Wait(10);
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(5);
-			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
 			Assert.Contains(user.List("UserBpList").Cast<JsonObject>(), bp => (int)bp["bpSetId"] == 2017);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			host.Wait(3);
+			Assert.NotNull(GameObject.Find("SCN_Result/LEVELUP_lev"));	// the player's level-up, passed by a tap anywhere
+			host.TapAt(320, 568);
 			WaitFor(host, () => GameObject.Find("Result_Unlock/Label_Name") != null);	// the card's gauge fills first (longer for a double drop)
 			host.Wait(1);
 			Assert.Equal("チュートリアルBP", GameObject.Find("Result_Unlock/Label_Name").GetComponent<UILabel>().text);

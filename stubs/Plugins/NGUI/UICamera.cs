@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera (outside library): the UI cameras and the current touch; Tap delivers a tap's NGUI events.
+// Stand-in for NGUI's UICamera (outside library): the UI cameras and the current touch; Tap delivers a tap's NGUI events, a mouse release over no UI collider goes to fallThrough.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -27,6 +27,17 @@ public class UICamera : MonoBehaviour
 
 	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }
+
+	// 指 (マウス) を離した時，押した所がどの UI カメラの写すコライダにも当たらなければ fallThrough へ (一つ目のカメラが受け持つ)
+	void Update()
+	{
+		if (list[0] != this || fallThrough == null || !Input.GetMouseButtonUp(0)) return;
+		foreach (UICamera c in list)
+		{
+			if (Physics.Raycast(c.camera.ScreenPointToRay(Input.mousePosition), Mathf.Infinity, c.camera.cullingMask)) return;
+		}
+		Tap(null, Input.mousePosition);
+	}
 
 	/// <summary>
 	/// Sends an event message to the object, and a copy to genericEventHandler.
