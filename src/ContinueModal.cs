@@ -47,6 +47,10 @@ public class ContinueModal : WindowCluster
 		clenchLayer(main);
 		main.Show();
 		main.Transform.Find("Label_Price").GetComponent<UILabel>().text = Price.ToString();
+
+		// はじめての一回の手順（窓が閉じて消えた後も残って自分の絵を片付ける）
+		GameObject go = new GameObject("ContinueTutorial");
+		go.AddComponent<ContinueTutorial>();
 	}
 
 	private void OnYes()

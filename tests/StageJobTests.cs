@@ -375,7 +375,7 @@ public class StageJobTests
 
 	static void J49Body()
 	{
-		using (GameHost host = Boot())
+		using (GameHost host = Boot(7, server => server.NewUser["ContinueCount"] = 1))	// not the first continue, whose No is off
 		{
 			StageScene scene = Enter(host, 9);
 			Assert.Equal(ClearCondition.Type.Time, scene.StageClearCondition.Type);
@@ -432,8 +432,12 @@ public class StageJobTests
 			{
 				host.Wait(64);
 				Assert.Equal(price.ToString(), GameObject.Find("ContinueModal(Clone)/Top/Label_Price").GetComponent<UILabel>().text);
+				// the first one's tutorial: the "free" balloon, and No off
+				Assert.Equal(price == 0, GameObject.Find("ContinueModal(Clone)/Top/UISprite") != null);
+				Assert.Equal(price != 0, GameObject.Find("ContinueModal(Clone)/Top/Button_No").GetComponent<UIButton>().isEnabled);
 				host.Tap("Button_Yes");
 				host.Wait(2);
+				Assert.Null(GameObject.Find("ContinueTutorial"));
 				crystal -= price;
 				Assert.Equal(crystal, user.Int("Crystal"));
 				Assert.Equal(crystal, Common.userData.Crystal);
