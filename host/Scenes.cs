@@ -299,6 +299,14 @@ public static partial class Scenes
 
 		// 結果・ラストハッピー・開始のスプラッシュは UI カメラの下の窓（影を敷くのに UIPanel が要る）
 		Transform ui = UIRoot("UI Root (2D)", null);
+		// ステージ 6 の手順はアイテムの絵 (item) を UI のカメラの光線で探す: ボタンの見える所に UI の大きさで当たりを置く
+		for (int i = 1; i <= 3; i++)
+		{
+			Transform item = GameObject.Find("HUD_item0" + i).transform.Find("item");
+			BoxCollider box = item.gameObject.AddComponent<BoxCollider>();
+			box.center = item.InverseTransformPoint(ui.camera.ScreenToWorldPoint(camera.WorldToScreenPoint(item.position)));
+			box.size = new Vector3(140, 14, 1);
+		}
 		// 結果の下段（友達の順位）は場面を作る時に Awake を済ませている（Main は結果を出すまで閉じている）
 		GameObject result = Add("SCN_Result", ui, typeof(UIPanel));
 		Add("Lower", Add("Main", result.transform).transform, typeof(StageRank));

@@ -590,7 +590,8 @@ public class StageJobTests
 		}
 	}
 
-	// J57: a stage with a hint tutorial (stage 4) shows its cuts one tap at a time before play.
+	// J57: a stage with a hint tutorial (stage 4) shows its cuts one tap at a time before play;
+	// stage 6's waits for a tap on the item its cut points at.
 	[Fact]
 	public void J57_AHintTutorialShowsItsCutsBeforePlay() { Isolated.Run(typeof(StageJobTests), nameof(J57Body)); }
 
@@ -610,6 +611,17 @@ public class StageJobTests
 			Assert.False(tutorial.IsTutorial);
 			Place(host, scene, false);
 			Assert.Equal(1, scene.Turn);
+
+			Enter(host, 6);	// stage 6's second cut asks for a tap on the time-stop item
+			tutorial = StageTutorial.Instance;
+			Cell(host, 0, 0);
+			Assert.NotNull(GameObject.Find("Tutorial/Stage/s7/c1_2"));
+			host.Tap("HUD_item01");
+			host.Wait(3);
+			Assert.NotNull(GameObject.Find("Tutorial/Stage/s7/c1_3"));
+			Cell(host, 0, 0);
+			Cell(host, 0, 0);
+			Assert.False(tutorial.IsTutorial);
 		}
 	}
 
