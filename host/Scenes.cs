@@ -182,6 +182,8 @@ public static partial class Scenes
 		Prefab("Prefabs/Stage/UI/ContinueModal", null, typeof(ContinueModal));
 		// 結果の後の窓で最初は閉じている部分
 		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Assistant", "Apply", "Done");
+		// エリア達成の宝箱: 箱を開けると中身が出る
+		EngineHost.RegisterPrefabInactive("Prefabs/UI/RatingBonusComplete", "Main", "Unlock", "Main/FrontPanel/Sprite2D_Bonus");
 		// 落ちた BP の札：「+1」（2 枚のラッシュでは「+2」に書き換えて Label_Rush を出す）
 		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Result_Drop", "Label_Rush");
 		Resources.Load<GameObject>("Prefabs/Stage/UI/Result_Drop").transform.Find("Label_PlusOne").gameObject.AddComponent<UILabel>().text = "+1";

@@ -32,6 +32,7 @@ public static partial class Scenes
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/EventStageInfo", "Main");
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/EventWindow", "Main");
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/Gate", "Main", "Invite", "Pay", "PayConfirm", "PayFailure", "Breakthrough");
+		EngineHost.RegisterPrefabInactive("Prefabs/UI/HeadQuarterMini", "Main", "Shortage", "Success");
 	}
 
 	// 地図の UIRoot: 正射影 (大きさ 1) のカメラ，レイヤ Map．MapCam が SCN_StageMap (と雲) を動かす

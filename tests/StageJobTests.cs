@@ -666,6 +666,7 @@ public class StageJobTests
 			host.Wait(4);
 			PlayTutorialStage2(host);
 			host.Wait(10);
+			Assert.Null(GameObject.Find("RatingBonusComplete(Clone)/Main"));	// the chest waits for its turn
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(8);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
@@ -679,6 +680,7 @@ public class StageJobTests
 			Assert.Equal(gold + 500, Common.userData.Gold);
 			host.Tap("RatingBonusComplete(Clone)/Main/Hidden/Button_OK");
 			WaitFor(host, () => UnityEngine.Object.FindObjectOfType<AcquiryCutIn>() != null);
+			Assert.Null(GameObject.Find("RatingBonusComplete(Clone)/Unlock"));
 			host.Wait(1);
 			// the first card: the finger points at the cut-in's OK, then the card is explained (a tap each)
 			for (int i = 0; i < 4 && Application.loadedLevelName != "MyPage"; i++)

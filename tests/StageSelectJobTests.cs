@@ -87,6 +87,12 @@ public class StageSelectJobTests
 			Assert.NotNull(GameObject.Find("Upper/Stars/3"));
 			Assert.Equal("5,000", Label("Lower/Selfie/Label_Score"));
 
+			host.Tap("Upper/Button_HqUpgrade");	// the headquarters (upgrade only) opens on its main pane
+			host.Wait(1.5f);
+			Assert.Null(GameObject.Find("HeadQuarterMini(Clone)/Shortage"));
+			host.Tap("HeadQuarterMini(Clone)/Main/Button_Close");
+			host.Wait(1.5f);
+
 			host.Tap("Item_1/Sprite_Box");
 			Assert.NotNull(GameObject.Find("Item_1/Sprite_Check"));
 			int gold = user.Int("Gold");
