@@ -20,6 +20,8 @@ public static partial class Scenes
 		Ponzi();
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/Bingo", "Main", "MissionPopup", "BonusPopup", "BingoPopup", "WaitPopup", "BonusList",
 			"BingoPopup/Sprite_Complete", "BingoPopup/Sprite_Bingo", "BingoPopup/Effect", "BonusPopup/Sprite2D_Bonus", "BonusPopup/Sprite_Title1", "BonusPopup/Sprite_Title2");
+		// ミッションの詳細の窓（ヒントと閉じるボタンを持つ）
+		Resources.Load<GameObject>("Prefabs/UI/Bingo").transform.Find("MissionPopup").GetComponent<BingoMissionView>().IsStandAlone = true;
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/HeadQuarterFullpack", "Main", "Shortage", "Success");
 		EngineHost.RegisterPrefabInactive("Prefabs/UI/RatingBonus", "AreaList", "BonusDetail");
 		// ルーレット（毎日と天国）：結果と幸運の演出は閉じている．枠と盤の絵は名前の末尾 2 桁が段階

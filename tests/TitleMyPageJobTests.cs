@@ -474,6 +474,14 @@ public class TitleMyPageJobTests
 			host.Wait(3);
 			Assert.Equal(gold + 1000, Me(host).Int("Gold"));
 			Assert.Contains(1, ((JsonArray)Me(host).Own["Bingo"]["achieved"]).Select(a => (int)a));
+
+			host.Tap("Board/BingoUnfinishMission#1");	// a mission's hint opens in its popup and closes
+			host.Tap("Bingo(Clone)/Main/Button_Hint");
+			host.Wait(1.5f);
+			Assert.NotEqual("", Label("Bingo(Clone)/MissionPopup/Label_Hint"));
+			host.Tap("Bingo(Clone)/MissionPopup/Button_Close");
+			host.Wait(1.5f);
+			Assert.False(Shown("Bingo(Clone)/MissionPopup"));
 		}
 	}
 
