@@ -22,6 +22,8 @@ public static partial class Scenes
 	static void GachaWindows()
 	{
 		EngineHost.RegisterPrefabInactive("Prefabs/MyPage/Gacha", "Main", "Purchase", "BPList");
+		// 天国ルーレットを開くボタン（地図のものと同じ窓を出す）
+		Resources.Load<GameObject>("Prefabs/MyPage/Gacha").transform.Find("Main/Panel_Content/GachaButtons/Roulette/Button/Trigger").gameObject.AddComponent<GachaRouletteAkasaTrigger>();
 	}
 
 	// スクロールするリストとそのスクロールバー（インスペクタの参照）

@@ -416,6 +416,14 @@ public class TitleMyPageJobTests
 		{
 			Arrive(host);
 			int crystal = Me(host).Int("Crystal");
+			host.Tap("GachaButton");	// the Gacha window opens the same wheel, and comes back when it closes
+			host.Wait(3);
+			host.Tap("GachaButtons/Roulette/Button/Trigger");
+			host.Wait(1.5f);
+			host.Tap("RouletteAkasa(Clone)/Confirm/Button_Close");
+			host.Wait(3);
+			host.Tap("Gacha(Clone)/Main/Button_Close");
+			host.Wait(1.5f);
 			host.Tap("MyPage/Button_Start");
 			host.Wait(4);
 			host.Tap("RouletteAkasaTrigger");
