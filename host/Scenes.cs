@@ -208,11 +208,15 @@ public static partial class Scenes
 	// コードが名前で引くスプライトシート
 	static void StageSpriteSheets()
 	{
-		// BP のシート：レベル 0〜7、フレンド 00・01
+		// BP のシート：レベル 0〜7、フレンド 00・01．顔（アバター）は bpSetId の名前で二枚のシートに分けて（2001〜2020、2021〜2040）
+		string[] avatars = new string[40];
 		for (int id = 2001; id <= 2040; id++)
 		{
 			EngineHost.RegisterSpriteSheet("Textures/BP/BP" + id, "0", "1", "2", "3", "4", "5", "6", "7", "00", "01");
+			avatars[id - 2001] = id.ToString();
 		}
+		EngineHost.RegisterSpriteSheet("Sprites/Avatars", avatars[..20]);
+		EngineHost.RegisterSpriteSheet("Sprites/Avatars02", avatars[20..]);
 		EngineHost.RegisterSpriteSheet("Sprites/Stage/cult_BATTLE_UITEXTURE00", Names("cult_HUDSCORENUMBER", 10, "cult_HUDSCORENUMBER,"));
 		EngineHost.RegisterSpriteSheet("Sprites/Stage/Tile/cult_BGPANEL110", Names("cult_BGPANEL110_", 4));
 		EngineHost.RegisterSpriteSheet("Sprites/Stage/Tile/cult_BGPANEL510", Names("cult_BGPANEL510_", 4));

@@ -33,6 +33,7 @@ public class StageSelectJobTests
 			GameObject friend = GameObject.Find("Stages/Friend(Clone)");
 			Assert.Equal("ともだち", friend.transform.Find("Label_Name").GetComponent<UILabel>().text);
 			Assert.Equal(GameObject.Find("Stages/2").transform.localPosition, friend.transform.localPosition);
+			Assert.Equal("2001", friend.transform.Find("Sprite2D_Avatar").GetComponent<UI2DSprite>().sprite2D?.name);	// the face of the friend's leader
 
 			Assert.Equal("AreaSelect_lock", GameObject.Find("RegionSelectButton").GetComponent<UISprite>().spriteName);
 			host.Tap("RegionSelectButton");
