@@ -469,6 +469,8 @@ public class StageJobTests
 			Assert.Equal(StageScene.Phase.Game, scene.phase);
 			Assert.True(scene.Result.IsPenalty);
 			Assert.Equal(4, scene.StageEntityList.Count(e => e.IsBP()));
+			Place(host, scene, false);	// a tap on the board (no UI there) does not reach the menu, which stays NGUI's fallThrough
+			Assert.Null(GameObject.Find("PauseMenu/menubase"));
 
 			host.Tap("PauseMenu/button01");
 			host.Wait(1);

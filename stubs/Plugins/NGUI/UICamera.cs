@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera (outside library): the UI cameras and the current touch; Tap delivers a tap's NGUI events, a mouse release over no UI collider goes to fallThrough.
+// Stand-in for NGUI's UICamera (outside library): the UI cameras and the current touch; Tap delivers a tap's NGUI events, a mouse release over no collider of the UI cameras or the main camera goes to fallThrough.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,13 +28,17 @@ public class UICamera : MonoBehaviour
 	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }
 
-	// 指 (マウス) を離した時，押した所がどの UI カメラの写すコライダにも当たらなければ fallThrough へ (一つ目のカメラが受け持つ)
+	// 指 (マウス) を離した時，押した所がどの UI カメラの写すコライダにも当たらなければ fallThrough へ (一つ目のカメラが受け持つ)．
+	// メインカメラの写すコライダ (盤面やアイテム: ゲームが自分の光線や OnMouseUp で受ける) も当たりのうち
 	void Update()
 	{
 		if (list[0] != this || fallThrough == null || !Input.GetMouseButtonUp(0)) return;
-		foreach (UICamera c in list)
+		List<Camera> cams = list.ConvertAll(c => c.camera);
+		if (Camera.main != null) cams.Add(Camera.main);
+		foreach (Camera cam in cams)
 		{
-			if (Physics.Raycast(c.camera.ScreenPointToRay(Input.mousePosition), Mathf.Infinity, c.camera.cullingMask)) return;
+			Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+			if (Physics.Raycast(ray, Mathf.Infinity, cam.cullingMask) || Physics2D.GetRayIntersection(ray, Mathf.Infinity, cam.cullingMask).collider != null) return;
 		}
 		Tap(null, Input.mousePosition);
 	}
