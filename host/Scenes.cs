@@ -182,6 +182,8 @@ public static partial class Scenes
 		Prefab("Prefabs/Stage/UI/ContinueModal", null, typeof(ContinueModal));
 		// 結果の後の窓で最初は閉じている部分
 		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Assistant", "Apply", "Done");
+		// エリア達成の宝箱: 箱を開けると中身が出る
+		EngineHost.RegisterPrefabInactive("Prefabs/UI/RatingBonusComplete", "Main", "Unlock", "Main/FrontPanel/Sprite2D_Bonus");
 		// 落ちた BP の札：「+1」（2 枚のラッシュでは「+2」に書き換えて Label_Rush を出す）
 		EngineHost.RegisterPrefabInactive("Prefabs/Stage/UI/Result_Drop", "Label_Rush");
 		Resources.Load<GameObject>("Prefabs/Stage/UI/Result_Drop").transform.Find("Label_PlusOne").gameObject.AddComponent<UILabel>().text = "+1";
@@ -206,11 +208,15 @@ public static partial class Scenes
 	// コードが名前で引くスプライトシート
 	static void StageSpriteSheets()
 	{
-		// BP のシート：レベル 0〜7、フレンド 00・01
+		// BP のシート：レベル 0〜7、フレンド 00・01．顔（アバター）は bpSetId の名前で二枚のシートに分けて（2001〜2020、2021〜2040）
+		string[] avatars = new string[40];
 		for (int id = 2001; id <= 2040; id++)
 		{
 			EngineHost.RegisterSpriteSheet("Textures/BP/BP" + id, "0", "1", "2", "3", "4", "5", "6", "7", "00", "01");
+			avatars[id - 2001] = id.ToString();
 		}
+		EngineHost.RegisterSpriteSheet("Sprites/Avatars", avatars[..20]);
+		EngineHost.RegisterSpriteSheet("Sprites/Avatars02", avatars[20..]);
 		EngineHost.RegisterSpriteSheet("Sprites/Stage/cult_BATTLE_UITEXTURE00", Names("cult_HUDSCORENUMBER", 10, "cult_HUDSCORENUMBER,"));
 		EngineHost.RegisterSpriteSheet("Sprites/Stage/Tile/cult_BGPANEL110", Names("cult_BGPANEL110_", 4));
 		EngineHost.RegisterSpriteSheet("Sprites/Stage/Tile/cult_BGPANEL510", Names("cult_BGPANEL510_", 4));
@@ -299,7 +305,18 @@ public static partial class Scenes
 
 		// 結果・ラストハッピー・開始のスプラッシュは UI カメラの下の窓（影を敷くのに UIPanel が要る）
 		Transform ui = UIRoot("UI Root (2D)", null);
-		Add("SCN_Result", ui, typeof(UIPanel), typeof(ResultInfo));
+		// ステージ 6 の手順はアイテムの絵 (item) を UI のカメラの光線で探す: ボタンの見える所に UI の大きさで当たりを置く
+		for (int i = 1; i <= 3; i++)
+		{
+			Transform item = GameObject.Find("HUD_item0" + i).transform.Find("item");
+			BoxCollider box = item.gameObject.AddComponent<BoxCollider>();
+			box.center = item.InverseTransformPoint(ui.camera.ScreenToWorldPoint(camera.WorldToScreenPoint(item.position)));
+			box.size = new Vector3(140, 14, 1);
+		}
+		// 結果の下段（友達の順位）は場面を作る時に Awake を済ませている（Main は結果を出すまで閉じている）
+		GameObject result = Add("SCN_Result", ui, typeof(UIPanel));
+		Add("Lower", Add("Main", result.transform).transform, typeof(StageRank));
+		result.AddComponent<ResultInfo>();
 		Add("SCN_LastHappy", ui, typeof(UIPanel), typeof(LastHappyInfo));
 		GameObject splash = Add("SCN_Splash", ui, typeof(UIPanel), typeof(StageSplash));
 		GameObject startButton = Add("StartButton", splash.transform, typeof(UIButton), typeof(BoxCollider));

@@ -382,7 +382,7 @@ public class StageJobTests
 
 	static void J49Body()
 	{
-		using (GameHost host = Boot())
+		using (GameHost host = Boot(7, server => server.NewUser["ContinueCount"] = 1))	// not the first continue, whose No is off
 		{
 			StageScene scene = Enter(host, 9);
 			Assert.Equal(ClearCondition.Type.Time, scene.StageClearCondition.Type);
@@ -444,8 +444,12 @@ public class StageJobTests
 			{
 				host.Wait(64);
 				Assert.Equal(price.ToString(), GameObject.Find("ContinueModal(Clone)/Top/Label_Price").GetComponent<UILabel>().text);
+				// the first one's tutorial: the "free" balloon, and No off
+				Assert.Equal(price == 0, GameObject.Find("ContinueModal(Clone)/Top/UISprite") != null);
+				Assert.Equal(price != 0, GameObject.Find("ContinueModal(Clone)/Top/Button_No").GetComponent<UIButton>().isEnabled);
 				host.Tap("Button_Yes");
 				host.Wait(2);
+				Assert.Null(GameObject.Find("ContinueTutorial"));
 				crystal -= price;
 				Assert.Equal(crystal, user.Int("Crystal"));
 				Assert.Equal(crystal, Common.userData.Crystal);
@@ -477,6 +481,8 @@ public class StageJobTests
 			Assert.Equal(StageScene.Phase.Game, scene.phase);
 			Assert.True(scene.Result.IsPenalty);
 			Assert.Equal(4, scene.StageEntityList.Count(e => e.IsBP()));
+			Place(host, scene, false);	// a tap on the board (no UI there) does not reach the menu, which stays NGUI's fallThrough
+			Assert.Null(GameObject.Find("PauseMenu/menubase"));
 
 			host.Tap("PauseMenu/button01");
 			host.Wait(1);
@@ -534,8 +540,8 @@ public class StageJobTests
 		}
 	}
 
-	// J54, J56: clearing stage 2 drops its BP card (2017) and then offers to befriend the helper:
-	// Yes sends the request to the helper at the server.
+	// J54, J56: clearing stage 2 levels the player up (a tap passes the panel), drops its BP card
+	// (2017) and then offers to befriend the helper: Yes sends the request to the helper at the server.
 	[Fact]
 	public void J54_J56_TheRewardsComeInTurnAndTheHelperIsAskedToBeAFriend() { Isolated.Run(typeof(StageJobTests), nameof(J54Body)); }
 
@@ -543,14 +549,18 @@ public class StageJobTests
 	{
 		using (GameHost host = Boot())
 		{
+			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
+			user.Own["TotalExp"] = 30;	// the stage's 20 EXP reach level 2 (50)
 			StageScene scene = Enter(host, 2);
 			PlayTutorialStage2(host);
 			host.Wait(10);
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(5);
-			GameServer.UserState user = host.Server.GetUser(Common.instance.appData.UUID);
 			Assert.Contains(user.List("UserBpList").Cast<JsonObject>(), bp => (int)bp["bpSetId"] == 2017);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
+			host.Wait(3);
+			Assert.NotNull(GameObject.Find("SCN_Result/LEVELUP_lev"));	// the player's level-up, passed by a tap anywhere
+			host.TapAt(320, 568);
 			WaitFor(host, () => GameObject.Find("Result_Unlock/Label_Name") != null);	// the card's gauge fills first (longer for a double drop)
 			host.Wait(1);
 			Assert.Equal("チュートリアルBP", GameObject.Find("Result_Unlock/Label_Name").GetComponent<UILabel>().text);
@@ -619,7 +629,8 @@ public class StageJobTests
 		}
 	}
 
-	// J57: a stage with a hint tutorial (stage 4) shows its cuts one tap at a time before play.
+	// J57: a stage with a hint tutorial (stage 4) shows its cuts one tap at a time before play;
+	// stage 6's waits for a tap on the item its cut points at.
 	[Fact]
 	public void J57_AHintTutorialShowsItsCutsBeforePlay() { Isolated.Run(typeof(StageJobTests), nameof(J57Body)); }
 
@@ -639,6 +650,17 @@ public class StageJobTests
 			Assert.False(tutorial.IsTutorial);
 			Place(host, scene, false);
 			Assert.Equal(1, scene.Turn);
+
+			Enter(host, 6);	// stage 6's second cut asks for a tap on the time-stop item
+			tutorial = StageTutorial.Instance;
+			Cell(host, 0, 0);
+			Assert.NotNull(GameObject.Find("Tutorial/Stage/s7/c1_2"));
+			host.Tap("HUD_item01");
+			host.Wait(3);
+			Assert.NotNull(GameObject.Find("Tutorial/Stage/s7/c1_3"));
+			Cell(host, 0, 0);
+			Cell(host, 0, 0);
+			Assert.False(tutorial.IsTutorial);
 		}
 	}
 
@@ -685,6 +707,7 @@ public class StageJobTests
 			host.Wait(4);
 			PlayTutorialStage2(host);
 			host.Wait(10);
+			Assert.Null(GameObject.Find("RatingBonusComplete(Clone)/Main"));	// the chest waits for its turn
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(8);
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
@@ -698,6 +721,7 @@ public class StageJobTests
 			Assert.Equal(gold + 500, Common.userData.Gold);
 			host.Tap("RatingBonusComplete(Clone)/Main/Hidden/Button_OK");
 			WaitFor(host, () => UnityEngine.Object.FindObjectOfType<AcquiryCutIn>() != null);
+			Assert.Null(GameObject.Find("RatingBonusComplete(Clone)/Unlock"));
 			host.Wait(1);
 			// the first card: the finger points at the cut-in's OK, then the card is explained (a tap each)
 			for (int i = 0; i < 4 && Application.loadedLevelName != "MyPage"; i++)

@@ -33,6 +33,7 @@ public class StageSelectJobTests
 			GameObject friend = GameObject.Find("Stages/Friend(Clone)");
 			Assert.Equal("ともだち", friend.transform.Find("Label_Name").GetComponent<UILabel>().text);
 			Assert.Equal(GameObject.Find("Stages/2").transform.localPosition, friend.transform.localPosition);
+			Assert.Equal("2001", friend.transform.Find("Sprite2D_Avatar").GetComponent<UI2DSprite>().sprite2D?.name);	// the face of the friend's leader
 
 			Assert.Equal("AreaSelect_lock", GameObject.Find("RegionSelectButton").GetComponent<UISprite>().spriteName);
 			host.Tap("RegionSelectButton");
@@ -50,6 +51,7 @@ public class StageSelectJobTests
 			Assert.True(WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null, 25));	// the last happy counts the turns left up
 			host.Tap("SCN_LastHappy/Button_Next");
 			host.Wait(8);
+			Assert.Equal("ともだち", GameHost.Find("Lower/ClippingPanel/FriendRank#2/Label_Name").GetComponent<UILabel>().text);	// the result's friend ranking
 			for (int i = 0; i < 20 && !GameObject.Find("Button_Next/Foreground").GetComponent<UIButton>().isEnabled; i++) {
 				// the result's pop-ups, each closed as it comes (the helper is not befriended)
 				string open = new[] { "TristellaCrystal(Clone)/Button_OK", "Result_BpExp(Clone)/Button_OK", "Assistant(Clone)/Apply/Button_No" }.FirstOrDefault(c => GameObject.Find(c) != null);
@@ -85,6 +87,12 @@ public class StageSelectJobTests
 			Assert.Equal("ClearTerm2", Label("Upper/Label_ClearTerm"));
 			Assert.NotNull(GameObject.Find("Upper/Stars/3"));
 			Assert.Equal("5,000", Label("Lower/Selfie/Label_Score"));
+
+			host.Tap("Upper/Button_HqUpgrade");	// the headquarters (upgrade only) opens on its main pane
+			host.Wait(1.5f);
+			Assert.Null(GameObject.Find("HeadQuarterMini(Clone)/Shortage"));
+			host.Tap("HeadQuarterMini(Clone)/Main/Button_Close");
+			host.Wait(1.5f);
 
 			host.Tap("Item_1/Sprite_Box");
 			Assert.NotNull(GameObject.Find("Item_1/Sprite_Check"));

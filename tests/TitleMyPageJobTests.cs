@@ -423,6 +423,14 @@ public class TitleMyPageJobTests
 		{
 			Arrive(host);
 			int crystal = Me(host).Int("Crystal");
+			host.Tap("GachaButton");	// the Gacha window opens the same wheel, and comes back when it closes
+			host.Wait(3);
+			host.Tap("GachaButtons/Roulette/Button/Trigger");
+			host.Wait(1.5f);
+			host.Tap("RouletteAkasa(Clone)/Confirm/Button_Close");
+			host.Wait(3);
+			host.Tap("Gacha(Clone)/Main/Button_Close");
+			host.Wait(1.5f);
 			host.Tap("MyPage/Button_Start");
 			host.Wait(4);
 			host.Tap("RouletteAkasaTrigger");
@@ -482,6 +490,14 @@ public class TitleMyPageJobTests
 			host.Wait(3);
 			Assert.Equal(gold + 1000, Me(host).Int("Gold"));
 			Assert.Contains(1, ((JsonArray)Me(host).Own["Bingo"]["achieved"]).Select(a => (int)a));
+
+			host.Tap("Board/BingoUnfinishMission#1");	// a mission's hint opens in its popup and closes
+			host.Tap("Bingo(Clone)/Main/Button_Hint");
+			host.Wait(1.5f);
+			Assert.NotEqual("", Label("Bingo(Clone)/MissionPopup/Label_Hint"));
+			host.Tap("Bingo(Clone)/MissionPopup/Button_Close");
+			host.Wait(1.5f);
+			Assert.False(Shown("Bingo(Clone)/MissionPopup"));
 		}
 	}
 
