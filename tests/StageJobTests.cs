@@ -384,6 +384,7 @@ public class StageJobTests
 	{
 		using (GameHost host = Boot(7, server => server.NewUser["ContinueCount"] = 1))	// not the first continue, whose No is off
 		{
+			UnityEngine.Random.seed = 1;	// the pieces' order: the merges played out below reach each goal
 			StageScene scene = Enter(host, 9);
 			Assert.Equal(ClearCondition.Type.Time, scene.StageClearCondition.Type);
 			host.Wait(10);
