@@ -40,6 +40,20 @@ public class BootTests
 		}
 	}
 
+	// J03: a request the server never answers times out and shows the timeout message.
+	[Fact]
+	public void ARequestWithNoAnswerShowsTheTimeoutMessage()
+	{
+		System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		silent.Start();
+		using (HostProcess app = new HostProcess())
+		{
+			string output = app.RunAt("http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port, "wait 12", "screen");
+			Assert.Contains("通信がタイムアウトしました。", output);
+		}
+		silent.Stop();
+	}
+
 	// J07: on the first launch Game Start plays the opening movie and starts tutorial stage 0, which spends a heart.
 	[Fact]
 	public void GameStartOnTheFirstLaunchStartsTutorialStageZero()

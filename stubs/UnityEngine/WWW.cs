@@ -16,6 +16,7 @@ namespace UnityEngine
 
 		readonly Task task;
 		volatile bool finished;   // 通信の完了 (別スレッド)
+		bool waited;              // フレームの頭で一度待った
 		bool done;                // ゲームに見える完了: EngineHost.Frame の頭で反映
 		byte[] body = new byte[0];
 		string err;
@@ -72,15 +73,17 @@ namespace UnityEngine
 			return EngineHost.GameServer.TrimEnd('/') + u.PathAndQuery;
 		}
 
-		// フレームの頭: 通信中の WWW を (各 30 秒まで) 待って完了にする
+		// フレームの頭: 通信中の WWW を (各 10 秒まで，一度だけ) 待って完了にする．応えないサーバへの WWW は通信中のまま
+		// (ゲームの時間が進み，ゲームのタイムアウトが働く)，HttpClient の 30 秒でエラーになる
 		internal static void FinishPending()
 		{
 			WWW[] list;
 			lock (pending) { list = pending.ToArray(); pending.Clear(); }
 			foreach (var w in list)
 			{
-				if (!w.finished && !w.task.Wait(TimeSpan.FromSeconds(30))) w.err ??= "Request timeout";
-				w.done = true;
+				if (!w.finished && !w.waited) { w.waited = true; w.task.Wait(TimeSpan.FromSeconds(10)); }
+				if (w.finished) w.done = true;
+				else lock (pending) pending.Add(w);
 			}
 		}
 		internal static void ClearPending() { lock (pending) pending.Clear(); }
