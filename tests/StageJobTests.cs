@@ -384,7 +384,6 @@ public class StageJobTests
 	{
 		using (GameHost host = Boot(7, server => server.NewUser["ContinueCount"] = 1))	// not the first continue, whose No is off
 		{
-			UnityEngine.Random.seed = 1;	// the pieces' order: the merges played out below reach each goal
 			StageScene scene = Enter(host, 9);
 			Assert.Equal(ClearCondition.Type.Time, scene.StageClearCondition.Type);
 			host.Wait(10);
@@ -791,6 +790,7 @@ public class StageJobTests
 			server.NewUser["TutorialId"] = tutorialId;
 			if (prepare != null) prepare(server);
 		});
+		UnityEngine.Random.seed = 1;	// the pieces' order and the enemies' moves are the same in every run
 		host.Wait(3);
 		return host;
 	}
