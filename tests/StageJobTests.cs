@@ -565,7 +565,17 @@ public class StageJobTests
 			host.Wait(1);
 			Assert.Equal("チュートリアルBP", GameObject.Find("Result_Unlock/Label_Name").GetComponent<UILabel>().text);
 			host.Tap("Result_Unlock/Button_OK");
-			host.Wait(8);
+			// a tap skips the EXP window's count, here while it waits (0.2 s of real time) on the
+			// rank's attack counter, which has ended (0.2 s of game time)
+			string attack = "Result_BpExp(Clone)/LineUp/0/Data/Result_BpExp_RankAttack/Label_Attack";
+			for (int i = 0; i < 600 && (GameObject.Find(attack) == null || GameObject.Find(attack).GetComponents<TweenColor>().Length == 0); i++)
+			{
+				host.Wait(0.01f);
+			}
+			host.Wait(0.25f);
+			host.TapAt(320, 568);
+			host.Wait(1);
+			Assert.Equal("80", GameObject.Find("Result_BpExp(Clone)/LineUp/0/Label_Exp").GetComponent<UILabel>().text);
 			host.Tap("Result_BpExp(Clone)/Button_OK");
 			host.Wait(3);
 			host.Tap("Assistant(Clone)/Apply/Button_Yes");
@@ -579,7 +589,8 @@ public class StageJobTests
 
 	// J29: a leader 5 EXP short of its last level clears stage 0 (10 EXP): the EXP window levels it
 	// to the maximum, and the first max-level BP raises the support base (and its attack) in a
-	// dialog before OK. A second clear adds no EXP to the maxed leader and passes the EXP window.
+	// dialog before OK. A second clear adds no EXP to the maxed leader, and Sub2's reaching its
+	// last level still raises the support base (Lv 3).
 	[Fact]
 	public void J29_TheClearsExpLevelsTheLeaderToMaxAndRaisesTheSupportBase() { Isolated.Run(typeof(StageJobTests), nameof(J29Body)); }
 
@@ -589,6 +600,7 @@ public class StageJobTests
 			JsonObject leader = (JsonObject)((JsonArray)server.NewUser["UserBpList"])[0];
 			leader["level"] = 9;
 			leader["exp"] = 2695;
+			((JsonArray)server.NewUser["UserBpList"]).Add(new JsonObject { ["bpSetId"] = 2003, ["count"] = 1, ["useFlag"] = 3, ["level"] = 9, ["exp"] = 2685, ["skillLevel"] = 1, ["getBpAt"] = "" });
 		}))
 		{
 			Assert.Equal(0, UserBp.LevelMaxCount);
@@ -623,8 +635,9 @@ public class StageJobTests
 			host.Wait(8);
 			WaitFor(host, () => GameObject.Find("SCN_LastHappy/Button_Next") != null);
 			host.Tap("SCN_LastHappy/Button_Next");
-			WaitFor(host, () => GameObject.Find("Assistant(Clone)/Apply") != null);
-			Assert.NotNull(GameObject.Find("Assistant(Clone)/Apply"));
+			WaitFor(host, () => GameObject.Find("SpBaseLevelUpDialog(Clone)") != null);
+			Assert.Equal("3", GameObject.Find("SpBaseLevelUpDialog(Clone)/Label_Level").GetComponent<UILabel>().text);
+			Assert.Equal("200", GameObject.Find("SpBaseLevelUpDialog(Clone)/Label_Attack").GetComponent<UILabel>().text);
 			Assert.Equal(2700, (int)leader["exp"]);
 		}
 	}
