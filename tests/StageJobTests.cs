@@ -568,10 +568,7 @@ public class StageJobTests
 			// a tap skips the EXP window's count, here while it waits (0.2 s of real time) on the
 			// rank's attack counter, which has ended (0.2 s of game time)
 			string attack = "Result_BpExp(Clone)/LineUp/0/Data/Result_BpExp_RankAttack/Label_Attack";
-			for (int i = 0; i < 600 && (GameObject.Find(attack) == null || GameObject.Find(attack).GetComponents<TweenColor>().Length == 0); i++)
-			{
-				host.Wait(0.01f);
-			}
+			WaitFor(host, () => GameObject.Find(attack)?.GetComponents<TweenColor>().Length > 0, 1 / 60f);
 			host.Wait(0.25f);
 			host.TapAt(320, 568);
 			host.Wait(1);
@@ -836,11 +833,11 @@ public class StageJobTests
 		return Scene();
 	}
 
-	static void WaitFor(GameHost host, Func<bool> shown)
+	static void WaitFor(GameHost host, Func<bool> shown, float step = 0.5f)
 	{
-		for (int i = 0; i < 30 && !shown(); i++)
+		for (float t = 0; t < 15 && !shown(); t += step)
 		{
-			host.Wait(0.5f);
+			host.Wait(step);
 		}
 	}
 

@@ -232,7 +232,7 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject s, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
 		{
 			var g = new GameObject(s.name, true) { selfActive = s.selfActive, tag = s.tag, layer = s.layer, placeholder = s.placeholder };
-			if (s.autoAdded != null) g.autoAdded = new HashSet<Type>(s.autoAdded);
+			if (s.heldTypes != null) g.heldTypes = new HashSet<Type>(s.heldTypes);
 			map[s] = g;
 			map[s.tr] = g.tr;
 			g.tr.localPosition = s.tr.localPosition;

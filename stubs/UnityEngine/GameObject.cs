@@ -12,7 +12,7 @@ namespace UnityEngine
 		internal bool selfActive = true;
 		internal bool inScene;      // false: prefab (Resources) の外部オブジェクト
 		internal bool placeholder;  // Transform.Find が作った空の子 / プレハブ: GetComponent<T> が T を足す
-		internal HashSet<Type> autoAdded;  // プレースホルダが持ったことのある型: 作り足すのは一度だけ，ゲームが足して消したものは作り足さない
+		internal HashSet<Type> heldTypes;  // プレースホルダが持ったことのある型 (AddComponent が記す): 作り足すのは一度だけ，ゲームが足して消したものは作り足さない
 		internal bool dontDestroy;
 		string tagValue = "Untagged";
 
@@ -62,7 +62,7 @@ namespace UnityEngine
 			var c = Engine.NewComponent(type, this);
 			Defaults.Apply(c);
 			comps.Add(c);
-			if (placeholder) (autoAdded ??= new HashSet<Type>()).Add(type);
+			if (placeholder) (heldTypes ??= new HashSet<Type>()).Add(type);
 			if (Live) Engine.Wake(c);
 			return c;
 		}
@@ -78,7 +78,7 @@ namespace UnityEngine
 			var c = Find(type);
 			if (c == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters)
 			{
-				if ((autoAdded ??= new HashSet<Type>()).Add(type)) c = AddComponent(type);
+				if (heldTypes == null || !heldTypes.Contains(type)) c = AddComponent(type);
 			}
 			return c;
 		}
