@@ -44,9 +44,9 @@ public class AssetBundleDownloader : NetworkConnector {
 			yield return 0;
 		}
 
-		// Success is set only when the loop ended by isDone; a timeout or an error leaves
-		// ResultCode as set inside the loop.
-		if (success) {
+		// Success is set only when the loop ended by isDone with no error; a timeout or an error
+		// leaves ResultCode as set before, UNKNOWN for an error.
+		if (success && string.IsNullOrEmpty(www.error)) {
 			ResultCode = GameAPIResult.ResultCode.SUCCESS;
 			AssetBundleManager.Instance.AddAssetBundle(id, www.assetBundle);
 		}
