@@ -96,7 +96,7 @@ public static class BPUtility
 		
 		// Levels are offset by 2 into dataBps, so level 2 reads dataBps[0] and the highest allowed
 		// level is Length + 1.
-		if(bpDate == null || level > bpDate.dataBps.Length + 1)
+		if(bpDate == null || level < 2 || level > bpDate.dataBps.Length + 1)
 		{
 			return null;
 		}
