@@ -10,6 +10,7 @@ public class BeltConveyor : MonoBehaviour
 	private bool isDoing;
 	private IList<StageEntity> movedStageEntityList;
 	private ItemManager itemManager;
+	private Coroutine placeCoroutine;
 	
 	private void Awake ()
 	{
@@ -46,7 +47,7 @@ public class BeltConveyor : MonoBehaviour
 		// A new turn ended while the last slide was still running: snap the pieces to their cells
 		// and place them now, so no move is lost.
 		if (this.isDoing) {
-			this.StopCoroutine (CoPlaceStageEntity ());
+			this.StopCoroutine (this.placeCoroutine);
 			foreach (StageEntity se in this.movedStageEntityList) {
 				// Pieces other than EnemyBP sit 0.18 lower in their cell, so the same offset is
 				// used when snapping and when sliding.
@@ -105,7 +106,7 @@ public class BeltConveyor : MonoBehaviour
 		}
 
 		if (this.movedStageEntityList.Count > 0) {
-			StartCoroutine (CoPlaceStageEntity ());
+			this.placeCoroutine = StartCoroutine (CoPlaceStageEntity ());
 		}
 		
 		yield break;
