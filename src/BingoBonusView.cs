@@ -109,8 +109,10 @@ public class BingoBonusView : MonoBehaviour
 	public void OnOkClick()
 	{
 		bingoView.CloseChild(name);
-		// tBonus is only set after a successful claim, so pressing OK before that throws here.
-		tBonus.gameObject.SetActive(false);
+		// tBonus is only set after a successful claim.
+		if (tBonus != null) {
+			tBonus.gameObject.SetActive(false);
+		}
 		title.SetActive(false);
 		bingoPopupView.bingoBonusPopupClose();
 		transform.Find("Label_Count").gameObject.SetActive(true);
