@@ -86,7 +86,7 @@ public class BpExpWindow : WindowSingular {
 	/// </summary>
 	public void CheckDone() {
 		foreach (var e in expItems)
-			if (e != null && !e.Done)
+			if (e == null || !e.Done)
 				return;
 		if (!finished)
 			finish();
