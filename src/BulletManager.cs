@@ -178,9 +178,9 @@ public class BulletManager : MonoBehaviour {
 		float[] ys = StageConfig.CELL_YS;
 
 		bool isPierce = false;
-		// Thunderstroke during fever turns every shot into a laser, whatever the unit's pierce
-		// value.
-		if (BPSkill.HasSkill(BPSkill.Kinds.Thunderstroke) && stageScene.IsFever) {
+		// Thunderstroke during fever turns every non-fever shot into a laser, whatever the unit's
+		// pierce value.
+		if (isFever == false && BPSkill.HasSkill(BPSkill.Kinds.Thunderstroke) && stageScene.IsFever) {
 			isPierce = true;
 		}
 
