@@ -48,6 +48,11 @@ public class ButtonBase : MonoBehaviour
     /// </summary>
     private Hashtable args = new Hashtable ();
 
+    /// <summary>
+    /// パス先頭で見つかったGameObjectを保持(非アクティブ化後も参照するため)
+    /// </summary>
+    private Hashtable rootCache = new Hashtable ();
+
     public ButtonType Type { get { return type; } set { type = value; } }
     public Hashtable Args { get { return args; } }
     
@@ -328,6 +333,11 @@ public class ButtonBase : MonoBehaviour
             return null;
         }
         GameObject go = GameObject.Find (frags [0]);
+        if (go == null) {
+            go = rootCache [frags [0]] as GameObject;
+        } else {
+            rootCache [frags [0]] = go;
+        }
         if (go == null) {
             return go;
         }
