@@ -322,8 +322,8 @@ public class Common : MonoBehaviour
 
 		// サーバーエラーなら再度通信
 		if (resultcode != GameAPIResult.ResultCode.SUCCESS) {
-			// The user must close the dialog first. The retry then runs as a new coroutine, so a
-			// caller waiting on this one resumes before the retry finishes.
+			// The user must close the dialog first. The retry then runs as a nested coroutine, so a
+			// caller waiting on this one resumes only after the retry finishes.
 			ErrorDialogBox dialog = new ErrorDialogBox();
 			dialog.Open(GameAPIResult.ResultCode.MASTER_DATA_RETRY_MESSAGE, ErrorDialogBox.Type.OK);
 			
@@ -332,7 +332,7 @@ public class Common : MonoBehaviour
 				yield return 0;
 			}
 			
-			StartCoroutine(SetConnectServer());
+			yield return StartCoroutine(SetConnectServer());
 			
 			yield break;
 		}
@@ -366,7 +366,7 @@ public class Common : MonoBehaviour
 				yield return 0;
 			}
 			
-			StartCoroutine(CreateUserData());
+			yield return StartCoroutine(CreateUserData());
 			
 			yield break;
 		}
