@@ -145,7 +145,7 @@ public class DBResult : IEnumerable
 				catch (InvalidCastException e)
 				{
 					Debug.LogWarning(
-						"<key=" + key + ",type=" + obj.GetType().ToString() + ">\n" + e.ToString()
+						"<key=" + key + ",type=" + (obj == null ? "null" : obj.GetType().ToString()) + ">\n" + e.ToString()
 					);
 					result = defaultValue;
 				}
