@@ -105,7 +105,7 @@ public class FlyingMessage : MonoBehaviour
     public void RetrieveTextTill(int n)
     {
         // Pops until at most n texts remain saved; if n is 0 or less the whole history is unwound.
-        while (textStack.Count > n)
+        while (textStack.Count > Math.Max(n, 0))
             RetrieveText();
     }
 
