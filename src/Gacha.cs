@@ -493,8 +493,10 @@ public class Gacha : WindowCluster {
         yield return StartCoroutine(loadGachaMainData(false));
 
         DataGachaMain dgm = ((List<DataGachaMain>)Common.masterData.GachaMainList).Find(n => n.gachaId == dgpID);
-        if (dgm == null)
+        if (dgm == null) {
+            showMainPanel();
             yield break;
+        }
 
         UIButton fakeButton = null;
 
