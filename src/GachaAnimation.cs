@@ -70,7 +70,7 @@ public class GachaAnimation : MonoBehaviour
 		void Update ()
 		{
 				particleView ();
-				if (phase >= MAX_PHASE) {
+				if (phase >= MAX_PHASE && phase < 100) {
 						phase = 100;
 				}
 				tapEvent ();
