@@ -14,6 +14,8 @@ public class Gate : WindowCluster {
 			       failure,
 			       pass;
 	private GameObject[] peers = null;
+	private bool spawnerBaseSaved = false;
+	private Vector3 spawnerBaseDelta, spawnerBaseOri;
 
 	static Gate() {
 		UniversalConstants.PrefabIndex[typeof(Gate)] = "Prefabs/UI/Gate";
@@ -147,6 +149,13 @@ public class Gate : WindowCluster {
 		}
 		DataGate dg = Common.masterData.GetDataGate(gateID);
 		LinearSpawner s = invite.Transform.GetComponent<LinearSpawner>();
+		if(!spawnerBaseSaved) {
+			spawnerBaseDelta = s.delta;
+			spawnerBaseOri = s.ori;
+			spawnerBaseSaved = true;
+		}
+		s.delta = spawnerBaseDelta;
+		s.ori = spawnerBaseOri;
 		if(dg.friend != 3) {
 			if(dg.friend > 1) {
 				Vector3 delta = s.delta;
