@@ -697,9 +697,9 @@ public class MailBox : WindowCluster
 		this.generateMails();
 
 		// スクロールバーのセットアップ
-		if (isLoopList) {
+		if (this.mailList != null) {
 			this.mailList.Value = nowVPos;
-		} else {
+		} else if (!isLoopList) {
 			// With fewer than 5 rows, the view returns to the top.
 			uiScrollView.verticalScrollBar.value = this.mails.Length < 5 ? 0 : nowVPos;
 		}
