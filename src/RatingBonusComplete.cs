@@ -130,6 +130,7 @@ public class RatingBonusComplete : WindowCluster
             bSprite.sprite2D = Resources.Load<Sprite>("Sprites/cult_ITEM_Event1");
         }
 
+        showUnlock = false;
         if (da.type == DataArea.Type.Normal)
         {
             // A normal area's hard counterpart has an id 500 higher, for example area 12 pairs
