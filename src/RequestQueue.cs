@@ -81,7 +81,7 @@ public class RequestQueue
 		// 先頭にプッシュ/プッシュ。
 		if (isFirst) {
 			// 処理中であれば２つ目の場所に格納。処理中でなければキューの１つ目の場所に格納する。
-			if (usingFlag) {
+			if (usingFlag && requestQueue.Count > 0) {
 				// The front entry is in flight, so a priority request goes right behind it and the
 				// active request is not displaced.
 				requestQueue.Insert(1, request);
@@ -124,7 +124,8 @@ public class RequestQueue
 		if (errorRequest.Count > 0)
 		{
 			Hashtable request = errorRequest[0];
-			// The request is pushed again without being removed from the error list.
+			// The request is removed from the error list and pushed again.
+			errorRequest.RemoveAt(0);
 			push (request);
 		} 
 
