@@ -455,7 +455,7 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 				yield return root.StartCoroutine(DailyMissionUpdater.Inst.Step(entity.DailyMissionValue));
 				UpdateDailyMissionText((Common.userData.TutorialId < 7) ? string.Empty : Common.userData.UserDailyMission.GetProgress(), false);
 			}
-			if (ratingComplete)
+			if (ratingComplete && rbc != null)
 			{
 				rbc.Complete();
 				while (rbc.Busy)
@@ -1005,7 +1005,13 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			p = Performer.AddInstantly(newRecord, "Effects/cult_EFFRECORD", Performer.Type.Effect, delay2 + NEW_RECORD_EFF_DELAY, -1f, 25f, 40f);
 		}
 		// p is the last performer created in this method. When no star is active, there is no
-		// three-star flash and no record, p stays null, and this line throws.
+		// three-star flash and no record, p stays null, and the sequence continues at once.
+		if (p == null)
+		{
+			GuiCameraLayerMaskManager.DrawOut(stackId);
+			SequentialPopup();
+			return;
+		}
 		p.Act = delegate
 		{
 			StartCoroutine(new DelayedDelegate(0.5, delegate

@@ -540,6 +540,27 @@ public class StageJobTests
 		}
 	}
 
+	// J53: a clear that earns no star and no record still leads on to the team's EXP.
+	[Fact]
+	public void J53_AClearWithoutAStarOrARecordLeadsOn() { Isolated.Run(typeof(StageJobTests), nameof(J53NoStarBody)); }
+
+	static void J53NoStarBody()
+	{
+		using (GameHost host = Boot(7, server => server.NewUser["UserStageList"] = new JsonArray {
+			new JsonObject { ["stageId"] = 0, ["score"] = 900000, ["star"] = 3, ["clearCount"] = 1, ["isClear"] = true } }))
+		{
+			DataStageStar stars = Common.masterData.StageStarList.Find(s => s.stageId == 0);
+			stars.star1 = stars.star2 = stars.star3 = 900000;
+			StageScene scene = Enter(host, 0);
+			PlayTutorialStage0(host);
+			host.Wait(30);
+			host.Tap("SCN_LastHappy/Button_Next");
+			WaitFor(host, () => GameObject.Find("Result_BpExp(Clone)/Button_OK")?.GetComponent<UIButton>().isEnabled == true);
+			Assert.Equal(0, scene.Result.star);
+			Assert.Null(GameObject.Find("SCN_Result/Main/Upper/Stars/1"));
+		}
+	}
+
 	// J54, J56: clearing stage 2 levels the player up (a tap passes the panel), drops its BP card
 	// (2017) and then offers to befriend the helper: Yes sends the request to the helper at the server.
 	[Fact]
