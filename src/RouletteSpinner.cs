@@ -184,7 +184,7 @@ public class RouletteSpinner : MonoBehaviour
             // actually turned, and a constant deceleration takes over for FINISH_LENGTH seconds.
             if (this.omega <= FINISH_THRESHOLD) {
                 this.t = 0;
-                this.phi = this.phi - (theta - this.gamma);
+                this.phi = this.phi - (this.gamma - theta);
                 this.gamma = theta;
                 this.finishStep = -(2 * phi) / (FINISH_LENGTH * FINISH_LENGTH); // y = at * tから、t超の間にその超えた角度の最後が過ぎるように
                 this.phase = Phase.Finish;
