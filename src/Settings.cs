@@ -423,9 +423,10 @@ public class Settings : WindowCluster {
 		usernameConfirm.Hide();
 		GameAPIResult.ResultCode rc = Common.instance.gameAPI.PopResultCode(updateUsernameConnectID);
 		// An NG-word result shows the error panel, whose OK returns to input. The rest of this
-		// method still runs, so in the normal flow userInfo is shown as well.
+		// method is skipped, so the name can be entered again.
 		if (rc == GameAPIResult.ResultCode.USER_NAME_NG_WORD) {
 			usernameError.Show();
+			yield break;
 		} else if (rc == GameAPIResult.ResultCode.SUCCESS) {
 			Common.userData.Name = uiInput.value;
 			MyPageInit mp = FindObjectOfType<MyPageInit>();
