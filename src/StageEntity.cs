@@ -370,8 +370,8 @@ public class StageEntity : GameEntity
 
 	IEnumerator CoFall()
 	{
-		// After the fall's 1 s move the object goes straight back to the pool without Recycle, so
-		// its index, flags, color and transform are not reset here.
+		// After the fall's 1 s move the object goes back to the pool through Recycle, so
+		// its index, flags, color and transform are reset here.
 		yield return new WaitForSeconds( 0.2f );
 		Vector3 pos = transform.localPosition;
 		iTween.MoveTo( gameObject, iTween.Hash( "time", 1.0f
@@ -379,7 +379,7 @@ public class StageEntity : GameEntity
 											  , "z", 0.1f
 		) );
 		yield return new WaitForSeconds( 1.0f );
-		ObjectPool.Destroy( gameObject );
+		Recycle();
 	}
 
 	public void Skip( Vector3 pos )
