@@ -98,6 +98,11 @@ public class StageRank : MonoBehaviour {
 
 		if (own >= 0) {
 			fillSelf(Common.userData.FriendStageList[own], own);
+		} else {
+			Transform selfRank = transform.Find("Selfie");
+			selfRank.Find("Label_Score").GetComponent<UILabel>().text = "";
+			selfRank.Find("Label_Rank").GetComponent<UILabel>().text = "";
+			selfRank.Find("Sprite2D_Avatar").GetComponent<UI2DSprite>().sprite2D = null;
 		}
 
 		// With no friends and at most the player's own entry, a prompt leading to the friend
