@@ -745,6 +745,7 @@ public partial class StageScene_Game : Singleton, IState<StageScene>
                             {
                                 this.stageTutorial.Begin(true);
                             }
+                            break;
                         }
                         else
                         {
