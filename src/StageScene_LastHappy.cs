@@ -72,6 +72,7 @@ public class StageScene_LastHappy : Singleton, IState<StageScene>
 					lastHappy.evocnt++;
 					if (IsSkipped || lastHappy.evocnt >= result.evocnt) {
 						lastHappy.evocnt = result.evocnt;
+						popupCount = Mathf.Min(popupCount, lastHappy.evocnt);
 						phase++;
 					}
 					for (int i = 0; i < popupCount; i++) {
