@@ -177,7 +177,7 @@ public class StageSelect_Mappin : MonoBehaviour {
         {
             // 自分のステージをクリアしてない
             if (Common.userData.UserStageList.Where(n => n.stageId == (id)).Count() == 0)
-                return false;
+                return true;
 
             UserStage stage = Common.userData.UserStageList.Where(n => n.stageId == (id)).First();
             if (stage.isClear == false)
