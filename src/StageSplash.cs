@@ -143,6 +143,9 @@ public class StageSplash : MonoBehaviour
 			playerBpSub1Sprite.sprite2D = list[BP_SPRITE_L_INDEX];
 			dataBpSet = Common.masterData.GetDataBpSet( UserBp.Sub1.bpSetId );
 			playerBpSub1Name.text = dataBpSet.name;
+			playerBpSub1Sprite.gameObject.SetActive( true );
+			playerBpSub1Name.gameObject.SetActive( true );
+			transform.FindChild( "Player/Sprite_playerBP/Sprite_BPname_base2" ).gameObject.SetActive( true );
 			if ( sub1LvObject != null ) {
 				sub1LvObject.SetActive( false );
 			}
@@ -167,6 +170,9 @@ public class StageSplash : MonoBehaviour
 			playerBpSub2Sprite.sprite2D = list[BP_SPRITE_L_INDEX];
 			dataBpSet = Common.masterData.GetDataBpSet( UserBp.Sub2.bpSetId );
 			playerBpSub2Name.text = dataBpSet.name;
+			playerBpSub2Sprite.gameObject.SetActive( true );
+			playerBpSub2Name.gameObject.SetActive( true );
+			transform.FindChild( "Player/Sprite_playerBP/Sprite_BPname_base3" ).gameObject.SetActive( true );
 			if ( sub2LvObject != null ) {
 				sub2LvObject.SetActive( false );
 			}
