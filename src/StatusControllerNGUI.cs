@@ -107,6 +107,7 @@ public class StatusControllerNGUI : WindowCluster {
     private UIScrollView cScrollView;
     private EventDelegate edBuyC;
     private LinearSpawner cSpawner;
+    private bool crystalFrameAdjusted = false;
     private GameObject crystalCPIcon;
     private WebImage crystalCPImage;
     private WebImage crystalCPDetailImage;
@@ -613,7 +614,10 @@ public class StatusControllerNGUI : WindowCluster {
         }
 
         // 常に一覧には6つ以上表示されている
-        adjustListFrameHeight(crystalList.GameObject, cList, cSpawner);
+        if (!crystalFrameAdjusted) {
+            adjustListFrameHeight(crystalList.GameObject, cList, cSpawner);
+            crystalFrameAdjusted = cList.Count < 6;
+        }
         if (cList.Count <= 6) {
             foreach (Transform t in cPanel) {
                 Vector3 pos = t.localPosition;
@@ -776,10 +780,9 @@ public class StatusControllerNGUI : WindowCluster {
         LinearSpawner hSpawner = th.GetComponent<LinearSpawner>();
         UISprite heartPrefabSprite = heartPrefab.GetComponent<UISprite>();
         int numHeart = Common.userData.LifeMax;
-        // Unlike Start this always rescales, so the current hSpawner.delta is used as the
-        // five-heart spacing; calling it twice compounds the scaling, and LifeMax 1 divides by
-        // zero.
-        float delta = hSpawner.delta.x * (DEFAULT_HEART_NUM - 1) / (numHeart - 1);
+        // Unlike Start this always rescales, from the spacing of the hearts just removed so the
+        // first-to-last span stays the same; LifeMax 1 divides by zero.
+        float delta = hSpawner.delta.x * (heartSprites.Length - 1) / (numHeart - 1);
         hSpawner.delta = new Vector3(delta, 0f);
         GameObject[] heartObjects = hSpawner.Spawn(heartPrefab, numHeart);
         heartSprites = new UISprite[numHeart];
