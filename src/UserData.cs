@@ -449,7 +449,7 @@ public class UserBp
 				if(u < 0) {
 					u = 0;
 				}
-				int begin = u == 0 ? 0 : u + 1;
+				int begin = u;
 
 				// i - begin is at least 1 here, because u is below i - 1.
 				int step = (exps[i] - exps[begin]) / (i - begin);
