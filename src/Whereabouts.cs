@@ -233,12 +233,11 @@ public class Whereabouts
 	
     #region opearator
     /// <summary>
-    /// A null on either side makes the result false, even when both are null, so != returns true
-    /// for two nulls.
+    /// Two nulls compare equal, and a null against a non-null compares unequal.
     /// </summary>
     public static bool operator == (Whereabouts wa1, Whereabouts wa2) {
         if((object)wa1 == null || (object)wa2 == null)
-            return false;
+            return (object)wa1 == (object)wa2;
         
         return wa1.Direction == wa2.Direction &&
         wa1.Flip == wa2.Flip &&
