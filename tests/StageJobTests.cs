@@ -526,7 +526,7 @@ public class StageJobTests
 			Assert.Equal(3, (int)record["star"]);
 
 			host.Tap("TristellaCrystal(Clone)/Button_OK");
-			host.Wait(8);
+			WaitFor(host, () => GameObject.Find("Result_BpExp(Clone)/Button_OK")?.GetComponent<UIButton>().isEnabled == true);
 			host.Tap("Result_BpExp(Clone)/Button_OK");	// the team's EXP (counted up)
 			host.Wait(3);
 			host.Tap("Assistant(Clone)/Apply/Button_No");
@@ -856,9 +856,12 @@ public class StageJobTests
 
 	static void WaitFor(GameHost host, Func<bool> shown, float step = 0.5f)
 	{
+		// The EXP window's bars start after a delay of the phone's clock (DateTime.Now), so a tenth
+		// of each step passes in real time as well.
 		for (float t = 0; t < 15 && !shown(); t += step)
 		{
 			host.Wait(step);
+			System.Threading.Thread.Sleep((int)(step * 100));
 		}
 	}
 
