@@ -264,8 +264,8 @@ public class Common : MonoBehaviour
 		if(WebView != null){
 			WebView.CloseWebView();	
 		}
-		// A failed attempt shows a dialog and then retries in a separate coroutine, so this step
-		// ends after the first attempt or its dialog.
+		// A failed attempt shows a dialog and then retries as a nested coroutine, so this step
+		// ends only once the friends are loaded.
 		yield return StartCoroutine(GetAllUserFriend());
 		userDataInstance.HasShownNotification = false;
 		sceneChanger.start("Title", true);
@@ -288,7 +288,7 @@ public class Common : MonoBehaviour
 				yield return 0;
 			}
 			
-			StartCoroutine(GetAllUserFriend());
+			yield return StartCoroutine(GetAllUserFriend());
 		}
 	}
 	
@@ -523,7 +523,7 @@ public class Common : MonoBehaviour
 				}
 				return (TYPE)System.Convert.ChangeType(ret, typeof(TYPE));
 			}catch(System.InvalidCastException e){
-				Debug.LogWarning("getShared invalid cast. <key=" + key + ",type=" + ret.GetType().ToString() + ">\n" + e.ToString());
+				Debug.LogWarning("getShared invalid cast. <key=" + key + ",type=" + (ret == null ? "null" : ret.GetType().ToString()) + ">\n" + e.ToString());
 				return defaultValue;	
 			}
 		}
