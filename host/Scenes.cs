@@ -54,8 +54,7 @@ public static partial class Scenes
 		string[] names = path.Split('/');
 		for (int i = 0; i < names.Length - 1; i++)
 		{
-			Transform child = parent.Find(names[i]);
-			parent = child;
+			parent = parent.Find(names[i]);
 		}
 		GameObject go = Add(names[names.Length - 1], parent, components);
 		go.SetActive(false);
@@ -131,7 +130,7 @@ public static partial class Scenes
 		// 盤面のピースとタイル：タップは 2D コライダ（マスより小さく、上下のマスの BP に重ならない）
 		Prefab("Prefabs/Stage/BP", null, typeof(BP), typeof(SpriteRenderer), typeof(BoxCollider2D));
 		// BP はマスの 0.18 下に置かれる（絵の足もと）ので、コライダはその分上げてマスに重ねる（けしけしで BP をタップする）
-		Resources.Load<GameObject>("Prefabs/Stage/BP").GetComponent<BoxCollider2D>().offset = new Vector2(0, 0.18f);
+		Resources.Load<GameObject>("Prefabs/Stage/BP").GetComponent<BoxCollider2D>().offset = new Vector2(0, -StageConfig.BP_OFFSET_Y);
 		Prefab("Prefabs/Stage/Tile", null, typeof(Tile), typeof(SpriteRenderer), typeof(BoxCollider2D));
 		string[] panels = { "11", "21", "111", "231", "241", "311", "321", "401", "411", "421", "431", "441", "451", "461", "471", "481", "491", "511" };
 		System.Type[] tiles = { typeof(BonusTile), typeof(BonusTile), typeof(IceTile), typeof(PrisonTile), typeof(PrisonTile), typeof(TreasureTile), typeof(TreasureTile),

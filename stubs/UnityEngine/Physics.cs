@@ -214,7 +214,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 		public const int AllLayers = -1;
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
@@ -340,7 +340,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		public const int DefaultRaycastLayers = Physics.DefaultRaycastLayers;
 		public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 
 		// 2D コライダは z = transform.position.z の薄い板として光線と交わる
