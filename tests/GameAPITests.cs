@@ -347,7 +347,7 @@ public class GameAPITests
 				if (i == 0) Assert.Equal(GameAPIResult.ResultCode.INVITATION_NOT_PLAYED_STAGE, confirm(other));
 				host.Server.GetUser(other).List("UserStageList").Add(new JsonObject { ["stageId"] = 4, ["score"] = 1000, ["star"] = 1, ["clearCount"] = 1 });
 				JsonObject answer = AnotherPhone.Post(host.Server, other, "ConfirmInviteCode", "code", code);
-				Assert.Equal(0, (int)answer["result_code"]);
+				Assert.Equal(Ok, (GameAPIResult.ResultCode)(int)answer["result_code"]);
 				Assert.Equal(Common.userData.UserID, answer["UserFriend"]["friendId"].ToString());
 			}
 			Assert.Equal(GameAPIResult.ResultCode.INVITATION_INVAID_3, confirm(other));

@@ -123,7 +123,7 @@ public class TitleMyPageJobTests
 			Program.Away(600);
 			host.Wait(3);
 			Assert.Equal("MyPage", Application.loadedLevelName);
-			Program.Away(3600);
+			Program.Away(Cult.Environment.APPLICATION_RESET_TIME);
 			host.Wait(3);
 			Assert.Equal("Title", Application.loadedLevelName);
 			Assert.True(Shown("GameStartButton"));
@@ -442,7 +442,7 @@ public class TitleMyPageJobTests
 			Assert.Equal(drawn.fortuneMessage, Label("RouletteAkasa(Clone)/Result/Label_Message"));
 			UserBonus bonus = Common.userData.UserHeavenRouletteBonusList.Single();
 			Assert.Equal(0, Me(host).Int("FriendPoint"));
-			Assert.Equal(crystal + (bonus.bonusType == 1 ? bonus.bonusNum : 0), Me(host).Int("Crystal"));
+			Assert.Equal(crystal + (bonus.bonusType == (int)Bonus.BonusType.Crystal ? bonus.bonusNum : 0), Me(host).Int("Crystal"));
 		}
 	}
 
