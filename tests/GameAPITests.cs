@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// GameAPI's requests through the server stand-in on loopback, one test per feature group of
-/// network-and-data.md §1: through the first-commit caller where it is in the build (Title, StartStage,
+/// requests: through the first-commit caller where it is in the build (Title, StartStage,
 /// DeviceChange), else the request as its caller makes it (start, wait while IsLoading, PopResultCode),
 /// checking what the caller reads afterwards.
 /// </summary>
@@ -37,7 +37,7 @@ public class GameAPITests
 
 	static GameAPIResult.ResultCode Ok = GameAPIResult.ResultCode.SUCCESS;
 
-	// §1.2: names are checked (NG words refused), a takeover code is issued; on a second phone (a fresh start of the
+	// names are checked (NG words refused), a takeover code is issued; on a second phone (a fresh start of the
 	// app with its own PlayerPrefs, the same server state) DeviceChange takes the account over.
 	[Fact]
 	public void AccountNameAndTakeoverToAnotherPhone()
@@ -88,7 +88,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.3: StartStage spends a heart and picks a helper; ClearStage updates the UserStage the result screen holds,
+	// StartStage spends a heart and picks a helper; ClearStage updates the UserStage the result screen holds,
 	// the gold, the BPs that grew and the crystals; an item is used; the ranking (StageRank) has the player's own row.
 	[Fact]
 	public void StartAndClearAStage() { Isolated.Run(typeof(GameAPITests), nameof(StartAndClearAStageBody)); }
@@ -141,7 +141,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.4: a formation is accepted only with owned BPs; GetUserBp puts a new BP (here the tutorial drop) into UserBpList.
+	// a formation is accepted only with owned BPs; GetUserBp puts a new BP (here the tutorial drop) into UserBpList.
 	[Fact]
 	public void FormationAndFetchingABp() { Isolated.Run(typeof(GameAPITests), nameof(FormationAndFetchingABpBody)); }
 	static void FormationAndFetchingABpBody()
@@ -162,7 +162,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.5: the gacha lists, its lineup, a draw charged in crystals, and a draw refused for too few crystals.
+	// the gacha lists, its lineup, a draw charged in crystals, and a draw refused for too few crystals.
 	[Fact]
 	public void GachaDrawsAndRefusesWhenShortOfCrystals() { Isolated.Run(typeof(GameAPITests), nameof(GachaDrawsAndRefusesWhenShortOfCrystalsBody)); }
 	static void GachaDrawsAndRefusesWhenShortOfCrystalsBody()
@@ -190,7 +190,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.6: the crystal shop, the age check, a paid purchase through the billing stand-in (its order used once),
+	// the crystal shop, the age check, a paid purchase through the billing stand-in (its order used once),
 	// gold bought with crystals, an item bought with gold, and the headquarters upgrade.
 	[Fact]
 	public void ShopAndPayment() { Isolated.Run(typeof(GameAPITests), nameof(ShopAndPaymentBody)); }
@@ -245,7 +245,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.7: hearts come back by time and are bought with a crystal; a gate is asked of friends, then opened with a crystal.
+	// hearts come back by time and are bought with a crystal; a gate is asked of friends, then opened with a crystal.
 	[Fact]
 	public void HeartsAndGates() { Isolated.Run(typeof(GameAPITests), nameof(HeartsAndGatesBody)); }
 	static void HeartsAndGatesBody()
@@ -285,7 +285,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.8: the welcome notice gives its crystals when opened; a friend request is approved (queuing no friend); a heart
+	// the welcome notice gives its crystals when opened; a friend request is approved (queuing no friend); a heart
 	// is sent and earns friend points; a search for nobody is answered with an error and still queues a friend to pop.
 	[Fact]
 	public void InboxAndFriends() { Isolated.Run(typeof(GameAPITests), nameof(InboxAndFriendsBody)); }
@@ -326,7 +326,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.9: a code is published; another player confirms it once stage 4 (map number 5) is cleared (crystals for
+	// a code is published; another player confirms it once stage 4 (map number 5) is cleared (crystals for
 	// them, one success for the inviter), not twice; an own code and an unknown code are refused; five successes
 	// give one pending reward tier.
 	[Fact]
@@ -363,7 +363,7 @@ public class GameAPITests
 		}
 	}
 
-	// §1.10: once-a-day campaign and roulette, the heaven roulette refused for want of friend points, the daily
+	// once-a-day campaign and roulette, the heaven roulette refused for want of friend points, the daily
 	// mission (DailyMissionUpdater) reaching its target, a bingo line and its reward, the area bonus after three stars
 	// everywhere, an item code used once.
 	[Fact]
