@@ -67,7 +67,7 @@ public static partial class Scenes
 
 	static void Gacha()
 	{
-		Transform ui = UIRoot("UI Root (2D)", null);
+		Transform ui = UIRootCamera("UI Root (2D)", null);
 		StatusBar(ui);
 
 		// 演出の根と直下の部品（インスペクタの配列は空：演出はタップで進む）

@@ -36,7 +36,7 @@ public static partial class Scenes
 
 	static void MyPage()
 	{
-		Transform ui = UIRoot("UI Root (2D)", null);
+		Transform ui = UIRootCamera("UI Root (2D)", null);
 		Transform myPage = Add("MyPage", ui, typeof(MyPageInit)).transform;
 		string[] buttons = { "Button_Start", "Button_BP", "Button_Shop", "Button_Headquarter", "Button_Social", "Button_Bingo",
 			"Button_DailyMission", "Button_Inbox", "Button_Invite", "Button_Settings" };

@@ -69,7 +69,7 @@ public static partial class Scenes
 	}
 
 	// UIRoot + UICamera（レイヤ GUI）
-	static Transform UIRoot(string rootName, Transform parent)
+	static Transform UIRootCamera(string rootName, Transform parent)
 	{
 		GameObject root = Add(rootName, parent, typeof(UIRoot));
 		root.GetComponent<UIRoot>().manualHeight = 1136;
@@ -88,7 +88,7 @@ public static partial class Scenes
 	static void Common()
 	{
 		GameObject common = Add("Common", null, typeof(Common), typeof(GameAPI), typeof(SceneChanger));
-		Transform cam = UIRoot("UIRootCommon", common.transform);
+		Transform cam = UIRootCamera("UIRootCommon", common.transform);
 		Inactive("Anchor/Panel/LoadingScreen", cam, typeof(LoadingScreen));
 		Add("WebViewManager", cam.Find("Anchor"), typeof(WebViewController));
 		// メンテナンス：公式サイトへ ／ アップデート：ストアへ
@@ -119,7 +119,7 @@ public static partial class Scenes
 		Add("cow", null);
 		Add("UICamera", null, typeof(Camera));
 		Add("Version", null, typeof(UILabel));
-		UIRoot("UI Root (2D)", null);
+		UIRootCamera("UI Root (2D)", null);
 	}
 
 	// --- Game（ステージ） ---
@@ -303,7 +303,7 @@ public static partial class Scenes
 		Add("Stage", Add("Tutorial", null).transform, typeof(StageTutorial));
 
 		// 結果・ラストハッピー・開始のスプラッシュは UI カメラの下の窓（影を敷くのに UIPanel が要る）
-		Transform ui = UIRoot("UI Root (2D)", null);
+		Transform ui = UIRootCamera("UI Root (2D)", null);
 		// ステージ 6 の手順はアイテムの絵 (item) を UI のカメラの光線で探す: ボタンの見える所に UI の大きさで当たりを置く
 		for (int i = 1; i <= 3; i++)
 		{

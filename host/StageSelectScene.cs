@@ -79,7 +79,7 @@ public static partial class Scenes
 	static void StageSelect()
 	{
 		MapRoot(typeof(StageMap));
-		Transform ui = UIRoot("UI Root (2D)", null);
+		Transform ui = UIRootCamera("UI Root (2D)", null);
 		StatusBar(ui);
 		MapPauseMenu(ui);
 		Add("RegionSelectButton", ui, typeof(UISprite), typeof(UIButton), typeof(RegionSelectButton));
@@ -96,7 +96,7 @@ public static partial class Scenes
 	static void EventStageSelect()
 	{
 		MapRoot(typeof(EventStageMap));
-		Transform ui = UIRoot("UI Root (2D)", null);
+		Transform ui = UIRootCamera("UI Root (2D)", null);
 		StatusBar(ui);
 		MapPauseMenu(ui);
 		Transform ev = Add("EventStatic", ui, typeof(EventStatic)).transform;
@@ -112,7 +112,7 @@ public static partial class Scenes
 	// 全国地図: 地域ごとに (ファイル名の) 子．関西はまだ開いていない地域
 	static void RegionSelect()
 	{
-		Transform ui = UIRoot("UI Root (2D)", null);
+		Transform ui = UIRootCamera("UI Root (2D)", null);
 		Transform regions = Add("Regions", Add("SatelliteMap", ui, typeof(SatelliteMap)).transform).transform;
 		string[] names = { "Chubu", "Kanto", "Kansai" };
 		foreach (string name in names)

@@ -158,7 +158,7 @@ public class StageSelectJobTests
 			host.Wait(2);
 
 			host.Tap("Main/Button_Suffer");
-			Assert.Equal(1, Cult.AppDriver.CultAppDriver.rewardAdOpened);
+			Assert.Equal(1, Cult.AppDriver.CultAppDriver.rewardAdOpenCount);
 
 			host.Tap("Main/Button_Pay");
 			host.Wait(2);

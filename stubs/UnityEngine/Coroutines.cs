@@ -25,7 +25,7 @@ namespace UnityEngine
 		internal Wait wait;
 		internal int frame;        // yield した frameCount
 		internal float until;
-		internal object on;        // 待っている Coroutine / WWW
+		internal object awaited;   // 待っている Coroutine / WWW
 		internal Coroutine() { }
 	}
 
@@ -64,20 +64,20 @@ namespace UnityEngine
 				catch (Exception e) { Debug.LogException(e); Finish(c); return; }
 				if (c.done) return;
 				c.frame = Time.frameCount;
-				c.on = null;
+				c.awaited = null;
 				switch (cur)
 				{
 					case WaitForSeconds w: c.wait = Wait.Seconds; c.until = Time.time + w.seconds; return;
 					case WaitForEndOfFrame _: c.wait = Wait.EndOfFrame; return;
 					case WaitForFixedUpdate _: c.wait = Wait.Fixed; return;
-					case WWW w: c.wait = Wait.Www; c.on = w; return;
+					case WWW w: c.wait = Wait.Www; c.awaited = w; return;
 					case Coroutine sub:
 						if (sub.done) continue;
-						c.wait = Wait.Routine; c.on = sub; return;
+						c.wait = Wait.Routine; c.awaited = sub; return;
 					case IEnumerator e:
 						var s = Start(c.owner, e, null);
 						if (s == null || s.done) continue;
-						c.wait = Wait.Routine; c.on = s; return;
+						c.wait = Wait.Routine; c.awaited = s; return;
 					default: c.wait = Wait.Frame; return;
 				}
 			}
@@ -87,7 +87,7 @@ namespace UnityEngine
 		{
 			c.done = true;
 			running.Remove(c);
-			foreach (var w in running.Where(r => r.wait == Wait.Routine && r.on == c).ToArray())
+			foreach (var w in running.Where(r => r.wait == Wait.Routine && r.awaited == c).ToArray())
 				if (!w.done && Alive(w)) Step(w);
 		}
 
@@ -105,7 +105,7 @@ namespace UnityEngine
 				{
 					Wait.Frame => c.frame < Time.frameCount,
 					Wait.Seconds => c.frame < Time.frameCount && Time.time >= c.until,
-					Wait.Www => c.frame < Time.frameCount && ((WWW)c.on).isDone,
+					Wait.Www => c.frame < Time.frameCount && ((WWW)c.awaited).isDone,
 					Wait.Fixed => c.frame < Time.frameCount,
 					Wait.EndOfFrame => true,
 					_ => false,

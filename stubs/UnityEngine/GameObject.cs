@@ -58,7 +58,7 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (rt != null && Find(rt) == null && !rt.IsAbstract) AddComponent(rt);
+					if (rt != null && ExistingComponent(rt) == null && !rt.IsAbstract) AddComponent(rt);
 			var c = Engine.NewComponent(type, this);
 			Defaults.Apply(c);
 			comps.Add(c);
@@ -67,7 +67,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		Component Find(Type type)
+		Component ExistingComponent(Type type)
 		{
 			foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
@@ -75,7 +75,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
-			var c = Find(type);
+			var c = ExistingComponent(type);
 			if (c == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters)
 			{
 				if (heldTypes == null || !heldTypes.Contains(type)) c = AddComponent(type);
@@ -107,7 +107,7 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			for (var t = tr; t != null; t = t.parentT)
-				if (t.go.activeInHierarchy) { var c = t.go.Find(typeof(T)); if (c != null) return (T)(object)c; }
+				if (t.go.activeInHierarchy) { var c = t.go.ExistingComponent(typeof(T)); if (c != null) return (T)(object)c; }
 			return default;
 		}
 
@@ -129,7 +129,7 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => Engine.Send(Engine.Subtree(this), methodName, parameter, options);
 
 		// --- Unity 4 shortcuts: plain lookups (never auto-added) ---
-		T Lookup<T>() where T : Component => (T)Find(typeof(T));
+		T Lookup<T>() where T : Component => (T)ExistingComponent(typeof(T));
 		public Renderer renderer => Lookup<Renderer>();
 		public Collider collider => Lookup<Collider>();
 		public Collider2D collider2D => Lookup<Collider2D>();

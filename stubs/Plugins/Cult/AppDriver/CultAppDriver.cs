@@ -3,11 +3,11 @@ namespace Cult.AppDriver
 {
 	public static class CultAppDriver
 	{
-		public static int rewardAdOpened;
+		public static int rewardAdOpenCount;
 
 		public static void OpenRewardAd()
 		{
-			rewardAdOpened++;
+			rewardAdOpenCount++;
 		}
 	}
 }
