@@ -14,23 +14,23 @@ public class BpExpWindow : WindowSingular {
 	/// <summary>
 	/// Used both as the number of slots and as the tap count that ends the window.
 	/// </summary>
-	const int TAP_MESSIAH = 3;
+	const int SLOT_COUNT = 3;
 	
 	UIButton btnOk = null;
 	BpExp[] expItems;
 	bool skip;
 	int skipTapCount;
-	int originalLevelMaxlCount;
+	int originalLevelMaxCount;
 	bool finished;
 	
 	public BpExpWindow() {
 		btnOk = null;
-		expItems = new BpExp[3];
+		expItems = new BpExp[SLOT_COUNT];
 		skip = false;
 		skipTapCount = 0;
 		// Captured at construction so finish can tell whether the level-max count grew during this
 		// result.
-		originalLevelMaxlCount = UserBp.LevelMaxCount;
+		originalLevelMaxCount = UserBp.LevelMaxCount;
 		finished = false;
 	}
 	
@@ -51,17 +51,17 @@ public class BpExpWindow : WindowSingular {
 		btnOk.isEnabled = false;
 		var lu = transform.Find("LineUp");
 		int count = origins.Length;
-		if (count > BpExpWindow.TAP_MESSIAH)
-			count = BpExpWindow.TAP_MESSIAH;
+		if (count > BpExpWindow.SLOT_COUNT)
+			count = BpExpWindow.SLOT_COUNT;
 		// All three slots are always built; slots beyond origins get null and quit at once. growns
 		// must hold three entries even for fewer origins.
-		for (int i = 0 ; i < BpExpWindow.TAP_MESSIAH ; ++i) {
+		for (int i = 0 ; i < BpExpWindow.SLOT_COUNT ; ++i) {
 			var t = lu.Find(i.ToString());
 			var ex = i < count ? origins[i] : null;
 			expItems[i] = new BpExp(t, ex, this);
 		}
 		// Started once all three exist: a slot with nothing to count reaches CheckDone at once.
-		for (int i = 0 ; i < BpExpWindow.TAP_MESSIAH ; ++i)
+		for (int i = 0 ; i < BpExpWindow.SLOT_COUNT ; ++i)
 			StartCoroutine(expItems[i].LevelUp(growns[i]));
 	}
 
@@ -71,7 +71,7 @@ public class BpExpWindow : WindowSingular {
 	/// </summary>
 	public void OnClick() {
 		++skipTapCount;
-		if (skipTapCount < BpExpWindow.TAP_MESSIAH) {
+		if (skipTapCount < BpExpWindow.SLOT_COUNT) {
 			if (!skip)
 				foreach (var e in expItems)
 					e.Break();
@@ -95,8 +95,8 @@ public class BpExpWindow : WindowSingular {
 	void finish() {
 		// The dialog is shown only while the old count was below MaxLevel - 1; OK is enabled after
 		// the dialog closes.
-		if (UserBp.LevelMaxCount > originalLevelMaxlCount
-		 && originalLevelMaxlCount < DataSpBase.MaxLevel - 1) {
+		if (UserBp.LevelMaxCount > originalLevelMaxCount
+		 && originalLevelMaxCount < DataSpBase.MaxLevel - 1) {
 			var slu = SpBaseLevelUpDialog.Open();
 			slu.Act = () => {
 				btnOk.isEnabled = true;
@@ -131,7 +131,7 @@ public class BpExpWindow : WindowSingular {
 		const string metamorphosisNum = "MetamorphosisNum";
 		const string metamorphosisType = "MetamorphosisType";
 		static GameObject rankAttackPrefab = null;
-		static GameObject metamorphosisPrafab = null;
+		static GameObject metamorphosisPrefab = null;
 		
 		static AnimationCurve barCurveOrdinary = new AnimationCurve(
 			new Keyframe(0, 0),
@@ -188,7 +188,7 @@ public class BpExpWindow : WindowSingular {
 				img.sprite2D = Array.Find(
 					Resources.LoadAll<Sprite>(UniversalConstants.GetBpTexturePath(data.bpSetId)),
 					s => s.name == "01");
-				stablize(data);
+				stabilize(data);
 			} else {
 				ranks = new RankAttack[0];
 				UILabel[] toBeHide = new UILabel[] { labelExp, labelLevel, labelLevelText };
@@ -207,7 +207,7 @@ public class BpExpWindow : WindowSingular {
 		}
 		
 		/// <summary>
-		/// Animates one slot from data to grown; every exit goes through quit or finilize so
+		/// Animates one slot from data to grown; every exit goes through quit or finalize so
 		/// CheckDone is reached.
 		/// </summary>
 		public IEnumerator LevelUp(UserBp grown) {
@@ -230,7 +230,7 @@ public class BpExpWindow : WindowSingular {
 			var time = DateTime.Now;
 			while (true) {
 				if (forceSkip) {
-					finilize();
+					finalize();
 					yield break;
 				}
 				var t = DateTime.Now;
@@ -276,7 +276,7 @@ public class BpExpWindow : WindowSingular {
 						// 強制終了
 						GameObject.DestroyImmediate(numberAnim);
 						GameObject.DestroyImmediate(tw);
-						finilize();
+						finalize();
 						yield break;
 					}
 					yield return null;
@@ -297,7 +297,7 @@ public class BpExpWindow : WindowSingular {
 						if (forceSkip) {
 							// スキップ
 							perf.End();
-							finilize();
+							finalize();
 							yield break;
 						}
 						yield return null;
@@ -340,7 +340,7 @@ public class BpExpWindow : WindowSingular {
 						if (i >= data.rank && i < this.grown.rank)
 							r.Unlock();
 					}
-					finilize();
+					finalize();
 					yield break;
 				}
 				var t = DateTime.Now;
@@ -374,9 +374,9 @@ public class BpExpWindow : WindowSingular {
 					}
 				}
 			if (!string.IsNullOrEmpty(metamorphosis)) {
-				if (metamorphosisPrafab == null)
-					metamorphosisPrafab = Resources.Load<GameObject>(metamorphosisPrefabPath);
-				var mObj = NGUITools.AddChild(root, metamorphosisPrafab);
+				if (metamorphosisPrefab == null)
+					metamorphosisPrefab = Resources.Load<GameObject>(metamorphosisPrefabPath);
+				var mObj = NGUITools.AddChild(root, metamorphosisPrefab);
 				mObj.transform.Find("Label_Message").GetComponent<UILabel>().text = metamorphosis;
 				// The first tween of the loaded set is treated as the pop-in position tween.
 				var tp = TweenLoader.Load(mObj, "UITweens/popwindowanimtween")[0] as TweenPosition;
@@ -389,7 +389,7 @@ public class BpExpWindow : WindowSingular {
 						// 強制終了
 						mObj.transform.localPosition = tp.to;
 						GameObject.DestroyImmediate(tp);
-						finilize();
+						finalize();
 						yield break;
 					}
 					yield return null;
@@ -419,11 +419,11 @@ public class BpExpWindow : WindowSingular {
 				return EXP_BAR_MAX;
 			var ratio = (float)current / total;
 			// Linear mapping onto 40..200, e.g. 30 of 100 gives 0.3 * 200 + 0.7 * 40 = 88.
-			float width = ratio * 200 + (1 - ratio) * 40;
+			float width = ratio * EXP_BAR_MAX + (1 - ratio) * EXP_BAR_MIN;
 			return (int)width;
 		}
 		
-		void stablize(UserBp ub) {
+		void stabilize(UserBp ub) {
 			bool max = (ub.level >= ub.data.maxLevel);
 			labelExp.text = (max ? "-" : (ub.dataExp.nextExp - ub.exp).ToString());
 			labelLevel.text = ub.level.ToString();
@@ -435,7 +435,7 @@ public class BpExpWindow : WindowSingular {
 		/// <summary>
 		/// Jumps every display to the grown state, used on every skip path.
 		/// </summary>
-		void finilize() {
+		void finalize() {
 			var rc = ranks.Length;
 			for (int i = 0 ; i < rc ; ++i) {
 				var r = ranks[i];
@@ -444,7 +444,7 @@ public class BpExpWindow : WindowSingular {
 					r.Unlock();
 				}
 			}
-			stablize(grown);
+			stabilize(grown);
 			quit();
 		}
 
