@@ -6,7 +6,7 @@ using System.Linq;
 
 public class Bingo : WindowCluster
 {
-	private const string scapejiba = "Sprites/Stage/UI/cult_JIBAKUN000A";
+	private const string fallbackSpritePath = "Sprites/Stage/UI/cult_JIBAKUN000A";
 	private const string prefab_finish = "Prefabs/MyPage/BingoFinishMission";
 	private const string prefab_unfinish = "Prefabs/MyPage/BingoUnfinishMission";
 	private const string prefab_default = "Prefabs/MyPage/BingoDefaultMission";
@@ -200,7 +200,7 @@ public class Bingo : WindowCluster
 		}
 		catch (Exception)
 		{
-			set = Resources.Load<Sprite>(scapejiba);
+			set = Resources.Load<Sprite>(fallbackSpritePath);
 		}
 		bgSprite.sprite2D = set;
 		bgSprite.MakePixelPerfect();

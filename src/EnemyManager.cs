@@ -133,8 +133,8 @@ public class EnemyManager : MonoBehaviour {
                 ctrl = EnemySpawnInfo.CtrlCmd.Elim;
                 // Substring(5) drops the five-character "ELIM_" or "WAVE_" prefix. A value that is
                 // not a number makes Int32.Parse throw.
-                string exocet = innerClass.ctrlcmd.Substring(5);
-                killcount = Int32.Parse(exocet);
+                string killCountText = innerClass.ctrlcmd.Substring(5);
+                killcount = Int32.Parse(killCountText);
 
                 spawnTurn += killcount;
 

@@ -40,18 +40,18 @@ public class FormationTutorial : UITutorial
 		#region youkaigaku_unlock
 		// ...Display tutorial messages in sequence.
 		Texture tt = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17");
-		UITexture chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
+		UITexture messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
 
 		// The Rect picks a region of the tutorial texture; each step moves down to the next strip
 		// of the same sheet.
-		setTexture(chronic, tt, new Rect(0.5f, 0.781f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0.5f, 0.781f, 0.5f, 0.22f),
 			new Vector2(0, -240));
-		chronic.depth = 1;
+		messageTexture.depth = 1;
 		yield return StartCoroutine(waitForClick());
-		setTexture(chronic, tt, new Rect(0.5f, 0.562f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0.5f, 0.562f, 0.5f, 0.22f),
 			new Vector2(0, -240));
 		yield return StartCoroutine(waitForClick());
-		setTexture(chronic, tt, new Rect(0.5f, 0.343f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0.5f, 0.343f, 0.5f, 0.22f),
 			new Vector2(0, -240));
 		pointFinger(new Vector2(64f, 125f), new Vector2(32f, 62f));
 		#endregion
@@ -90,7 +90,7 @@ public class FormationTutorial : UITutorial
 		mask.mainTexture = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_TTMASKMAKER18_3");
 		mask.width = 790;
 
-		setTexture(chronic, tt, new Rect(0.5f, 0.123f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0.5f, 0.123f, 0.5f, 0.22f),
 			new Vector2(0, 310));
 
 		Transform clippingPanel = bpS.transform.Find("Main/ClippingPanel");
@@ -149,18 +149,18 @@ public class FormationTutorial : UITutorial
 		mask.mainTexture = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_TTMASKMAKER19_02");
 
 		tt = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_18");
-		setTexture(chronic, tt, new Rect(0f, 0.78f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0f, 0.78f, 0.5f, 0.22f),
 			new Vector2(0, -240f));
 		hideFinger(true);
 		yield return StartCoroutine(waitForClick());
 
 		mask.mainTexture = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_TTMASKMAKER18_4");
-		setTexture(chronic, tt, new Rect(0, 0.562f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0, 0.562f, 0.5f, 0.22f),
 			new Vector2(0, -240f));
 		yield return StartCoroutine(waitForClick());
 
 		mask.mainTexture = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_TTMASKMAKER18_5");
-		setTexture(chronic, tt, new Rect(0, 0.343f, 0.5f, 0.22f),
+		setTexture(messageTexture, tt, new Rect(0, 0.343f, 0.5f, 0.22f),
 			new Vector2(0, 220));
 		hideFinger(false);
 		pointFinger(new Vector2(124f, -433f), new Vector2(92f, -513f));

@@ -17,7 +17,7 @@ public class Map : MonoBehaviour {
 	protected StageSelect_Pin_NGUI latestStageButton;
 	protected StageSelect_Pin_NGUI[] pins;
 
-	protected Sprite annoyingStar;
+	protected Sprite compStarSprite;
 
 	protected static Color compColorFrom = new Color(0.7f, 0.7f, 0.7f);
 	protected static Color compColorTo = new Color(1, 1, 1);
@@ -41,7 +41,7 @@ public class Map : MonoBehaviour {
 		// this map registers its own pins.
 		Whereabouts.Clear();
 
-		annoyingStar = Array.Find(Resources.LoadAll<Sprite>("Sprites/Stage/UI/test_result/Cult_resultUIsmall"), s => { return s.name == "stg_star_on_lightS"; });
+		compStarSprite = Array.Find(Resources.LoadAll<Sprite>("Sprites/Stage/UI/test_result/Cult_resultUIsmall"), s => { return s.name == "stg_star_on_lightS"; });
 
 		SoundManager.Instance.PlayBGM(0, true);
 
@@ -246,7 +246,7 @@ public class Map : MonoBehaviour {
 				// Throws if gatherAreaCompInfo has no entry for this area.
 				if (areaCompInfo[areaId]) {
 					UI2DSprite sp = starObj.GetComponent<UI2DSprite>();
-					sp.sprite2D = annoyingStar;
+					sp.sprite2D = compStarSprite;
 					sp.depth ++;
 
 					// Staggers the completion sparkle: e.g. area 3, star 2 waits 2 + 0.75 + 0.2 =

@@ -34,7 +34,7 @@ public class MapCam : MonoBehaviour
 	private float currentSize;
 	private int id;
 
-	private Transform everythingElse;
+	private Transform stageMap;
 	private Transform cloud;
 
 	private List<Drag> list = new List<Drag>();
@@ -53,12 +53,12 @@ public class MapCam : MonoBehaviour
 		}
 		cam = obj.camera;
 
-		everythingElse = obj.FindChild("SCN_StageMap");
+		stageMap = obj.FindChild("SCN_StageMap");
 		cloud = obj.FindChild("SCN_StageCloud");
 
 		if (cloud) {
 			// The cloud moves CLOUDRATE times farther than the map, which gives the parallax.
-			cloud.localPosition = constrain(everythingElse.localPosition * CLOUDRATE, CLOUDRATE);
+			cloud.localPosition = constrain(stageMap.localPosition * CLOUDRATE, CLOUDRATE);
 		}
 
 		manualHeight = Convert.ToSingle(obj.parent.GetComponent<UIRoot>().manualHeight);
@@ -72,11 +72,11 @@ public class MapCam : MonoBehaviour
 	}
 
 	void Update() {
-		Vector3 pos = everythingElse.localPosition;
+		Vector3 pos = stageMap.localPosition;
 		
 		speed *= SPDRED;
 		pos += speed;
-		everythingElse.localPosition = constrain(pos);
+		stageMap.localPosition = constrain(pos);
 		
 		if (cloud) {
 			cloud.localPosition = constrain(pos * CLOUDRATE, CLOUDRATE);
@@ -134,12 +134,12 @@ public class MapCam : MonoBehaviour
 		delta *= screenFactor;
 
 		if (list.Count == 1) {
-			Vector3 pos = everythingElse.localPosition;
+			Vector3 pos = stageMap.localPosition;
 			
 			pos += new Vector3(delta.x, delta.y);
 
 			speed *= SPDRED;
-			speed += (pos - everythingElse.localPosition) * SPDACC;
+			speed += (pos - stageMap.localPosition) * SPDACC;
 		}
 		else if (list.Count == 2) {
 			Drag d1 = list[0];
@@ -152,8 +152,8 @@ public class MapCam : MonoBehaviour
 			// applies only its own step.
 			float pinch = current / width;
 			float size = cam.orthographicSize;
-			float ecart_size = size / pinch;
-			float targetSize = constrain(ecart_size);
+			float unclampedSize = size / pinch;
+			float targetSize = constrain(unclampedSize);
 			// Recomputed after clamping so the pan correction below uses the zoom actually
 			// applied.
 			pinch = size / targetSize;
@@ -214,7 +214,7 @@ public class MapCam : MonoBehaviour
 	/// centre.
 	/// </summary>
 	public void SetPosition(Vector3 pos) {
-		everythingElse.localPosition = constrain(-pos);
+		stageMap.localPosition = constrain(-pos);
 
 		if (cloud) {
 			cloud.localPosition = constrain(-pos * CLOUDRATE, CLOUDRATE);

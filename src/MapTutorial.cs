@@ -4,10 +4,10 @@ using UnityEngine;
 
 public class MapTutorial : UITutorial {
 	private void Awake () {
-		checkList.Add(check_oneDirection);
-		checkList.Add(check_rootOfAllEvil);
-		guideline.Add(check_oneDirection, oneDirection);
-		guideline.Add(check_rootOfAllEvil, rootOfAllEvil);
+		checkList.Add(check_firstStage);
+		checkList.Add(check_secondStage);
+		guideline.Add(check_firstStage, firstStage);
+		guideline.Add(check_secondStage, secondStage);
 	}
 	/// <summary>
 	/// Waits until the shared data, master data and user data are ready, because the checks read
@@ -28,12 +28,12 @@ public class MapTutorial : UITutorial {
 	/// Guides the first tutorial stage tap; it runs only while TutorialId is 1 and moves it to 2
 	/// before loading the game scene.
 	/// </summary>
-	private IEnumerator oneDirection() {
+	private IEnumerator firstStage() {
 		takeControl();
 		yield return new WaitForSeconds(0.5f);
 		UIPanel panel = addPanel();
-		UITexture chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
-		setTexture(chronic, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17"), new Rect(0f, 0.78f, 0.5f, 0.22f), new Vector2(0f, 300f));
+		UITexture messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
+		setTexture(messageTexture, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17"), new Rect(0f, 0.78f, 0.5f, 0.22f), new Vector2(0f, 300f));
 		pointFinger(new Vector2( 21f, -30f), new Vector2(110f, -45f));
 
 		// The pin is found by a fixed scene path, so renaming the map root or the stage nodes
@@ -52,13 +52,13 @@ public class MapTutorial : UITutorial {
 	/// <summary>
 	/// Same flow for the second tutorial stage, run while TutorialId is 3 and moving it to 4.
 	/// </summary>
-	private IEnumerator rootOfAllEvil() {
+	private IEnumerator secondStage() {
 		takeControl();
 		yield return new WaitForSeconds(0.5f);
 		UIPanel panel = addPanel();
-		UITexture chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
+		UITexture messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
 		UITexture arrow = NGUITools.AddChild<UITexture>(panel.gameObject);
-		setTexture(chronic, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17"), new Rect(0f, 0.56f, 0.5f, 0.223f), new Vector2(0f, -280f));
+		setTexture(messageTexture, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17"), new Rect(0f, 0.56f, 0.5f, 0.223f), new Vector2(0f, -280f));
 		pointFinger(new Vector2(-33f, 6f), Quaternion.Euler(0f, 0f, -113f), new Vector2(-97f, 40f));
 
 		GameObject buttonObject = GameObject.Find("UIRoot (Map)").transform.Find("Camera/SCN_StageMap/Stages/3/Sprite_Pin").gameObject;
@@ -72,10 +72,10 @@ public class MapTutorial : UITutorial {
 		Common.instance.sceneChanger.start("Game", true);
 		yield break;
 	}
-	private bool check_oneDirection() {
+	private bool check_firstStage() {
 		return Common.userData.TutorialId == 1;
 	}
-	private bool check_rootOfAllEvil() {
+	private bool check_secondStage() {
 		return Common.userData.TutorialId == 3;
 	}
 	/// <summary>

@@ -418,23 +418,23 @@ public class MyPageInit : MonoBehaviour
 
         countBingoSwitch = true;
 
-        int n0 = 0;
-        bool nn = false;
+        int bingoCount = 0;
+        bool isNew = false;
         int cid = Common.instance.gameAPI.GetUserBingoCount(delegate(int n)
         {
-            n0 = n;
+            bingoCount = n;
         }, delegate(bool a)
         {
-            nn = a;
+            isNew = a;
         });
 
         while(Common.instance.gameAPI.IsLoading)
             yield return null;
 
-        UpdateBingo(n0);
+        UpdateBingo(bingoCount);
 
         // The "new" mark shows only when the count is zero and the server's flag is true.
-        showNewBingoSign(0 == n0 && nn);
+        showNewBingoSign(0 == bingoCount && isNew);
     }
 
     void showNewBingoSign(bool show)

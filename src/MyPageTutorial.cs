@@ -42,9 +42,9 @@ public class MyPageTutorial : UITutorial
         prepareMask(mask);
 
         Texture tt = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17");
-        UITexture chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
-        setTexture(chronic, tt, new Rect(0.0f, 0.125f, 0.5f, 0.22f), new Vector2(0.0f, 300.0f));
-        chronic.depth = 1;
+        UITexture messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
+        setTexture(messageTexture, tt, new Rect(0.0f, 0.125f, 0.5f, 0.22f), new Vector2(0.0f, 300.0f));
+        messageTexture.depth = 1;
 
         // The finger points at the BP button, which is the only click this step accepts.
         pointFinger(new Vector2(-154.0f, -346.0f), new Vector2(-80.0f, -358.0f));
@@ -83,10 +83,10 @@ public class MyPageTutorial : UITutorial
         prepareMask(mask);
 
         tt = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_18");
-        chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
+        messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
 
-        chronic.depth = 1;
-        setTexture(chronic, tt, new Rect(0.0f, 0.125f, 0.5f, 0.223f), new Vector2(0.0f, -300.0f));
+        messageTexture.depth = 1;
+        setTexture(messageTexture, tt, new Rect(0.0f, 0.125f, 0.5f, 0.223f), new Vector2(0.0f, -300.0f));
 
         yield return StartCoroutine(waitForClick());
 
@@ -118,12 +118,12 @@ public class MyPageTutorial : UITutorial
         mask.mainTexture = Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_TTMASKMAKER19_02");
         prepareMask(mask);
 
-        UITexture chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
-        setTexture(chronic, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_18"), new Rect(0.5f, 0.781f, 0.5f, 0.223f), new Vector2(0.0f, 150.0f));
-        chronic.depth = 1;
+        UITexture messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
+        setTexture(messageTexture, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_18"), new Rect(0.5f, 0.781f, 0.5f, 0.223f), new Vector2(0.0f, 150.0f));
+        messageTexture.depth = 1;
 
         yield return StartCoroutine(waitForClick());
-        chronic.gameObject.SetActive(false);
+        messageTexture.gameObject.SetActive(false);
         labelDM.SetActive(true);
 
         Destroy(panel.gameObject);

@@ -245,11 +245,11 @@ public class Ponzi : WindowCluster
 
 	private void Start()
 	{
-		UILabel artist = facebook.Transform.Find("Label_Content").GetComponent<UILabel>();
+		UILabel inviteLabel = facebook.Transform.Find("Label_Content").GetComponent<UILabel>();
 		
 		// Done in Start rather than Awake so the invite code is read after user data is available;
 		// it is not refreshed if the code is reissued later.
-		artist.text = string.Format( Localization.Get("FriendInvite"), Common.userData.InviteCode );
+		inviteLabel.text = string.Format( Localization.Get("FriendInvite"), Common.userData.InviteCode );
 	}
 
 	// from main menu

@@ -12,7 +12,7 @@ public class RegionSelectButton : MonoBehaviour {
 	private void Start() {
 		// Relies on NationalMapSentinel.Awake having run before this Start.
 		if((NationalMapSentinel.Inst.UnlockState & NationalMapSentinel.State.Unlock) == NationalMapSentinel.State.Blank) {
-			Disguide();
+			Disguise();
 		}
 	}
 	private void OnClick() {
@@ -49,7 +49,7 @@ public class RegionSelectButton : MonoBehaviour {
 	/// <summary>
 	/// Shows the lock sprite and sends later taps to the locked popup instead of the region select.
 	/// </summary>
-	public void Disguide() {
+	public void Disguise() {
 		button.normalSprite = button.hoverSprite = button.pressedSprite = "AreaSelect_lock";
 		UISprite sprite = gameObject.GetComponent<UISprite>();
 		sprite.spriteName = "AreaSelect_lock";

@@ -93,7 +93,7 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 
 	private int crstAtStart;
 
-	private int crstOnTheGo;
+	private int crstShown;
 
 	private int goldAtStart;
 
@@ -127,11 +127,11 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 	{
 		get
 		{
-			return crstOnTheGo;
+			return crstShown;
 		}
 		set
 		{
-			crstOnTheGo = value;
+			crstShown = value;
 		}
 	}
 
@@ -236,7 +236,7 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			levelupOBJ.SetActive(false);
 		}
 		crstAtStart = Common.userData.Crystal;
-		crstOnTheGo = Common.userData.Crystal;
+		crstShown = Common.userData.Crystal;
 		goldAtStart = Common.userData.Gold;
 		lifeAtStart = Common.userData.Life;
 		origins = new UserBp[3];
@@ -609,12 +609,12 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		int clearStageConnectID = Common.instance.gameAPI.ClearStage(stage_id_, score_, gold_, delegate(UserBp[] fetched)
 		{
 			growns = fetched;
-		}, delegate(int[] abc)
+		}, delegate(int[] crystals)
 		{
-			// abc[0] is the crystal count after the three-star bonus and abc[1] the count after
-			// the level-up bonus. Each popup adds only its own difference to crstOnTheGo.
-			crystalTristella = abc[0] - crstAtStart;
-			crystalLevelUp = abc[1] - abc[0];
+			// crystals[0] is the crystal count after the three-star bonus and crystals[1] the count
+			// after the level-up bonus. Each popup adds only its own difference to crstShown.
+			crystalTristella = crystals[0] - crstAtStart;
+			crystalLevelUp = crystals[1] - crystals[0];
 		});
 		NetManager.Instance.SetErrorDialogType(clearStageConnectID, ErrorDialogBox.Type.YesNo);
 		NetManager.Instance.AddResultCodeConvertInfo(clearStageConnectID, GameAPIResult.ResultCode.UNKNOWN, GameAPIResult.ResultCode.STAGE_CLEAR_ORIGINAL_ERROR_MESSAGE);
@@ -806,8 +806,8 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		{
 			if (tristella)
 			{
-				crstOnTheGo += crystalTristella;
-				TristellaCrystal.Open(crstOnTheGo);
+				crstShown += crystalTristella;
+				TristellaCrystal.Open(crstShown);
 				return;
 			}
 			popup++;
@@ -874,9 +874,9 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 				gameObject2.SetActive(false);
 				StartCoroutine(SetActiveAfterDelay(gameObject2, (float)array4[1]));
 			}
-			crstOnTheGo += crystalLevelUp;
+			crstShown += crystalLevelUp;
 			StatusControllerNGUI status = UnityEngine.Object.FindObjectOfType<StatusControllerNGUI>();
-			StartCoroutine(status.UpdateCrystalWithEffect(crstOnTheGo));
+			StartCoroutine(status.UpdateCrystalWithEffect(crstShown));
 			status.UpdateLife(lifeAtStart);
 			status.UpdateLifeWithEffect();
 			return;
@@ -931,11 +931,11 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		}
 	}
 
-	public void UpdateDailyMissionText(string text, bool hey = true)
+	public void UpdateDailyMissionText(string text, bool proceed = true)
 	{
 		UILabel label = main.Transform.Find("Upper/Label_Mission").GetComponent<UILabel>();
 		label.text = text;
-		if (hey)
+		if (proceed)
 		{
 			SequentialPopup();
 		}

@@ -36,10 +36,10 @@ public class SatelliteMap : MonoBehaviour
             var info = RegionInfo.Get(name);
             // Row 0 is stage progress and row 1 is stars, in the same order as itemNames.
             var params_ = new int[,] { { info.StageCleared, info.StageTotal }, { info.StarCollected, info.StarTotal } };
-            var tron = t.Find("Button_On").GetComponent<UIButton>();
-            var troff = t.Find("Button_Off").GetComponent<UIButton>();
-            tron.isEnabled = info.Released;
-            troff.isEnabled = !info.Released;
+            var buttonOn = t.Find("Button_On").GetComponent<UIButton>();
+            var buttonOff = t.Find("Button_Off").GetComponent<UIButton>();
+            buttonOn.isEnabled = info.Released;
+            buttonOff.isEnabled = !info.Released;
             var info_ = t.Find("RegionInfo");
             info_.Find("Sprite_New").gameObject.SetActive(info.New);
             if (info.Released)
@@ -54,15 +54,15 @@ public class SatelliteMap : MonoBehaviour
                     num.text = params_[i, 0].ToString();
                     total.text = params_[i, 1].ToString();
                 }
-                tron.onClick.Add(cbCharacter);
+                buttonOn.onClick.Add(cbCharacter);
             }
             else
             {
                 // A locked region shows its own name sprite in every button state;
                 // MakePixelPerfect resizes the widget to fit it.
-                troff.pressedSprite = troff.hoverSprite = troff.normalSprite = string.Format("cult_Name{0}Off", info.Name);
-                troff.tweenTarget.GetComponent<UIWidget>().MakePixelPerfect();
-                troff.onClick.Add(cbSE);
+                buttonOff.pressedSprite = buttonOff.hoverSprite = buttonOff.normalSprite = string.Format("cult_Name{0}Off", info.Name);
+                buttonOff.tweenTarget.GetComponent<UIWidget>().MakePixelPerfect();
+                buttonOff.onClick.Add(cbSE);
                 foreach (var line in itemNames)
                 {
                     info_.Find(line).gameObject.SetActive(false);

@@ -100,8 +100,8 @@ public class Shop : WindowCluster {
 
 		List<DataShop> tempShop = new List<DataShop>();
 		foreach (var f in filter) {
-			int ifter = f;
-			List<DataShop> tmp = (Common.masterData.ShopList as List<DataShop>).FindAll(ds => ds.shopType == ifter);
+			int shopType = f;
+			List<DataShop> tmp = (Common.masterData.ShopList as List<DataShop>).FindAll(ds => ds.shopType == shopType);
 			tempShop.AddRange(tmp);
 		}
 

@@ -561,8 +561,8 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 		}
 		
 		// drop item pockets
-		DropItemPockets dpuiLib = GameObject.Find("HUD_dropitem").GetComponent<DropItemPockets>();
-		dpuiLib.Reset();
+		DropItemPockets dropItemPockets = GameObject.Find("HUD_dropitem").GetComponent<DropItemPockets>();
+		dropItemPockets.Reset();
 		
 		IsX2Candy = false;
 		

@@ -56,7 +56,7 @@ public sealed class StampZone : WidgetZone
                 Transform t = g.transform;
                 UILabel dayLabel = t.Find ("Label_Day").GetComponent<UILabel> ();
                 UILabel numLabel = t.Find ("Label_Num").GetComponent<UILabel> ();
-                UILabel dukeLabel = t.Find ("Label_NumText").GetComponent<UILabel> ();
+                UILabel numTextLabel = t.Find ("Label_NumText").GetComponent<UILabel> ();
                 UISprite frame = t.Find ("Sprite_Base").GetComponent<UISprite> ();
                 UISprite cover = t.Find ("Sprite_Cover").GetComponent<UISprite> ();
                 UISprite stamp = t.Find ("Sprite_Stamp").GetComponent<UISprite> ();
@@ -78,7 +78,7 @@ public sealed class StampZone : WidgetZone
                         numLabel.text = bonus.Num.ToString ();
                     } else {
                         Destroy (numLabel.gameObject);
-                        Destroy (dukeLabel.gameObject);
+                        Destroy (numTextLabel.gameObject);
                     }
                 } else if (list2.Count > 1) {
                     int imgId = list2 [0].imageId;
@@ -86,11 +86,11 @@ public sealed class StampZone : WidgetZone
                     string key = String.Format ("combo{0}", (imgId == 0) ? "1" : imgId.ToString ());
                     BonusSprites.Fill (sprite2D, key);
                     Destroy (numLabel.gameObject);
-                    Destroy (dukeLabel.gameObject);
+                    Destroy (numTextLabel.gameObject);
                 } else {
                     Destroy (dayLabel.gameObject);
                     Destroy (numLabel.gameObject);
-                    Destroy (dukeLabel.gameObject);
+                    Destroy (numTextLabel.gameObject);
                     Destroy (cover.gameObject);
                     Destroy (stamp.gameObject);
                     Destroy (sprite2D.gameObject);

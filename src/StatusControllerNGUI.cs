@@ -312,8 +312,8 @@ public class StatusControllerNGUI : WindowCluster {
 
         // 発送完了
         {
-            Transform beged = heartBegPosted.Transform;
-            UIButton ok = beged.Find("Button_OK").GetComponent<UIButton>();
+            Transform begPosted = heartBegPosted.Transform;
+            UIButton ok = begPosted.Find("Button_OK").GetComponent<UIButton>();
             ok.onClick.Add(new EventDelegate(() => { closeWindow(heartBegPosted); }));
         }
 

@@ -95,8 +95,8 @@ public class UIGameTutorial : UITutorial
 		Common.instance.gameAPI.GetUserBp(2017, true);
 
 		UIPanel panel = addPanel();
-		UITexture chronic = NGUITools.AddChild<UITexture>(panel.gameObject);
-		setTexture(chronic
+		UITexture messageTexture = NGUITools.AddChild<UITexture>(panel.gameObject);
+		setTexture(messageTexture
 			, Resources.Load<Texture>("Sprites/Stage/Tutorial/cult_tutorial_17")
 			, new Rect(0, 0.34f, 0.5f, 0.226f)
 			, new Vector2(0, -300));
