@@ -179,9 +179,9 @@ public class Bingo : WindowCluster
 	private void generateContent()
 	{
 		//destory if previous parent exist every time regenerating
-		destoryIfExist(missionObj_default);
-		destoryIfExist(missionObj_finish);
-		destoryIfExist(missionObj_unfinish);
+		destroyIfExist(missionObj_default);
+		destroyIfExist(missionObj_finish);
+		destroyIfExist(missionObj_unfinish);
 		var tm = main.transform;
 		var mission = tm.Find("Board");
 		var spawner = mission.GetComponent<LinearSpawner>();
@@ -253,17 +253,17 @@ public class Bingo : WindowCluster
 		}
 	}
 
-	private void destoryIfExist(GameObject[] missions)
+	private void destroyIfExist(GameObject[] missions)
 	{
 		if (missions != null)
 		{
-			foreach (GameObject destory in missions)
+			foreach (GameObject mission in missions)
 			{
 				// Detaching before Destroy takes the object out of the board at once, since
 				// Destroy only finishes at the end of the frame and a respawn in the same frame
 				// would still see it.
-				destory.transform.parent = null;
-				Destroy(destory);
+				mission.transform.parent = null;
+				Destroy(mission);
 			}
 		}
 	}

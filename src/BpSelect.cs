@@ -320,7 +320,7 @@ public class BpSelect : WindowCluster {
 		this.nullBpItem = this.reserves[0].GetComponent<ReserveBpItem>();
 		this.nullBpItem.Data = null;
 
-		this.updateVisulizer ();
+		this.updateVisualizer ();
 
 		sv.ResetPosition ();
 	}
@@ -553,7 +553,7 @@ public class BpSelect : WindowCluster {
 					this.nullBpItem.Data = null;
 					this.enableDetailButton(null);
 
-					this.updateVisulizer();
+					this.updateVisualizer();
 				}
 				else if (item.canSelect()) {
 					// 選択リストを差し替える
@@ -661,7 +661,7 @@ public class BpSelect : WindowCluster {
 	/// Arguments are passed leader first with null supports left out, because the visualizer
 	/// dereferences every argument.
 	/// </summary>
-	void updateVisulizer() {
+	void updateVisualizer() {
 		if (this.sub1.Data == null) {
 			if (this.sub2.Data == null)
 				this.visualizer.UpdateInfo(this.leader.Data);

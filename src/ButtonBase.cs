@@ -170,15 +170,15 @@ public class ButtonBase : MonoBehaviour
     /// </summary>
     /// <param name="go">go.</param>
     /// <param name="functionTargetFullname">Function target fullname.</param>
-    /// <param name="functionComponentTye">Function component tye.</param>
+    /// <param name="functionComponentType">Function component type.</param>
     /// <param name="functionName">Function name.</param>
     /// <param name="args">Arguments.</param>
     public static ButtonBase AddButtonFunction(GameObject go, string functionTargetFullname, 
-       string functionComponentTye, string functionName, params UnityEngine.Object[] args)
+       string functionComponentType, string functionName, params UnityEngine.Object[] args)
     {
         ButtonBase b = addButtonBase (go);
         b.Args.Add ("FunctionTargetFullname", functionTargetFullname);
-        b.Args.Add ("FunctionComponentType", functionComponentTye);
+        b.Args.Add ("FunctionComponentType", functionComponentType);
         b.Args.Add ("FunctionName", functionName);
         b.Args.Add ("FunctionArgs", args);
         b.Type |= ButtonType.Function;

@@ -46,11 +46,11 @@ public class DBResult : IEnumerable
 	{
 		if (result.Length == 0) return;
 
-		byte[] descriptResult;
+		byte[] decryptedResult;
 		
 		try
 		{
-			descriptResult = DecryptRJ128(result);
+			decryptedResult = DecryptRJ128(result);
 		}
 		catch (CryptographicException)
 		{
@@ -64,7 +64,7 @@ public class DBResult : IEnumerable
 		
 		try
 		{
-			unpacked = mmp.Unpack(descriptResult);
+			unpacked = mmp.Unpack(decryptedResult);
 		}
 		catch (FormatException)
 		{

@@ -8,7 +8,7 @@ using System.Linq;
 /// </summary>
 public class EffectManager : MonoBehaviour {
 
-    private IList<ParticleSystem> activeEffets = new List<ParticleSystem>();
+    private IList<ParticleSystem> activeEffects = new List<ParticleSystem>();
     private float timer;
     
     // Use this for initialization
@@ -33,17 +33,17 @@ public class EffectManager : MonoBehaviour {
 	}
 
     void Sweep(){
-        // Copied to a list first because removing from activeEffets while enumerating it would
+        // Copied to a list first because removing from activeEffects while enumerating it would
         // throw.
-        IList<ParticleSystem> rems = activeEffets.Where(eff => eff.particleCount == 0).ToList();
+        IList<ParticleSystem> rems = activeEffects.Where(eff => eff.particleCount == 0).ToList();
         foreach(ParticleSystem rem in rems){
-            activeEffets.Remove(rem);
+            activeEffects.Remove(rem);
             Destroy(rem.gameObject);
         }
     }
 
     public void AddActiveEffect(ParticleSystem ps){
-        activeEffets.Add(ps);
+        activeEffects.Add(ps);
     }
 
     /// <summary>

@@ -123,7 +123,7 @@ public class Gate : WindowCluster {
 	}
 	private IEnumerator showCommu(int gateID) {
 		bool unlocked = false;
-		int connetctID = Common.instance.gameAPI.ConfirmHelpCount(RegionInfo.Default.ID, (isUnlock) => {
+		int connectID = Common.instance.gameAPI.ConfirmHelpCount(RegionInfo.Default.ID, (isUnlock) => {
 			unlocked = isUnlock;
 		});
 		while(Common.instance.gameAPI.IsLoading)

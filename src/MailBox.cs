@@ -287,9 +287,9 @@ public class MailBox : WindowCluster
 		// 送り手の種別で表示する部分を変える
 		GameObject mailAppended = t.Find("Appended").gameObject;
 		GameObject mailOrdinary = t.Find("Ordinary").gameObject;
-		MailType incetiveType = (MailType)mail.incentiveType;
+		MailType mailType = (MailType)mail.incentiveType;
 		// Only HEART_FAVOR mails show the "Appended" part. Every other type shows "Ordinary".
-		bool requested = incetiveType == MailType.HEART_FAVOR;
+		bool requested = mailType == MailType.HEART_FAVOR;
 		mailAppended.SetActive(requested);
 		mailOrdinary.SetActive(!requested);
 
@@ -310,7 +310,7 @@ public class MailBox : WindowCluster
 		titleLabel.color = col;
 		
 		// 運営からのお知らせの場合固定のアバターを使用
-		if (incetiveType != MailType.NOTIF_FROM_OP) {
+		if (mailType != MailType.NOTIF_FROM_OP) {
 			Avatar.FillAvatar(t, mail.bpSetId);
 		}
 		else {
@@ -345,9 +345,9 @@ public class MailBox : WindowCluster
 
 	private IEnumerator inboxDeleteAllCommu ()
 	{
-		int DeleteAllredyReadConnectID = Common.instance.gameAPI.DeleteAllredyRead();
+		int deleteAlreadyReadConnectID = Common.instance.gameAPI.DeleteAllredyRead();
 		while (Common.instance.gameAPI.IsLoading) yield return 0;
-		if (Common.instance.gameAPI.PopResultCode(DeleteAllredyReadConnectID)
+		if (Common.instance.gameAPI.PopResultCode(deleteAlreadyReadConnectID)
 				!= GameAPIResult.ResultCode.SUCCESS) yield break;
 		
 		this.RefreshInbox();	// 即座に

@@ -99,8 +99,8 @@ public class PauseMenu:MonoBehaviour {
 		buttonSpriteOpen=pauseMenuSprites[Array.IndexOf(names,"cult_PAUSEBUTTON001_10")];
 
 		// display position when screen ratio changes
-		UICamera.onScreenResize += OnScreenRisize;
-		OnScreenRisize();
+		UICamera.onScreenResize += OnScreenResize;
+		OnScreenResize();
 
 		while(Common.instance==null)yield return 0;
 		bool playBGM=Common.instance.appData.PlayBGM>0?true:false;
@@ -114,7 +114,7 @@ public class PauseMenu:MonoBehaviour {
 	}
 
 	// display position when screen ratio changes
-	private void OnScreenRisize()
+	private void OnScreenResize()
 	{
 		int w=Screen.width;
 		int h=Screen.height;
@@ -141,7 +141,7 @@ public class PauseMenu:MonoBehaviour {
 
 	private void OnDestroy()
 	{
-		UICamera.onScreenResize -= OnScreenRisize;
+		UICamera.onScreenResize -= OnScreenResize;
 	}
 
 	/// <summary>

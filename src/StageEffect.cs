@@ -194,7 +194,7 @@ public class StageEffect : SingletonMonoBehaviour<StageEffect>
     /// Uses Destroy and not the pool, matching how Utility created the fires; clearing the array
     /// allows them to be created again.
     /// </summary>
-    public void DestoryFeverGaugeFire()
+    public void DestroyFeverGaugeFire()
     {
         if (this.feverGaugeFireEffects != null)
         {

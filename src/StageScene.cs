@@ -1024,7 +1024,7 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 	public IEnumerator ProcSelfDestruct(){
 		OnEnablePauseMenu(false);
 		var effList = new System.Collections.Generic.List<GameObject>();
-		var indicies = new List<int>();
+		var indices = new List<int>();
 		float[] xs = StageConfig.CELL_XS;
 		float[] ys = StageConfig.CELL_YS;
 		// 爆発エフェクト1
@@ -1037,12 +1037,12 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 				GameObject go = Utility.InstantiateResources(prefabNameA);
 				go.transform.localPosition = new Vector3(x, y, -3f);
 				effList.Add(go);
-				indicies.Add(se.Index);
+				indices.Add(se.Index);
 			}
 		}
 		
 		foreach (var se in bgStageEntityList){
-			if (! indicies.Contains(se.Index) && Cult.TileUtility.IsSelfDestructTarget(se.Kind))
+			if (! indices.Contains(se.Index) && Cult.TileUtility.IsSelfDestructTarget(se.Kind))
 			{
 				float x = xs[se.X];
 				float y = ys[se.Y];
@@ -1072,7 +1072,7 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 		}
 		
 		foreach (var se in bgStageEntityList){
-			if (! indicies.Contains(se.Index) && Cult.TileUtility.IsSelfDestructTarget(se.Kind))
+			if (! indices.Contains(se.Index) && Cult.TileUtility.IsSelfDestructTarget(se.Kind))
 			{
 				float x = xs[se.X];
 				float y = ys[se.Y];

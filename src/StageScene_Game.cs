@@ -815,7 +815,7 @@ public partial class StageScene_Game : Singleton, IState<StageScene>
             this.feverEffect = null;
         }
 
-        SingletonMonoBehaviour<StageEffect>.Instance.DestoryFeverGaugeFire();
+        SingletonMonoBehaviour<StageEffect>.Instance.DestroyFeverGaugeFire();
 
         foreach (var bp in this.nextCandidates)
         {

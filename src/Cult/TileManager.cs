@@ -55,21 +55,21 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
     /// <summary>
     /// 指定したパターンのカチコチ氷スプライトを取得する
     /// </summary>
-    /// <param name="patern">パターン</param>
+    /// <param name="pattern">パターン</param>
     /// <returns>cult_BGPANEL110_0.png 〜 cult_BGPANEL110_3.pngの氷スプライト</returns>
-    public Sprite GetIceSprite(int patern)
+    public Sprite GetIceSprite(int pattern)
     {
         // No range check. The pattern must lie between 0 and the number of loaded ice sprites
         // minus one.
-        return iceSprites[patern];
+        return iceSprites[pattern];
     }
 
     /// <summary>
     /// 指定したパターンの宝箱ばりの氷スプライトを取得する
     /// </summary>
-    /// <param name="patern">パターン</param>
+    /// <param name="pattern">パターン</param>
     /// <returns>cult_BGPANEL510_0.png 〜 cult_BGPANEL510_3.pngの氷スプライト</returns>
-    public Sprite GetBPIceSprite(int patern)
+    public Sprite GetBPIceSprite(int pattern)
     {
         // Lazy load runs once. After that the count is non-zero and the cached list is reused.
         if (bpIceSprites.Count == 0)
@@ -87,7 +87,7 @@ public class TileManager : SingletonMonoBehaviour<TileManager>
             }
         }
         // Same range rule as GetIceSprite, against the BP ice sheet.
-        return bpIceSprites[patern];
+        return bpIceSprites[pattern];
     }
 
     /// <summary>
