@@ -31,8 +31,7 @@ public abstract class AcquiryCutIn : MonoBehaviour {
 			return null;
 		GameObject obj = NGUITools.AddChild(cam.gameObject, prefab);
 		NGUITools.SetLayer(obj, LayerMask.NameToLayer("GuiOnTop"));
-		AcquiryCutIn aci = obj.GetComponent<AcquiryCutIn>();
-		return aci;
+		return obj.GetComponent<AcquiryCutIn>();
 	}
 
 	public void Setup(UserBp userBp) {

@@ -341,7 +341,7 @@ public class BaseEnemy : GameEntity {
 
         // Being hit again during knockback stops the bounce and holds the enemy at its current
         // height.
-        if ((int)state != (int)State.Kidnapping && ctrlmode == CtrlMode.Damage)
+        if (state != State.Kidnapping && ctrlmode == CtrlMode.Damage)
         {
             //重力を落とす
             rigidbody.useGravity = false;
@@ -352,7 +352,7 @@ public class BaseEnemy : GameEntity {
         }
 
         // While approaching, each hit pushes the target back up by the last step's movement.
-        if ((int)state == (int)State.Approach)
+        if (state == State.Approach)
         {
             this.targetY -= moveY;
         }
@@ -601,7 +601,7 @@ public class BaseEnemy : GameEntity {
     /// 
     public void CtrlNormal()
     {
-        if ((int)state == (int)State.Approach)
+        if (state == State.Approach)
         {
             posY = transform.position.y;
 

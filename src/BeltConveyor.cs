@@ -51,7 +51,7 @@ public class BeltConveyor : MonoBehaviour
 			foreach (StageEntity se in this.movedStageEntityList) {
 				// Pieces other than EnemyBP sit 0.18 lower in their cell, so the same offset is
 				// used when snapping and when sliding.
-				var offset = (int)se.Kind == (int)StageEntity.Kinds.EnemyBP ? 0.0f : -0.18f;
+				var offset = se.Kind == StageEntity.Kinds.EnemyBP ? 0.0f : StageConfig.BP_OFFSET_Y;
 				var index = se.Index;
 				var x = index % col;
 				var y = index / col;
@@ -77,7 +77,7 @@ public class BeltConveyor : MonoBehaviour
 				// The board is 5 columns wide; e.g. index 12 is column 2, row 2.
 				var x = index % col;
 				var y = index / col;
-				var offset = (int)se.Kind == (int)StageEntity.Kinds.EnemyBP ? 0.0f : -0.18f;
+				var offset = se.Kind == StageEntity.Kinds.EnemyBP ? 0.0f : StageConfig.BP_OFFSET_Y;
 				var src = new Vector3 (xs [x], ys [y] + offset, -2f);
 				if (tile.Dir == BeltConveyorTile.Direct.Up) {
 					var dst = new Vector3 (xs [x], ys [y - 1] + offset, -2f);

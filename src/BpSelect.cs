@@ -228,7 +228,7 @@ public class BpSelect : WindowCluster {
 		t = this.sortMenu.Transform;
 		foreach (Transform c in t) {
 			if ((c.name.StartsWith("Button_"))) {
-				UIButton bt = (UIButton)c.GetComponent<UIButton>();
+				UIButton bt = c.GetComponent<UIButton>();
 				bt.onClick.Add(new EventDelegate(OnSortClick));
 			}
 		}

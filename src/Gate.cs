@@ -112,7 +112,7 @@ public class Gate : WindowCluster {
 		UISprite frameSprite = t.Find("Sprite_Frame").gameObject.GetComponent<UISprite>();
 
 		int useAds = 0;
-		useAds = (int)Common.masterData.GetDataAdvertise(AdInfo.OFFERWALL).usePluginAndroid;
+		useAds = Common.masterData.GetDataAdvertise(AdInfo.OFFERWALL).usePluginAndroid;
 		bool useSufferButton = (useAds != (int)PluginSelect.NendOfferWall || Cult.Noah.CultNoah.Instance.GetOfferFlag());
 		goSuffer.SetActive(useSufferButton);
 		goSufferBase.SetActive(useSufferButton);
@@ -181,7 +181,7 @@ public class Gate : WindowCluster {
 		invite.Show();
 	}
 	public void MainSuffer() {
-		int usePlugin = (int)Common.masterData.GetDataAdvertise(AdInfo.SUFFERING).usePluginAndroid;
+		int usePlugin = Common.masterData.GetDataAdvertise(AdInfo.SUFFERING).usePluginAndroid;
 #if UNITY_ANDROID
 		switch(usePlugin) {
 		case (int)PluginSelect.AppDriver:

@@ -131,55 +131,46 @@ public class MasterData {
 	public DataStage GetDataStage(int stageId) {
 		// Searches normal, then event, then hard stages; if an id appears in more than one list,
 		// the normal entry wins. First() throws InvalidOperationException when no list has the id.
-		var re = StageList.Concat(EventStageList).Concat(HardStageList).Where(n => n.id == stageId).First();
-		return re;
+		return StageList.Concat(EventStageList).Concat(HardStageList).Where(n => n.id == stageId).First();
 	}
 	public DataArea GetDataArea(int areaId) {
 		// Search order here is normal, hard, then event areas, which differs from GetDataStage; a
 		// duplicate area id resolves to the hard entry before the event one.
-		var re = AreaList.Concat(HardAreaList).Concat(EventAreaList).Where(n => n.areaId == areaId).First();
-		return re;
+		return AreaList.Concat(HardAreaList).Concat(EventAreaList).Where(n => n.areaId == areaId).First();
 	}
 	// BPセットIDからマスタデータを返す
 	public DataBpSet GetDataBpSet(int bpSetId) {
-		var re = BpSetList.Where(n => n.bpSetId == bpSetId).First();
-		return re;
+		return BpSetList.Where(n => n.bpSetId == bpSetId).First();
 	}
 	// SkillIDからマスタデータを返す
 	public DataBpSkill GetDataBpSkill(int skillId) {
 		// FirstOrDefault, unlike most lookups here: an unknown skill id yields null instead of
 		// throwing, so callers must check for null.
-		var re = BpSkillList.Where(n => n.skillId == skillId).FirstOrDefault();
-		return re;
+		return BpSkillList.Where(n => n.skillId == skillId).FirstOrDefault();
 	}
 	// SkillIDから能力を返す
 	public DataBpSkillStatus GetDataBpSkillStatus(int skillId, int level) {
 		// The level argument is never used: this returns the first status row for the skill
 		// whatever level is asked for. Returns null when the skill has no row.
-		var re = BpSkillStatusList.Where(n => n.skillId == skillId).FirstOrDefault();
-		return re;
+		return BpSkillStatusList.Where(n => n.skillId == skillId).FirstOrDefault();
 	}
 	// 経験値IDからマスタデータを返す
 	public DataBpExp GetDataBpExp(int bpExpId) {
 		// Lookups that use First() throw InvalidOperationException for an unknown id, and return
 		// the first row when an id is duplicated.
-		var re = BpExpList.Where(n => n.bpExpId == bpExpId).First();
-		return re;
+		return BpExpList.Where(n => n.bpExpId == bpExpId).First();
 	}
 	// 敵ユニットIDからマスタデータを返す
 	public DataEnemy GetDataEnemy(int enemyId) {
-		var re = EnemyList.Where(n => n.enemyId == enemyId).First();
-		return re;
+		return EnemyList.Where(n => n.enemyId == enemyId).First();
 	}
 	// アイテムIDからマスタデータを返す
 	public DataItem GetDataItem(int itemId) {
-		var re = ItemList.Where(n => n.itemId == itemId).First();
-		return re;
+		return ItemList.Where(n => n.itemId == itemId).First();
 	}
 	// お店IDからマスタデータを返す
 	public DataShop GetDataShop(int shopId) {
-		var re = ShopList.Where(n => n.shopId == shopId).First();
-		return re;
+		return ShopList.Where(n => n.shopId == shopId).First();
 	}
 	// 課金アイテムIDからマスタデータを返す
 	public DataShop GetDataShopByItemId(int itemId) {
@@ -193,129 +184,103 @@ public class MasterData {
 	}
 	// ガチャIDからマスタデータを返す
 	public DataGachaPurchase GetDataGachaPurchase(int gachaId) {
-		var re = GachaPurchaseList.Where(n => n.gachaId == gachaId).First();
-		return re;
+		return GachaPurchaseList.Where(n => n.gachaId == gachaId).First();
 	}
 	// クリスタル購入店IDからマスタデータを返す
 	public DataShopCrystal GetDataShopCrystal(int shopId) {
-		var re = ShopCrystalList.Where(n => n.shopId == shopId).First();
-		return re;
+		return ShopCrystalList.Where(n => n.shopId == shopId).First();
 	}
 	// GOLD購入店IDからマスタデータを返す
 	public DataShopGold GetDataShopGold(int shopId) {
-		var re = ShopGoldList.Where(n => n.shopId == shopId).First();
-		return re;
+		return ShopGoldList.Where(n => n.shopId == shopId).First();
 	}
 	// ステージIDからマスタデータを返す
 	public DataStageDropBp GetDataStageDropBp(int stageId) {
-		var re = StageDropBpList.Where(n => n.stageId == stageId).First();
-		return re;
+		return StageDropBpList.Where(n => n.stageId == stageId).First();
 	}
 	// ゲートIDからマスタデータを返す
 	public DataGate GetDataGate(int gateId) {
-		var re = GateList.Where(n => n.gateId == gateId).First();
-		return re;
+		return GateList.Where(n => n.gateId == gateId).First();
 	}
 	// ユーザーBPレベルからマスタデータを返す
 	public DataUserBase GetDataUserBase(int level) {
-		var re = UserBaseList.Where(n => n.level == level).First();
-		return re;
+		return UserBaseList.Where(n => n.level == level).First();
 	}
 	// サポートBPレベルからマスタデータを返す
 	public DataSpBase GetDataSpBase(int level) {
-		var re = SpBaseList.Where(n => n.level == level).First();
-		return re;
+		return SpBaseList.Where(n => n.level == level).First();
 	}
 	// 通知情報からマスタデータを返す
 	public DataReceiveBoxNotice GetDataReceiveBoxNotice(int noticeId) {
-		var re = ReceiveBoxNoticeList.Where(n => n.noticeId == noticeId).First();
-		return re;
+		return ReceiveBoxNoticeList.Where(n => n.noticeId == noticeId).First();
 	}
 	// ローカル商品IDからマスタデータを返す
 	public DataLocalGoods GetDataLocalGoods(int localGoodsId) {
-		var re = LocalGoodsList.Where(n => n.localGoodsId == localGoodsId).First();
-		return re;
+		return LocalGoodsList.Where(n => n.localGoodsId == localGoodsId).First();
 	}
 	// エリアクリアボーナスIDからマスタデータを返す
 	public DataAreaCompleteBonus GetDataAreaCompleteBonus(int areaCompleteBonusId) {
-		var re = AreaCompleteBonusList.Where(n => n.areaCompleteBonusId == areaCompleteBonusId).First();
-		return re;
+		return AreaCompleteBonusList.Where(n => n.areaCompleteBonusId == areaCompleteBonusId).First();
 	}
 	// ユーザーレベルからマスタデータを返す
 	public DataUserLevel GetDataUserLevel(int level) {
-		var re = UserLevelList.Where(n => n.level == level).First();
-		return re;
+		return UserLevelList.Where(n => n.level == level).First();
 	}
 	// デイリーミッションIDからマスタデータを返す
 	public DataDailyMission GetDataDailyMission(int missionId) {
-		var re = DailyMissionList.Where(n => n.missionId == missionId).First();
-		return re;
+		return DailyMissionList.Where(n => n.missionId == missionId).First();
 	}
 	// デイリーミッション報酬IDからマスタデータを返す
 	public DataDailyMissionBonus GetDataDailyMissionBonus(int bonusId) {
-		var re = DailyMissionBonusList.Where(n => n.bonusId == bonusId).First();
-		return re;
+		return DailyMissionBonusList.Where(n => n.bonusId == bonusId).First();
 	}
 	// 受け渡しコードIDからマスタデータを返す
 	public DataItemCode GetDataItemCode(int itemCodeId) {
-		var re = ItemCodeList.Where(n => n.itemCodeId == itemCodeId).First();
-		return re;
+		return ItemCodeList.Where(n => n.itemCodeId == itemCodeId).First();
 	}
 	// 受け渡しコード報酬IDからマスタデータを返す
 	public DataItemCodeBonus GetDataItemCodeBonus(int bonusId) {
-		var re = ItemCodeBonusList.Where(n => n.bonusId == bonusId).First();
-		return re;
+		return ItemCodeBonusList.Where(n => n.bonusId == bonusId).First();
 	}
 	// 使用シーンIDから広告マスタデータを返す
 	public DataAdvertise GetDataAdvertise(int useSceneId) {
-		var re = AdvertiseList.Where(n => n.useSceneId == useSceneId).First();
-		return re;
+		return AdvertiseList.Where(n => n.useSceneId == useSceneId).First();
 	}
 	// ステージIDから《イベント》マスタデータを返す
 	public DataStage GetDataEventStage(int stageId) {
-		var re = EventStageList.Where(n => n.id == stageId).First();
-		return re;
+		return EventStageList.Where(n => n.id == stageId).First();
 	}
 	public DataArea GetDataEventArea(int areaId) {
-		var re = EventAreaList.Where(n => n.areaId == areaId).First();
-		return re;
+		return EventAreaList.Where(n => n.areaId == areaId).First();
 	}
 	public DataAreaCompleteBonus GetDataEventAreaCompleteBonus(int areaCompleteBonusId) {
-		var re = EventAreaCompleteBonusList.Where(n => n.areaCompleteBonusId == areaCompleteBonusId).First();
-		return re;
+		return EventAreaCompleteBonusList.Where(n => n.areaCompleteBonusId == areaCompleteBonusId).First();
 	}
 	// ステージIDから《イベント》マスタデータを返す
 	public DataStageDropBp GetDataEventStageDropBp(int stageId) {
-		var re = EventStageDropBpList.Where(n => n.stageId == stageId).First();
-		return re;
+		return EventStageDropBpList.Where(n => n.stageId == stageId).First();
 	}
 	// 期間報酬IDからマスタデータを返す
 	public DataCampaignBonus GetDataCampaignBonus(int campaignBonusId) {
-		var re = CampaignBonusList.Where(n => n.campaignBonusId == campaignBonusId).First();
-		return re;
+		return CampaignBonusList.Where(n => n.campaignBonusId == campaignBonusId).First();
 	}
 	// 地域IDからマスタデータを返す
 	public DataRegion GetDataRegion(int regionId) {
-		var re = RegionList.Where(n => n.regionId == regionId).First();
-		return re;
+		return RegionList.Where(n => n.regionId == regionId).First();
 	}
 	// ステージIDから《高難度》マスタデータを返す
 	public DataStage GetDataHardStage(int stageId) {
-		var re = HardStageList.Where(n => n.id == stageId).First();
-		return re;
+		return HardStageList.Where(n => n.id == stageId).First();
 	}
 	public DataArea GetDataHardArea(int areaId) {
-		var re = HardAreaList.Where(n => n.areaId == areaId).First();
-		return re;
+		return HardAreaList.Where(n => n.areaId == areaId).First();
 	}
 	public DataAreaCompleteBonus GetDataHardAreaCompleteBonus(int areaCompleteBonusId) {
-		var re = HardAreaCompleteBonusList.Where(n => n.areaCompleteBonusId == areaCompleteBonusId).First();
-		return re;
+		return HardAreaCompleteBonusList.Where(n => n.areaCompleteBonusId == areaCompleteBonusId).First();
 	}
 	// ステージIDから《高難度》マスタデータを返す
 	public DataStageDropBp GetDataHardStageDropBp(int stageId) {
-		var re = HardStageDropBpList.Where(n => n.stageId == stageId).First();
-		return re;
+		return HardStageDropBpList.Where(n => n.stageId == stageId).First();
 	}
 
 	/// <summary>

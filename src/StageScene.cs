@@ -223,10 +223,10 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 		statusL2 = GameObject.Find ("SCN_StatusL2");
 		
 		// hud clear condition
-		this.hudClearCondition = (GameObject.Find ("HUD_ClearCondition")as GameObject).GetComponent<HUD_ClearConditon>();
+		this.hudClearCondition = GameObject.Find ("HUD_ClearCondition").GetComponent<HUD_ClearConditon>();
 	
 		// stage fever
-		this.stagefeverOBJ = (GameObject.Find ("StageFever")as GameObject).GetComponent<FeverDisp>();
+		this.stagefeverOBJ = GameObject.Find ("StageFever").GetComponent<FeverDisp>();
 		this.stagefeverOBJ.gameObject.SetActive(false);
 
 		// tile manager
@@ -237,7 +237,7 @@ public class StageScene : SingletonMonoBehaviour<StageScene>
 		this.stageEffect = (new GameObject("StageEffect")).AddComponent<StageEffect>();
 
 		// pause menu
-		this.pauseMenu = (GameObject.Find("PauseMenu")as GameObject).GetComponent<PauseMenu>();
+		this.pauseMenu = GameObject.Find("PauseMenu").GetComponent<PauseMenu>();
 		
 		// notification setting
 		NotificationCenter.DefaultCenter.AddObserver(this, "GameEnd");

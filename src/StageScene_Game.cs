@@ -1909,7 +1909,7 @@ public partial class StageScene_Game : Singleton, IState<StageScene>
         //スコア算出
         int id = Common.userData.BaseLevel;
         DataUserBase dataUserBase = Common.masterData.GetDataUserBase(id);
-        int add = (int)dataUserBase.addPoint;
+        int add = dataUserBase.addPoint;
 
         // 呪いスキルがあった場合
         if (BPSkill.HasSkill(BPSkill.Kinds.Curse))
