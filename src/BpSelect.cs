@@ -81,7 +81,7 @@ public class BpSelect : WindowCluster {
 		private BpVisualizer() {}
 
 		public BpVisualizer(Transform t) {
-			this.slots = new BpDisplaySlot[5];
+			this.slots = new BpDisplaySlot[SLOT_NUM];
 
 			foreach (Transform slot in t) {
 				// Child objects must be named "1" through "5". A name outside that range indexes

@@ -22,10 +22,10 @@ public class HUD_StarBar : MonoBehaviour {
 		this.entity = GameObject.Find("Scene").GetComponent<StageScene>();
 		this.stageScore = GameObject.Find("HUDRoot/HUD_StageScore").GetComponent<HUD_StageScore>();
 		this.oldScore = 0;
-		this.childbar = new GameObject[3];
-		this.childstar = new GameObject[3];
-		this.oldState = new int[3];
-		for (int i = 0; i < 3; i++) {
+		this.childbar = new GameObject[CHILD_COUNT];
+		this.childstar = new GameObject[CHILD_COUNT];
+		this.oldState = new int[CHILD_COUNT];
+		for (int i = 0; i < CHILD_COUNT; i++) {
 			this.childbar[i] = base.transform.FindChild("bar" + i).gameObject;
 			this.childbar[i].SetActive(false);
 			this.childstar[i] = base.transform.FindChild("star" + i).gameObject;
@@ -74,7 +74,7 @@ public class HUD_StarBar : MonoBehaviour {
 			gauge = 3f;
 			break;
 		}
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < CHILD_COUNT; i++) {
 			int state = (i < starCount) ? 1 : 0;
 			// oldState keeps the effect and sound from replaying for a star that is already lit.
 			if (this.oldState[i] != state) {
@@ -102,7 +102,7 @@ public class HUD_StarBar : MonoBehaviour {
 				}
 			}
 		}
-		for (int j = 0; j < 3; j++) {
+		for (int j = 0; j < CHILD_COUNT; j++) {
 			float barScale = 0f;
 			// Bars above the current star stay at zero scale. Each bar is clamped to 1, and bar j
 			// shows gauge minus j.

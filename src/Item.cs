@@ -81,7 +81,7 @@ public class Item : MonoBehaviour {
 
 	public void Setup() {
 		IsSelected = false;
-		Limit = 3;
+		Limit = DEFAULT_LIMIT;
 		inShop = false;
 		for (int i = 0; i < 3; i++) {
 			limits[i].SetActive(true);

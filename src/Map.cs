@@ -229,7 +229,7 @@ public class Map : MonoBehaviour {
 			Transform stars = pins[pinIdx].transform.parent.Find("Stars");
 			// Each pin has exactly three star children named "1" to "3"; a star is shown when its
 			// index is below the earned count.
-			for (int j = 0; j < 3; j++) {
+			for (int j = 0; j < UniversalConstants.MAX_STAGE_STAR; j++) {
 				GameObject starObj = stars.Find((j + 1).ToString()).gameObject;
 
 				starObj.SetActive(j < us.star);

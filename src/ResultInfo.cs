@@ -138,8 +138,8 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 	private void Awake()
 	{
 		Setup();
-		dropid = new int[6];
-		for (int i = 0; i < 6; i++)
+		dropid = new int[DROP_MAX];
+		for (int i = 0; i < DROP_MAX; i++)
 		{
 			dropid[i] = -1;
 		}
@@ -162,9 +162,9 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		retryButton.onClick.Add(new EventDelegate(this, "OnRetryButtonClick"));
 		nextButton.onClick.Add(new EventDelegate(this, "OnNextButtonClick"));
 		mapButton.onClick.Add(new EventDelegate(this, "OnMapButtonClick"));
-		stars = new GameObject[3];
+		stars = new GameObject[UniversalConstants.MAX_STAGE_STAR];
 		Transform transform2 = transform.FindChild("Stars");
-		for (int j = 0; j < 3; j++)
+		for (int j = 0; j < UniversalConstants.MAX_STAGE_STAR; j++)
 		{
 			stars[j] = transform2.FindChild((j + 1).ToString()).gameObject;
 		}
@@ -382,7 +382,7 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			// stars adds nothing.
 			if (star > us.star)
 			{
-				tristella = (star == 3);
+				tristella = (star == UniversalConstants.MAX_STAGE_STAR);
 				int delta = star - us.star;
 				us.star = star;
 				List<UserArea> ualist = new List<UserArea>();
@@ -995,7 +995,7 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			// The new-record effect is timed against the last star shown. Fewer stars pull the
 			// delay earlier by one star interval per missing star; with 2 stars it is 1.15 -
 			// 0.333.
-			float delay2 = newRecordDelay[star] - STAR_INTERVAL * (float)(3 - star);
+			float delay2 = newRecordDelay[star] - STAR_INTERVAL * (float)(UniversalConstants.MAX_STAGE_STAR - star);
 			StartCoroutine(new DelayedDelegate(delay2 + 0.43333333333333335, delegate
 			{
 				Debug.Log("What's wrong?");

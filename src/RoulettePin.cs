@@ -31,9 +31,9 @@ public class RoulettePin : MonoBehaviour
 			theta	= 0.0f;
 			omega	= 0.0f;
 		}
-		else if( theta >= 30.0f )
+		else if( theta >= MAX_DRIFT_ANGLE )
 		{
-			theta	= 30.0f;
+			theta	= MAX_DRIFT_ANGLE;
 			omega	= 0.0f;
 		}
 

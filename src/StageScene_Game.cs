@@ -81,7 +81,7 @@ public partial class StageScene_Game : Singleton, IState<StageScene>
         this.finfin = GameObject.Find("FINFIN").GetComponent<FINFIN>(); //LIFELINE
         this.elapsedTime = 0.0f;
         // From stage 10 on, matching pieces are drawn together less often.
-        this.adjacentTime = (this.scene.StageNumber >= 10) ? 5.0f : 3.0f;
+        this.adjacentTime = (this.scene.StageNumber >= StageConfig.STAGE_ID_ADJACENT_TIME_CHANGED) ? StageConfig.ADJACENT_TIME_1 : StageConfig.ADJACENT_TIME_0;
         this.feverEffect = null;
         this.xs = StageConfig.CELL_XS;
         this.ys = StageConfig.CELL_YS;

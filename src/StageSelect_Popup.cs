@@ -146,10 +146,10 @@ public abstract class StageSelect_Popup : WindowCluster {
 		}
 		
 		// Exactly three star objects named "1".."3"; SetupStage shows the first us.star of them.
-		stars = new GameObject[3];
+		stars = new GameObject[UniversalConstants.MAX_STAGE_STAR];
 		
 		Transform starBase = upper.Find("Stars");
-        for(int i = 0; i < 3; ++i)
+        for(int i = 0; i < UniversalConstants.MAX_STAGE_STAR; ++i)
             stars[i] = starBase.Find((i + 1).ToString()).gameObject;
     }
 	

@@ -700,7 +700,7 @@ public class StatusControllerNGUI : WindowCluster {
             // Inside the retry interval the server is not asked; instead the stored recovery time
             // is pushed back by the interval, so calcNextRecovery yields a positive wait and the
             // ticker counts down instead of calling recover again every frame.
-            Common.userData.LifeRecoverAt = DateTime.Parse(Common.userData.LifeRecoverAt).Add(recoveryRetryInterval).ToString("yyyy-MM-dd HH:mm:ss");
+            Common.userData.LifeRecoverAt = DateTime.Parse(Common.userData.LifeRecoverAt).Add(recoveryRetryInterval).ToString(UniversalConstants.DATE_TIME_FORMAT);
         } else {
             int recoveryHeartConnectID = Common.instance.gameAPI.RecoveryHeart();
             while(Common.instance.gameAPI.IsLoading) {

@@ -183,7 +183,7 @@ public class UserBp
 		returnValue.bpSetId = bpSetId;
 		returnValue.level = 1;
 		returnValue.skillLevel = 0;
-		returnValue.getBpAt = TimeZone.ConvertToServerTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss");
+		returnValue.getBpAt = TimeZone.ConvertToServerTime(DateTime.Now).ToString(UniversalConstants.DATE_TIME_FORMAT);
 		returnValue.data = Common.masterData.BpSetList.Find((DataBpSet s) => {
 			return s.bpSetId == bpSetId;
 		});
