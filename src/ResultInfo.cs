@@ -145,28 +145,28 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		}
 		entity = GameObject.Find("Scene").GetComponent<StageScene>();
 		main = new Window(this, base.transform.Find("Main"));
-		Transform transform = main.Transform.FindChild("Upper");
-		totalScoreText = transform.FindChild("TotalScore").gameObject;
-		bestscoreText = transform.FindChild("Label_BestScore").GetComponent<UILabel>();
-		expText = transform.FindChild("Label_Exp").GetComponent<UILabel>();
-		goldText = transform.FindChild("Label_Gold").GetComponent<UILabel>();
-		stageidText = transform.FindChild("PIN").FindChild("Label_Number").GetComponent<UILabel>();
-		stageNameText = transform.FindChild("Label_StageName").GetComponent<UILabel>();
-		bgTexture = transform.FindChild("Texture_StageView").GetComponent<UITexture>();
-		pin = transform.FindChild("PIN/Sprite_Base").GetComponent<UISprite>();
-		newRecord = transform.FindChild("Sprite2D_NewRecord").gameObject;
-		dropper = transform.FindChild("Acquisition").GetComponent<ResultDropController>();
-		retryButton = transform.FindChild("Button_Retry").FindChild("Foreground").GetComponent<UIButton>();
-		nextButton = transform.FindChild("Button_Next").FindChild("Foreground").GetComponent<UIButton>();
-		mapButton = transform.FindChild("Button_Map").FindChild("Foreground").GetComponent<UIButton>();
+		Transform upper = main.Transform.FindChild("Upper");
+		totalScoreText = upper.FindChild("TotalScore").gameObject;
+		bestscoreText = upper.FindChild("Label_BestScore").GetComponent<UILabel>();
+		expText = upper.FindChild("Label_Exp").GetComponent<UILabel>();
+		goldText = upper.FindChild("Label_Gold").GetComponent<UILabel>();
+		stageidText = upper.FindChild("PIN").FindChild("Label_Number").GetComponent<UILabel>();
+		stageNameText = upper.FindChild("Label_StageName").GetComponent<UILabel>();
+		bgTexture = upper.FindChild("Texture_StageView").GetComponent<UITexture>();
+		pin = upper.FindChild("PIN/Sprite_Base").GetComponent<UISprite>();
+		newRecord = upper.FindChild("Sprite2D_NewRecord").gameObject;
+		dropper = upper.FindChild("Acquisition").GetComponent<ResultDropController>();
+		retryButton = upper.FindChild("Button_Retry").FindChild("Foreground").GetComponent<UIButton>();
+		nextButton = upper.FindChild("Button_Next").FindChild("Foreground").GetComponent<UIButton>();
+		mapButton = upper.FindChild("Button_Map").FindChild("Foreground").GetComponent<UIButton>();
 		retryButton.onClick.Add(new EventDelegate(this, "OnRetryButtonClick"));
 		nextButton.onClick.Add(new EventDelegate(this, "OnNextButtonClick"));
 		mapButton.onClick.Add(new EventDelegate(this, "OnMapButtonClick"));
 		stars = new GameObject[UniversalConstants.MAX_STAGE_STAR];
-		Transform transform2 = transform.FindChild("Stars");
+		Transform starsRoot = upper.FindChild("Stars");
 		for (int j = 0; j < UniversalConstants.MAX_STAGE_STAR; j++)
 		{
-			stars[j] = transform2.FindChild((j + 1).ToString()).gameObject;
+			stars[j] = starsRoot.FindChild((j + 1).ToString()).gameObject;
 		}
 		EnableButtons(false);
 		levelupOBJ = base.transform.FindChild("LEVELUP_lev").gameObject;
@@ -176,10 +176,10 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		eventFlag = Common.instance.getShared<bool>("EventFlag", false);
 		if (eventFlag)
 		{
-			Transform transform3 = main.Transform.Find("Lower/Label_Expire");
-			if (transform3 != null)
+			Transform expireLabel = main.Transform.Find("Lower/Label_Expire");
+			if (expireLabel != null)
 			{
-				transform3.gameObject.SetActive(false);
+				expireLabel.gameObject.SetActive(false);
 			}
 		}
 		main.Transform.Find("Lower").gameObject.SetActive(Common.userData.TutorialId >= 7);
@@ -684,17 +684,17 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			GameObject statusNGUI = GameObject.Find("SCN_StatusNGUI");
 			entity.statusL2.SetActive(true);
 			statusNGUI.GetComponent<StatusControllerNGUI>().ProbeHeart();
-			Transform transform = statusNGUI.transform;
-			UIButton uIButton = transform.FindChild("PurchasePanel/HeartSuccess/Button_OK").GetComponent<UIButton>();
-			uIButton.onClick.Add(new EventDelegate(ComeBackResult));
-			UIButton uIButton2 = transform.FindChild("PurchasePanel/HeartBegPosted/Button_OK").GetComponent<UIButton>();
-			uIButton2.onClick.Add(new EventDelegate(ComeBackResult));
-			UIButton uIButton3 = transform.FindChild("PurchasePanel/HeartBeg/Button_Close").GetComponent<UIButton>();
-			uIButton3.onClick.Add(new EventDelegate(ComeBackResult));
-			UIButton uIButton4 = transform.FindChild("PurchasePanel/HeartConfirm/Button_Close").GetComponent<UIButton>();
-			uIButton4.onClick.Add(new EventDelegate(ComeBackResult));
-			UIButton uIButton5 = transform.FindChild("PurchasePanel/HeartTicker/Button_Close").GetComponent<UIButton>();
-			uIButton5.onClick.Add(new EventDelegate(ComeBackResult));
+			Transform statusRoot = statusNGUI.transform;
+			UIButton heartSuccessOk = statusRoot.FindChild("PurchasePanel/HeartSuccess/Button_OK").GetComponent<UIButton>();
+			heartSuccessOk.onClick.Add(new EventDelegate(ComeBackResult));
+			UIButton begPostedOk = statusRoot.FindChild("PurchasePanel/HeartBegPosted/Button_OK").GetComponent<UIButton>();
+			begPostedOk.onClick.Add(new EventDelegate(ComeBackResult));
+			UIButton begClose = statusRoot.FindChild("PurchasePanel/HeartBeg/Button_Close").GetComponent<UIButton>();
+			begClose.onClick.Add(new EventDelegate(ComeBackResult));
+			UIButton confirmClose = statusRoot.FindChild("PurchasePanel/HeartConfirm/Button_Close").GetComponent<UIButton>();
+			confirmClose.onClick.Add(new EventDelegate(ComeBackResult));
+			UIButton tickerClose = statusRoot.FindChild("PurchasePanel/HeartTicker/Button_Close").GetComponent<UIButton>();
+			tickerClose.onClick.Add(new EventDelegate(ComeBackResult));
 		}
 		else
 		{
@@ -710,11 +710,11 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 	private void CoRetry()
 	{
 		GamePlayLog.WriteHistoryPlay(entity.CurrentStage, GamePlayLog.PlayStatus.Retry, entity.TurnMax, entity.EnemyTotalCount - entity.EnemyLeftCount, entity.EnemyLeftCount, entity.Result.totalscore, Common.userData.currentBpSetId, Common.userData.UserHelp.bpSetId, entity.StageClearCondition.Value, entity.StageEntityList);
-		ScorePopup[] array = UnityEngine.Object.FindObjectsOfType<ScorePopup>();
-		foreach (ScorePopup popup in array)
+		ScorePopup[] scorePopups = UnityEngine.Object.FindObjectsOfType<ScorePopup>();
+		foreach (ScorePopup scorePopup in scorePopups)
 		{
-			iTween.Stop(popup.gameObject);
-			ObjectPool.Destroy(popup.gameObject);
+			iTween.Stop(scorePopup.gameObject);
+			ObjectPool.Destroy(scorePopup.gameObject);
 		}
 		StartStage.Open(entity.CurrentStage, delegate(bool eventFlag)
 		{
@@ -850,29 +850,29 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			UICamera.fallThrough = lvlNext.gameObject;
 			SoundManager.Instance.PlayVoice(52, 1);
 			SoundManager.Instance.PlaySE(8, false, 1);
-			object[][] array = new object[4][]
+			object[][] tweenParts = new object[4][]
 			{
 				new object[3] { "UI/Sprite_LevelUp", 0f, "UITweens/playerlevelup_zoom" },
 				new object[3] { "UI/Sprite_Note", 0.2f, "UITweens/playerlevelup_zoom" },
 				new object[3] { "UI/Sprite_Note/Label_Level", 0.2f, "UITweens/playerlevelup_zoom" },
 				new object[3] { "UI/Sprite_Bonus", 0.5f, "UITweens/playerlevelup_slide" }
 			};
-			foreach (object[] array2 in array)
+			foreach (object[] tweenPart in tweenParts)
 			{
-				GameObject gameObject = levelupOBJ.transform.FindChild((string)array2[0]).gameObject;
-				gameObject.GetComponent<UIWidget>().enabled = false;
-				Performer.AddInstantly(gameObject, (string)array2[2], Performer.Type.UITween, (float)array2[1], -1f, 0f, 0f);
+				GameObject tweenObject = levelupOBJ.transform.FindChild((string)tweenPart[0]).gameObject;
+				tweenObject.GetComponent<UIWidget>().enabled = false;
+				Performer.AddInstantly(tweenObject, (string)tweenPart[2], Performer.Type.UITween, (float)tweenPart[1], -1f, 0f, 0f);
 			}
-			object[][] array3 = new object[2][]
+			object[][] delayedParts = new object[2][]
 			{
 				new object[2] { "UI/Button_Next", 1.5f },
 				new object[2] { "UI_Effect/Particle_LevelUp", 0.6f }
 			};
-			foreach (object[] array4 in array3)
+			foreach (object[] delayedPart in delayedParts)
 			{
-				GameObject gameObject2 = levelupOBJ.transform.FindChild((string)array4[0]).gameObject;
-				gameObject2.SetActive(false);
-				StartCoroutine(SetActiveAfterDelay(gameObject2, (float)array4[1]));
+				GameObject delayedObject = levelupOBJ.transform.FindChild((string)delayedPart[0]).gameObject;
+				delayedObject.SetActive(false);
+				StartCoroutine(SetActiveAfterDelay(delayedObject, (float)delayedPart[1]));
 			}
 			crstShown += crystalLevelUp;
 			StatusControllerNGUI status = UnityEngine.Object.FindObjectOfType<StatusControllerNGUI>();
@@ -1027,13 +1027,13 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 		nextStageId = -1;
 		int nextStageProbe = Common.gameConfig.StageId + 1;
 		DataStage nextStage = null;
-		List<DataStage>[] array = new List<DataStage>[3]
+		List<DataStage>[] stageLists = new List<DataStage>[3]
 		{
 			Common.masterData.StageList as List<DataStage>,
 			Common.masterData.HardStageList as List<DataStage>,
 			Common.masterData.EventStageList as List<DataStage>
 		};
-		foreach (List<DataStage> ls in array)
+		foreach (List<DataStage> ls in stageLists)
 		{
 			nextStage = ls.Find((DataStage s) => s.id == nextStageProbe);
 			if (nextStage != null)
@@ -1046,13 +1046,13 @@ public class ResultInfo : MonoBehaviour, IWindowContainer
 			return;
 		}
 		DataStage thisStage = null;
-		array = new List<DataStage>[3]
+		stageLists = new List<DataStage>[3]
 		{
 			Common.masterData.StageList as List<DataStage>,
 			Common.masterData.HardStageList as List<DataStage>,
 			Common.masterData.EventStageList as List<DataStage>
 		};
-		foreach (List<DataStage> ds in array)
+		foreach (List<DataStage> ds in stageLists)
 		{
 			thisStage = ds.Find((DataStage s) => s.id == Common.gameConfig.StageId);
 			if (thisStage != null)
