@@ -59,10 +59,8 @@ public class BpExpWindow : WindowSingular {
 			var t = lu.Find(i.ToString());
 			var ex = i < count ? origins[i] : null;
 			expItems[i] = new BpExp(t, ex, this);
-		}
-		// Started once all three exist: a slot with nothing to count reaches CheckDone at once.
-		for (int i = 0 ; i < BpExpWindow.SLOT_COUNT ; ++i)
 			StartCoroutine(expItems[i].LevelUp(growns[i]));
+		}
 	}
 
 	/// <summary>
