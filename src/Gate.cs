@@ -14,7 +14,6 @@ public class Gate : WindowCluster {
 			       failure,
 			       pass;
 	private GameObject[] peers = null;
-	private bool spawnerBaseSaved = false;
 	private Vector3 spawnerBaseDelta, spawnerBaseOri;
 
 	static Gate() {
@@ -46,6 +45,9 @@ public class Gate : WindowCluster {
 		addWindowTransfer(btnPay, main, pay);
 
 		t = invite.Transform;
+		LinearSpawner spawner = t.GetComponent<LinearSpawner>();
+		spawnerBaseDelta = spawner.delta;
+		spawnerBaseOri = spawner.ori;
 		UIButton btnInvite_ = t.Find("Button_Invite").GetComponent<UIButton>();
 		UIButton btnClose_ = t.Find("Button_Close").GetComponent<UIButton>();
 		btnInvite_.onClick.Add(new EventDelegate(InviteInvite));
@@ -149,11 +151,6 @@ public class Gate : WindowCluster {
 		}
 		DataGate dg = Common.masterData.GetDataGate(gateID);
 		LinearSpawner s = invite.Transform.GetComponent<LinearSpawner>();
-		if(!spawnerBaseSaved) {
-			spawnerBaseDelta = s.delta;
-			spawnerBaseOri = s.ori;
-			spawnerBaseSaved = true;
-		}
 		s.delta = spawnerBaseDelta;
 		s.ori = spawnerBaseOri;
 		if(dg.friend != 3) {
