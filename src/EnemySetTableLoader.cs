@@ -35,10 +35,10 @@ public class EnemySetTableLoader {
                         continue;
                     }
                     // Fields that are missing or not plain text stay as empty strings.
-                    // ScanEnemySetTable treats an empty queue as an empty lane, and an empty
-                    // ctrlcmd would fail Int32.Parse there.
+                    // ScanEnemySetTable treats an empty queue as an empty lane; a missing ctrlcmd
+                    // is a count of 0, so the row spawns on the turn of the row before it.
                     string name = "0";
-                    string ctrlcmd = String.Empty;
+                    string ctrlcmd = "0";
                     string queue0 = String.Empty;
                     string queue1 = String.Empty;
                     string queue2 = String.Empty;

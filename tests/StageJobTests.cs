@@ -148,6 +148,12 @@ public class StageJobTests
 			int aim = ((StageEntity)typeof(EnemyBullet).GetField("targetTile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<EnemyBullet>())).Index;
 			host.Wait(2);
 			Assert.Equal(new[] { aim }, scene.StageEntityList.Where(e => e.Kind == StageEntity.Kinds.IceTile).Select(e => e.Index));
+
+			// a table row that leaves out its count enters on the turn of the row before it
+			Common.masterData.EnemySetTableDic[3] = EnemySetTableLoader.CreateEnemySetTableFromText("<table><entry><ctrlcmd>1</ctrlcmd><queue2>10001</queue2></entry><entry><queue0>10001</queue0></entry><entry><ctrlcmd>END</ctrlcmd></entry></table>");
+			scene = Enter(host, 3);
+			Place(host, scene, false);
+			Assert.Equal(new[] { 0, 2 }, GameObject.Find("EnemyManager").GetComponent<EnemyManager>().EnemyList.Select(e => e.LineId).OrderBy(l => l));
 		}
 	}
 
