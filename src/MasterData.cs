@@ -150,9 +150,8 @@ public class MasterData {
 	}
 	// SkillIDから能力を返す
 	public DataBpSkillStatus GetDataBpSkillStatus(int skillId, int level) {
-		// The level argument is never used: this returns the first status row for the skill
-		// whatever level is asked for. Returns null when the skill has no row.
-		return BpSkillStatusList.Where(n => n.skillId == skillId).FirstOrDefault();
+		// Returns null when the skill has no row for the level.
+		return BpSkillStatusList.Where(n => n.skillId == skillId && n.level == level).FirstOrDefault();
 	}
 	// 経験値IDからマスタデータを返す
 	public DataBpExp GetDataBpExp(int bpExpId) {
