@@ -15,18 +15,18 @@ public class StageEffect : SingletonMonoBehaviour<StageEffect>
     }
 
     /// <summary>
-    /// The position is set before the parent is attached, so it ends up relative to the parent's
+    /// The position is set after the parent is attached, so it ends up relative to the parent's
     /// space and not the world's.
     /// </summary>
     IEnumerator CoInvoke(string prefabName, Vector3 pos, float time, Transform parent = null)
     {
         var prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
         var go = ObjectPool.InstantiatePrefab(prefab);
-        go.transform.localPosition = pos;
         if (parent != null)
         {
             go.transform.parent = parent;
         }
+        go.transform.localPosition = pos;
 
         yield return new WaitForSeconds(time);
 
